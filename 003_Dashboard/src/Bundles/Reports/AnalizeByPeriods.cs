@@ -1,0 +1,20 @@
+using Core.Web.BundleConfig;
+
+namespace Dashboard.Bundles.Reports
+{
+    /// <summary>
+    /// The grid builder goes first because the report script uses it.
+    /// </summary>
+    public static class AnalizeByPeriods
+    {
+        public static readonly BundleNode Scripts = new BundleNode
+        {
+            Key = "~/bundles/AnalizeByPeriods",
+            fileUrls = new[]
+            {
+                "~/Scripts/kendo/kendoExt/KendoGridBuider.js",
+                "~/Scripts/Reports/AnalizeByPeriods.js"
+            }
+        };
+    }
+}

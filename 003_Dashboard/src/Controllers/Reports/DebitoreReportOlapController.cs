@@ -1,0 +1,84 @@
+using System;
+using System.Collections.Generic;
+using System.Data.Entity;
+using System.Web.Mvc;
+using Dashboard.Data;
+using Dashboard.DB;
+using Dashboard.DB.Models;
+using Dashboard.DB.Models.ModelExt;
+using Dashboard.DB.Models.Reports;
+using Dashboard.Helpers.Debitore;
+using Dashboard.Models.Kendo;
+using SystemExt;
+
+namespace Dashboard.Controllers.Reports
+{
+    public class DebitoreReportOlapController : BaseReportController
+    {
+        public ActionResult Index(string date)
+        {
+            try
+            {
+                SaveUserSettingsBuilderToViewBag();
+                InitUserSettingsViewBagByDebitoreReport(date);
+                ViewBag.grenceColor = GrenceColor.GrenceColors;
+                return View();
+            }
+            catch (Exception e)
+            {
+                logger.Error("При получении отчёта по ДЗ произошла ошибка: " + e);
+                return View("Error");
+            }
+        }
+
+        public ActionResult GetAllAgreements(string beginDate)
+        {
+            try
+            {
+                var dt = beginDate.ParseJS();
+                var mdxMngr = new SqlQueryMngr();
+                mdxMngr.PrepeareBuild();
+                var result = mdxMngr.Build(dt);
+
+                return Content(result, "text/json");
+            }
+            catch (Exception e){
+                logger.Error("При получении данных по ДЗ произошла ошибка: " + e);
+                return null;
+            }
+        }
+
+        public ActionResult GetDocuments(string beginDate, KendoGroupFilter[] groupIds, ActionStringFilter expiredPeriods = null)
+        {
+            try
+            {
+                var dt = beginDate.ParseJS();
+                var mdxExpiredPeriodsMngr = HierarhyParamsManager.GetFilter(expiredPeriods);
+                var agreementId = HierarhyParamsManager.GetAgreementId(groupIds, db);
+
+                var mdxMngr = new SqlQueryMngr();
+                mdxMngr.PrepeareBuild(agreementId, mdxExpiredPeriodsMngr);
+                var result = mdxMngr.Build(dt);
+
+                return Content(result, "text/json");
+            }
+            catch (Exception e){
+                logger.Error("При получении данных по ДЗ произошла ошибка: " + e);
+                return null;
+            }
+        }
+
+        protected override UserSettingGroup UserSettingGroup
+        {
+            get { return UserSettingGroup.DebitoreReportFilter; }
+        }
+
+        protected override UserSettings.Interfaces.IDefaultUserSettingProvider<UserSettingsEnum, UserSettingGroup> GetDefaultProvider(Guid? settingsGuid)
+        {
+            return new Helpers.DashboardDefaultUserSettingProvider(new Dictionary<UserSettingsEnum, string>() { 
+                {UserSettingsEnum.DebitoreGroupersDefault, "[]"}, 
+                {UserSettingsEnum.DebitoreGridDefault, "{}"}, 
+                {UserSettingsEnum.DebitoreDateDefault, DateTime.Today.ToShortDateString()}});
+        }
+    }
+}

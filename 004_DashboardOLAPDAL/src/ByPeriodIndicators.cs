@@ -1,0 +1,40 @@
+namespace Dashboard.OLAP.DAL
+{
+    public enum ByPeriodIndicators
+    {
+        sumPrice = 2,
+        sumPriceGrowth = 4,
+        weight = 6,
+        weightGrowth = 8,
+        DeliveryTT = 9,
+        DeliveryTTGrowth = 10,
+        DeliveryCount = 11,
+        DeliveryCountGrowth = 12,
+        avgPrice = 13,
+        mmlRazvitiePrice = 15,
+        mmlRazvitieProzPrice = 17,
+        Price1Kg = 19,
+        returnSum = 21,
+        returnSumGrowth = 22,
+        PercentReturnFromDelivery = 23,
+        Cost = 24,
+        grossProfit = 25,
+        R1 = 28,
+        R2 = 30,
+        mmlRazvitieKg = 31,
+        mmlRazvitieProzKg = 32,
+        ActiveCount = 33,
+        WorkCount = 34,
+        CTT = 35,
+        IsEffective = 36,
+        Debit = 37,
+        DebitOverdue = 38,
+        DebitOverdueFrom8 = 39,
+        returnCount = 40,
+        CostPlan = 43,
+        R3 = 47,
+        PlanDaysCount = 48,
+        Profitability = 50,
+        ProfitabilityPlan = 51
+    }
+}

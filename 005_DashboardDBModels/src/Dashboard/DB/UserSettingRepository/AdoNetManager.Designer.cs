@@ -1,0 +1,149 @@
+namespace Dashboard.DB.UserSettingRepository
+{
+    using System;
+    using System.Collections.Generic;
+    using System.Data.SqlClient;
+    using System.Linq;
+    using System.Linq.Expressions;
+    using UserSettings.Entities;
+    
+    
+    /// <summary>
+    ///    Methods to manage UserSettings with ADO .NET.
+    /// </summary>
+    public class AdoNetManager
+    {
+        /// <summary>
+        /// Get the user by their name.
+        /// </summary>
+        /// <param name="userName">The name of user.</param>
+        /// <param name="connection">SqlConnection.</param>
+        /// <returns>The user</returns>
+        public static User GetUserByUserName(string userName, System.Data.SqlClient.SqlConnection connection)
+        {
+            global::System.Data.SqlClient.SqlCommand sqlCommand2 = new global::System.Data.SqlClient.SqlCommand(Resources.UserByUserName, connection);
+            sqlCommand2.Parameters.Add(new global::System.Data.SqlClient.SqlParameter("UserName", userName));
+            User user;
+            
+            using (global::System.Data.SqlClient.SqlDataReader reader2 = sqlCommand2.ExecuteReader())
+            {
+                if (reader2.Read())
+                {
+                    user = new User
+                    {
+                        id = (int)reader2["id"],
+                        UserName = (string)reader2["UserName"]
+                    };
+                }
+                else
+                {
+                    user = null;
+                }
+            }
+            return user;
+        }
+        
+        /// <summary>
+        /// Insert a user.
+        /// </summary>
+        /// <param name="userName">The name of user.</param>
+        /// <param name="connection">SqlConnection.</param>
+        /// <returns>The inserted user.</returns>
+        public static User CreateNewUser(string userName, System.Data.SqlClient.SqlConnection connection)
+        {
+            User user = new User();
+            user.UserName = userName;
+            
+            global::System.Data.SqlClient.SqlCommand sqlCommand3 = new global::System.Data.SqlClient.SqlCommand();
+            sqlCommand3.CommandText = Resources.InsertUser;
+            sqlCommand3.Connection = connection;
+            global::System.Data.SqlClient.SqlCommand sqlCommand4 = new global::System.Data.SqlClient.SqlCommand();
+            sqlCommand4.CommandText = "SELECT @@IDENTITY";
+            sqlCommand4.Connection = connection;
+            sqlCommand3.Parameters.Add(new global::System.Data.SqlClient.SqlParameter("UserName", user.UserName));
+            sqlCommand3.ExecuteNonQuery();
+            object sqlCommand4Result = sqlCommand4.ExecuteScalar();
+            
+            if (sqlCommand4Result != null && sqlCommand4Result != DBNull.Value)
+            {
+                user.id = Convert.ToInt32(sqlCommand4Result);
+            }
+            
+            return user;
+        }
+        
+        /// <summary>
+        /// Get the userSettingValues by userId and userSettingIds.
+        /// </summary>
+        /// <param name="user_id">The id of user.</param>
+        /// <param name="userSettingGroupId"> UserSettingGroup id.</param>
+        /// <param name="userSettingsIds">Collection of userSetting ids.</param>
+        /// <param name="connection">SqlConnection.</param>
+        /// <param name="guid">The guid key.</param>
+        /// <returns>Collection of userSettingValues.</returns>
+        public static IEnumerable<UserSettingValue> GetUserSettingsByUserIdOrGuid(int user_id, int? userSettingGroupId, IEnumerable<int> userSettingsIds, System.Data.SqlClient.SqlConnection connection, Guid? guid = null)
+        {
+            string ids = string.Join(",", userSettingsIds.Select(el => el.ToString()).ToArray());
+            var basicCommandText = guid.HasValue ? Resources.UserSettingsByGuid : Resources.UserSettingsByUserId;
+            string commandText = string.Format("{0} and [userSetting_id] in ({1})", basicCommandText, ids);
+            if (userSettingGroupId.HasValue)
+            {    
+                commandText = string.Format("{0} and [userSettingGroup_id] = {1}", commandText, userSettingGroupId);
+            }
+            var command = new System.Data.SqlClient.SqlCommand(commandText, connection);
+
+            if (guid.HasValue)
+            {
+                command.Parameters.Add(new SqlParameter("guid", guid));
+            }
+            else
+            {
+                command.Parameters.Add(new System.Data.SqlClient.SqlParameter("user_id", user_id));                    
+            }
+            
+            var userSettingValues = new List<UserSettingValue>();
+            
+            using (System.Data.SqlClient.SqlDataReader reader = command.ExecuteReader())
+            {
+                while (reader.Read())
+                {
+                    object obj = reader["guid"];
+
+                    Guid? parsedGuid;
+                    if (obj == System.DBNull.Value)
+                    {
+                        parsedGuid = null;
+                    }
+                    else
+                    {
+                        parsedGuid = (Guid)obj;
+                    }
+
+                    userSettingValues.Add(new UserSettingValue
+                    {
+                        id = (int)reader["id"],
+                        user_id = (int)reader["user_id"],
+                        userSetting_id = (int)reader["userSetting_id"],
+                        SettingValue = (string)reader["settingValue"],
+                        guid = parsedGuid
+                    });
+                }
+            }
+            
+            return userSettingValues.ToArray();
+        }
+
+        /// <summary>
+        /// Create command with added where condition.
+        /// </summary>
+        /// <param name="basicCommandText">Command text</param>
+        /// <param name="userSettingsIds">Ids of usersettings</param>
+        /// <param name="connection">SQL Connection</param>
+        /// <returns>Complete command</returns>
+        public static SqlCommand CreateCommandWithWhereCondition(string basicCommandText, IEnumerable<int> userSettingsIds, SqlConnection connection)
+        {
+            string ids = string.Join(",", userSettingsIds.Select(el => el.ToString()).ToArray());
+            return new SqlCommand(string.Format("{0} where [id] in ({1})", basicCommandText, ids), connection);
+        }   
+    }
+}

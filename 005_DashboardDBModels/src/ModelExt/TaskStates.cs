@@ -1,0 +1,15 @@
+namespace Dashboard.DB.Models.ModelExt
+{
+    /// <summary>
+    /// Explicit values are likely persisted; keep existing numbers when adding states.
+    /// </summary>
+    public enum TaskStates
+    {
+        Open = 1,
+        Delay = 2,
+        Closed = 3,
+        Cansel = 4,
+        OnClosing = 5,
+        OnRemoval = 6
+    }
+}
