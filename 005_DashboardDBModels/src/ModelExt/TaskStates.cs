@@ -10,6 +10,14 @@ namespace Dashboard.DB.Models.ModelExt
         Closed = 3,
         Cansel = 4,
         OnClosing = 5,
-        OnRemoval = 6
+        OnRemoval = 6,
+        // Имена, под которыми те же статусы читают задачи и уведомления
+        Template = Open,
+        New = Open,
+        Active = Delay,
+        InWork = Delay,
+        NotReady = Cansel,
+        Closing = OnClosing,
+        ReadyToClose = OnRemoval
     }
 }

@@ -4,6 +4,7 @@ using System.Data.SqlClient;
 using System.Linq;
 using UserSettings.Entities;
 using UserSettings.Interfaces;
+using UserSettingsGroup = Dashboard.DB.Models.UserSettingsGroup;
 
 namespace Dashboard.DB
 {

@@ -9,6 +9,7 @@ using Dashboard.DB.Models.KPI;
 using Dashboard.DB.Models.Reports;
 using Dashboard.DB.Models.TaskPlanner;
 using System.Configuration;
+using UserSettingsGroup = Dashboard.DB.Models.UserSettingsGroup;
 
 namespace Dashboard.DB
 {
