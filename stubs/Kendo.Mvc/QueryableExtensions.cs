@@ -1,0 +1,244 @@
+// Stand-in for Kendo.Mvc (not served here): ToDataSourceResult filters, sorts, counts and pages rows as a
+// DataSourceRequest asks, in the query's own provider (SQL for Entity Framework, in memory for arrays).
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Linq;
+using System.Linq.Expressions;
+using Kendo.Mvc.UI;
+
+namespace Kendo.Mvc.Extensions
+{
+    /// <summary>
+    /// Applies a grid's request to rows.
+    /// </summary>
+    public static class QueryableExtensions
+    {
+        /// <summary>
+        /// The page of rows the request asks for, and the count of all rows that pass its filter.
+        /// </summary>
+        public static DataSourceResult ToDataSourceResult(this IEnumerable enumerable, DataSourceRequest request)
+        {
+            return enumerable.AsQueryable().ToDataSourceResult(request);
+        }
+
+        /// <summary>
+        /// The page of rows the request asks for, and the count of all rows that pass its filter. Without a
+        /// request every row is given.
+        /// </summary>
+        public static DataSourceResult ToDataSourceResult(this IQueryable queryable, DataSourceRequest request)
+        {
+            request = request ?? new DataSourceRequest();
+            var row = Expression.Parameter(queryable.ElementType, "row");
+            if (request.Filter != null)
+            {
+                queryable = Call(queryable, "Where", Expression.Lambda(FilterExpression(request.Filter, row), row));
+            }
+            var total = queryable.Provider.Execute<int>(
+                Expression.Call(typeof(Queryable), "Count", new[] { queryable.ElementType }, queryable.Expression));
+
+            var orders = (request.Groups ?? new SortDescriptor[0]).Concat(request.Sorts ?? new SortDescriptor[0]).ToList();
+            if (!orders.Any() && request.PageSize > 0 && !(queryable is EnumerableQuery) && !IsOrdered(queryable.Expression))
+            {
+                // Entity Framework pages only ordered rows: the first simple property orders them.
+                var first = queryable.ElementType.GetProperties().First(el => IsSimple(el.PropertyType));
+                orders.Add(new SortDescriptor { Member = first.Name });
+            }
+            for (var i = 0; i < orders.Count; i++)
+            {
+                var method = (i == 0 ? "OrderBy" : "ThenBy") + (orders[i].SortDirection == ListSortDirection.Descending ? "Descending" : "");
+                queryable = Call(queryable, method, Expression.Lambda(Member(row, orders[i].Member), row));
+            }
+            if (request.PageSize > 0)
+            {
+                var skip = Math.Max(0, (request.Page - 1) * request.PageSize);
+                if (skip > 0)
+                {
+                    queryable = Call(queryable, "Skip", Expression.Constant(skip));
+                }
+                queryable = Call(queryable, "Take", Expression.Constant(request.PageSize));
+            }
+
+            var rows = new List<object>();
+            foreach (var item in queryable)
+            {
+                rows.Add(item);
+            }
+            return new DataSourceResult
+            {
+                Data = request.Groups == null ? (IEnumerable)rows : Group(rows, queryable.ElementType, request.Groups, 0),
+                Total = total
+            };
+        }
+
+        /// <summary>
+        /// The elements of a non-generic sequence (such as DataSourceResult.Data) as a query of T.
+        /// </summary>
+        public static IQueryable<T> AsQueryable<T>(this IEnumerable source)
+        {
+            return source.Cast<T>().AsQueryable();
+        }
+
+        private static IQueryable Call(IQueryable queryable, string method, Expression argument)
+        {
+            var lambda = argument as LambdaExpression;
+            var types = lambda == null
+                ? new[] { queryable.ElementType }
+                : method == "Where" ? new[] { queryable.ElementType } : new[] { queryable.ElementType, lambda.Body.Type };
+            return queryable.Provider.CreateQuery(Expression.Call(typeof(Queryable), method, types, queryable.Expression,
+                lambda == null ? argument : Expression.Quote(lambda)));
+        }
+
+        private static bool IsOrdered(Expression expression)
+        {
+            var call = expression as MethodCallExpression;
+            return call != null && (call.Method.Name.StartsWith("OrderBy") || call.Method.Name.StartsWith("ThenBy"));
+        }
+
+        private static bool IsSimple(Type type)
+        {
+            type = Nullable.GetUnderlyingType(type) ?? type;
+            return type.IsPrimitive || type.IsEnum || type == typeof(string) || type == typeof(decimal)
+                || type == typeof(DateTime) || type == typeof(Guid);
+        }
+
+        /// <summary>
+        /// row.A.B for the member "A.B".
+        /// </summary>
+        private static Expression Member(Expression row, string member)
+        {
+            return member.Split('.').Aggregate(row, Expression.PropertyOrField);
+        }
+
+        private static Expression FilterExpression(FilterNode node, ParameterExpression row)
+        {
+            if (node.Logic != null)
+            {
+                var left = FilterExpression(node.Children[0], row);
+                var right = FilterExpression(node.Children[1], row);
+                return node.Logic == "and" ? Expression.AndAlso(left, right) : Expression.OrElse(left, right);
+            }
+
+            var member = Member(row, node.Member);
+            var type = member.Type;
+            var canBeNull = !type.IsValueType || Nullable.GetUnderlyingType(type) != null;
+            var isNull = canBeNull ? Expression.Equal(member, Expression.Constant(null, type)) : (Expression)Expression.Constant(false);
+            switch (node.Operator)
+            {
+                case "isnull":
+                    return isNull;
+                case "isnotnull":
+                    return Expression.Not(isNull);
+                case "isempty":
+                    return Expression.Equal(member, Expression.Constant(""));
+                case "isnotempty":
+                    return Expression.NotEqual(member, Expression.Constant(""));
+            }
+
+            if (type == typeof(string))
+            {
+                return StringCondition(member, node.Operator, node.Value == null ? null : Convert.ToString(node.Value).ToLower());
+            }
+            var value = Expression.Constant(ChangeType(node.Value, type), type);
+            switch (node.Operator)
+            {
+                case "eq":
+                    return Expression.Equal(member, value);
+                case "neq":
+                    return Expression.NotEqual(member, value);
+                case "lt":
+                    return Expression.LessThan(member, value);
+                case "lte":
+                    return Expression.LessThanOrEqual(member, value);
+                case "gt":
+                    return Expression.GreaterThan(member, value);
+                case "gte":
+                    return Expression.GreaterThanOrEqual(member, value);
+            }
+            throw new NotSupportedException("Оператор фильтра " + node.Operator + " не применим к " + type.Name);
+        }
+
+        /// <summary>
+        /// A condition on a text, regardless of letter case; a null text passes only the negative operators.
+        /// </summary>
+        private static Expression StringCondition(Expression member, string op, string value)
+        {
+            var notNull = Expression.NotEqual(member, Expression.Constant(null, typeof(string)));
+            if (value == null && (op == "eq" || op == "neq"))
+            {
+                return op == "eq" ? Expression.Not(notNull) : (Expression)notNull;
+            }
+            var lower = Expression.Call(member, "ToLower", Type.EmptyTypes);
+            var constant = Expression.Constant(value);
+            Expression compare = Expression.Call(typeof(string), "Compare", null, lower, constant);
+            switch (op)
+            {
+                case "eq":
+                    return Expression.AndAlso(notNull, Expression.Equal(lower, constant));
+                case "neq":
+                    return Expression.Not(StringCondition(member, "eq", value));
+                case "contains":
+                    return Expression.AndAlso(notNull, Expression.Call(lower, "Contains", null, constant));
+                case "doesnotcontain":
+                    return Expression.Not(StringCondition(member, "contains", value));
+                case "startswith":
+                    return Expression.AndAlso(notNull, Expression.Call(lower, "StartsWith", null, constant));
+                case "endswith":
+                    return Expression.AndAlso(notNull, Expression.Call(lower, "EndsWith", null, constant));
+                case "lt":
+                    return Expression.AndAlso(notNull, Expression.LessThan(compare, Expression.Constant(0)));
+                case "lte":
+                    return Expression.AndAlso(notNull, Expression.LessThanOrEqual(compare, Expression.Constant(0)));
+                case "gt":
+                    return Expression.AndAlso(notNull, Expression.GreaterThan(compare, Expression.Constant(0)));
+                case "gte":
+                    return Expression.AndAlso(notNull, Expression.GreaterThanOrEqual(compare, Expression.Constant(0)));
+            }
+            throw new NotSupportedException("Оператор фильтра " + op + " не применим к строке");
+        }
+
+        /// <summary>
+        /// The value as the member's type: text of a number, date, flag, Guid or enum member is read in the invariant culture.
+        /// </summary>
+        private static object ChangeType(object value, Type type)
+        {
+            var target = Nullable.GetUnderlyingType(type) ?? type;
+            if (value == null || target.IsInstanceOfType(value))
+            {
+                return value;
+            }
+            if (target.IsEnum)
+            {
+                return Enum.Parse(target, Convert.ToString(value), true);
+            }
+            if (target == typeof(Guid))
+            {
+                return new Guid(Convert.ToString(value));
+            }
+            return Convert.ChangeType(value, target, System.Globalization.CultureInfo.InvariantCulture);
+        }
+
+        /// <summary>
+        /// The rows of a page in nested groups by the group members, in the order the rows come.
+        /// </summary>
+        private static IEnumerable Group(IEnumerable<object> rows, Type rowType, IList<SortDescriptor> groups, int level)
+        {
+            if (level == groups.Count)
+            {
+                return rows.ToList();
+            }
+            var row = Expression.Parameter(typeof(object), "row");
+            var key = Expression.Lambda<Func<object, object>>(
+                Expression.Convert(Member(Expression.Convert(row, rowType), groups[level].Member), typeof(object)), row).Compile();
+            return rows.GroupBy(key).Select(el => new
+            {
+                Key = el.Key,
+                Member = groups[level].Member,
+                HasSubgroups = level + 1 < groups.Count,
+                Items = Group(el, rowType, groups, level + 1),
+                Aggregates = new Dictionary<string, object>()
+            }).ToList();
+        }
+    }
+}
