@@ -83,9 +83,9 @@ namespace Kendo.Mvc.Extensions
         private static IQueryable Call(IQueryable queryable, string method, Expression argument)
         {
             var lambda = argument as LambdaExpression;
-            var types = lambda == null
+            var types = lambda == null || method == "Where"
                 ? new[] { queryable.ElementType }
-                : method == "Where" ? new[] { queryable.ElementType } : new[] { queryable.ElementType, lambda.Body.Type };
+                : new[] { queryable.ElementType, lambda.Body.Type };
             return queryable.Provider.CreateQuery(Expression.Call(typeof(Queryable), method, types, queryable.Expression,
                 lambda == null ? argument : Expression.Quote(lambda)));
         }
@@ -140,24 +140,33 @@ namespace Kendo.Mvc.Extensions
             {
                 return StringCondition(member, node.Operator, node.Value == null ? null : Convert.ToString(node.Value).ToLower());
             }
-            var value = Expression.Constant(ChangeType(node.Value, type), type);
-            switch (node.Operator)
-            {
-                case "eq":
-                    return Expression.Equal(member, value);
-                case "neq":
-                    return Expression.NotEqual(member, value);
-                case "lt":
-                    return Expression.LessThan(member, value);
-                case "lte":
-                    return Expression.LessThanOrEqual(member, value);
-                case "gt":
-                    return Expression.GreaterThan(member, value);
-                case "gte":
-                    return Expression.GreaterThanOrEqual(member, value);
-            }
-            throw new NotSupportedException("Оператор фильтра " + node.Operator + " не применим к " + type.Name);
+            return Compare(node.Operator, member, Expression.Constant(ChangeType(node.Value, type), type));
         }
+
+        /// <summary>
+        /// The comparison eq, neq, lt, lte, gt or gte of the two.
+        /// </summary>
+        private static Expression Compare(string op, Expression left, Expression right)
+        {
+            ExpressionType comparison;
+            if (!Comparisons.TryGetValue(op, out comparison))
+            {
+                throw new NotSupportedException("Оператор фильтра " + op + " не применим к " + left.Type.Name);
+            }
+            return Expression.MakeBinary(comparison, left, right);
+        }
+
+        private static readonly Dictionary<string, ExpressionType> Comparisons = new Dictionary<string, ExpressionType>
+        {
+            { "eq", ExpressionType.Equal }, { "neq", ExpressionType.NotEqual },
+            { "lt", ExpressionType.LessThan }, { "lte", ExpressionType.LessThanOrEqual },
+            { "gt", ExpressionType.GreaterThan }, { "gte", ExpressionType.GreaterThanOrEqual }
+        };
+
+        private static readonly Dictionary<string, string> TextMethods = new Dictionary<string, string>
+        {
+            { "contains", "Contains" }, { "startswith", "StartsWith" }, { "endswith", "EndsWith" }
+        };
 
         /// <summary>
         /// A condition on a text, regardless of letter case; a null text passes only the negative operators.
@@ -169,33 +178,18 @@ namespace Kendo.Mvc.Extensions
             {
                 return op == "eq" ? Expression.Not(notNull) : (Expression)notNull;
             }
+            if (op == "neq" || op == "doesnotcontain")
+            {
+                return Expression.Not(StringCondition(member, op == "neq" ? "eq" : "contains", value));
+            }
             var lower = Expression.Call(member, "ToLower", Type.EmptyTypes);
             var constant = Expression.Constant(value);
-            Expression compare = Expression.Call(typeof(string), "Compare", null, lower, constant);
-            switch (op)
-            {
-                case "eq":
-                    return Expression.AndAlso(notNull, Expression.Equal(lower, constant));
-                case "neq":
-                    return Expression.Not(StringCondition(member, "eq", value));
-                case "contains":
-                    return Expression.AndAlso(notNull, Expression.Call(lower, "Contains", null, constant));
-                case "doesnotcontain":
-                    return Expression.Not(StringCondition(member, "contains", value));
-                case "startswith":
-                    return Expression.AndAlso(notNull, Expression.Call(lower, "StartsWith", null, constant));
-                case "endswith":
-                    return Expression.AndAlso(notNull, Expression.Call(lower, "EndsWith", null, constant));
-                case "lt":
-                    return Expression.AndAlso(notNull, Expression.LessThan(compare, Expression.Constant(0)));
-                case "lte":
-                    return Expression.AndAlso(notNull, Expression.LessThanOrEqual(compare, Expression.Constant(0)));
-                case "gt":
-                    return Expression.AndAlso(notNull, Expression.GreaterThan(compare, Expression.Constant(0)));
-                case "gte":
-                    return Expression.AndAlso(notNull, Expression.GreaterThanOrEqual(compare, Expression.Constant(0)));
-            }
-            throw new NotSupportedException("Оператор фильтра " + op + " не применим к строке");
+            string method;
+            var condition = TextMethods.TryGetValue(op, out method)
+                ? Expression.Call(lower, method, null, constant)
+                : op == "eq" ? Expression.Equal(lower, constant)
+                : Compare(op, Expression.Call(typeof(string), "Compare", null, lower, constant), Expression.Constant(0));
+            return Expression.AndAlso(notNull, condition);
         }
 
         /// <summary>

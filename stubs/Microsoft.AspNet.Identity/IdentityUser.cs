@@ -9,13 +9,14 @@ namespace Microsoft.AspNet.Identity.EntityFramework
     /// </summary>
     public class IdentityUser
     {
+        private ICollection<IdentityUserRole> roles = new List<IdentityUserRole>();
+
         /// <summary>
         /// A user with a new Id.
         /// </summary>
         public IdentityUser()
         {
             Id = Guid.NewGuid().ToString();
-            Roles = new List<IdentityUserRole>();
         }
 
         /// <summary>Key.</summary>
@@ -43,7 +44,11 @@ namespace Microsoft.AspNet.Identity.EntityFramework
         /// <summary>The sign-in name.</summary>
         public virtual string UserName { get; set; }
         /// <summary>The user's roles (rows of AspNetUserRoles).</summary>
-        public virtual ICollection<IdentityUserRole> Roles { get; set; }
+        public virtual ICollection<IdentityUserRole> Roles
+        {
+            get { return roles; }
+            set { roles = value; }
+        }
     }
 
     /// <summary>

@@ -1,6 +1,6 @@
 // Stand-in for System.Web.Optimization (not served here): Scripts.Render and Styles.Render write one tag per existing file of a bundle.
+using System.IO;
 using System.Text;
-using System.Web.Hosting;
 
 namespace System.Web.Optimization
 {
@@ -43,7 +43,7 @@ namespace System.Web.Optimization
             foreach (var path in paths)
             {
                 var bundle = BundleTable.Bundles.GetBundleFor(path);
-                var files = bundle != null ? bundle.Files(HostingEnvironment.MapPath) : new[] { path };
+                var files = bundle != null ? bundle.Files(MapPath) : new[] { path };
                 foreach (var file in files)
                 {
                     var url = file.StartsWith("~/") ? VirtualPathUtility.ToAbsolute(file) : file;
@@ -51,6 +51,14 @@ namespace System.Web.Optimization
                 }
             }
             return new HtmlString(html.ToString());
+        }
+
+        /// <summary>
+        /// The file under the application root that "~/..." names.
+        /// </summary>
+        private static string MapPath(string virtualPath)
+        {
+            return Path.Combine(HttpRuntime.AppDomainAppPath, virtualPath.Substring(2).Replace('/', Path.DirectorySeparatorChar));
         }
     }
 }
