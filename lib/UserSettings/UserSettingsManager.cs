@@ -46,8 +46,13 @@ namespace UserSettings
             {
                 return result;
             }
-            var user = GetOrCreateUser(userName);
-            var values = _repository.GetUserSettingsValues(user.id, settings.Select(el => ToId(el)).ToArray(), SettingsGuid, ToId(group));
+            var user = _repository.GetUserByName(userName);
+            if (user == null && !SettingsGuid.HasValue)
+            {
+                return result;
+            }
+            var userId = user == null ? 0 : user.id;
+            var values = _repository.GetUserSettingsValues(userId, settings.Select(el => ToId(el)).ToArray(), SettingsGuid, ToId(group));
             foreach (var value in values)
             {
                 result[(TUserSetting)Enum.ToObject(typeof(TUserSetting), value.userSetting_id)] = value.SettingValue;
