@@ -7,7 +7,7 @@ namespace Dashboard.OLAP.Mdx
 
     using Dashboard.OLAP.Mdx.Dates;
 
-    using OLAP.Mdx.Common;
+    using global::OLAP.Mdx.Common;
 
     using SystemExt;
 

@@ -4,8 +4,8 @@ namespace Dashboard.OLAP.Mdx
 
     using System;
 
-    using OLAP.Mdx.Common;
-    using OLAP.Mdx.MdxElements;
+    using global::OLAP.Mdx.Common;
+    using global::OLAP.Mdx.MdxElements;
 
     #endregion
 

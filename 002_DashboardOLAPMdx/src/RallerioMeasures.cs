@@ -3,7 +3,7 @@ namespace Dashboard.OLAP.Mdx
     #region
 
     using System.Collections.Generic;
-    using OLAP.Mdx.Common;
+    using global::OLAP.Mdx.Common;
 
     #endregion
 

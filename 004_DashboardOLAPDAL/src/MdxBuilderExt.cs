@@ -31,7 +31,7 @@ namespace Dashboard.OLAP.DAL
         /// keys with no values are dropped. Returns null rather than an empty array when nothing
         /// remains.
         /// </summary>
-        public static IEnumerable<TypedMdxElement> CreateMdxFilterBuilders(IEnumerable<KeyValuePair<string, IEnumerable<string>>> filters)
+        public static IEnumerable<TypedMdxElement> CreateMdxFilterBuilders(this IEnumerable<KeyValuePair<string, IEnumerable<string>>> filters)
         {
             var typedMdxBuilders = filters
                 .Select((KeyValuePair<string, IEnumerable<string>> mdxType) =>

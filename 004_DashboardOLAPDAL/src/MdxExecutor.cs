@@ -12,7 +12,7 @@ namespace Dashboard.OLAP.DAL
     /// Runs MDX against the cube and turns a two-axis cell set into the JSON row arrays the grids
     /// and charts read.
     /// </summary>
-    public class MdxExecutor
+    public static class MdxExecutor
     {
         /// <summary>
         /// Upper bound on rows written to JSON; when more rows come back, a RowCount marker row
@@ -87,7 +87,7 @@ namespace Dashboard.OLAP.DAL
         /// Same rows as ToJson, then an "All" totals row from csFooter when given, then the
         /// RowCount marker if rows were cut.
         /// </summary>
-        public static string ToJsonWithFooterRow(CellSet cs, string field, CellSet csFooter)
+        public static string ToJsonWithFooterRow(this CellSet cs, string field, CellSet csFooter)
         {
             StringBuilder sb = new StringBuilder();
             if (cs.Axes.Count != 2)
@@ -220,7 +220,7 @@ namespace Dashboard.OLAP.DAL
         /// the last 10 characters of their caption as text, so those must sort in date order; a
         /// caption shorter than 10 characters throws.
         /// </summary>
-        public static string ToJsonElementary(CellSet cs, string fieldId, bool isSortByDate = true)
+        public static string ToJsonElementary(this CellSet cs, string fieldId, bool isSortByDate = true)
         {
             StringBuilder sb = new StringBuilder();
             if (cs.Axes.Count != 2)

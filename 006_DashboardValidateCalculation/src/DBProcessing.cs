@@ -3,7 +3,7 @@ using Dashboard.ValidateCalculation.Properties;
 using System;
 using System.Collections.Generic;
 using System.Configuration;
-using System.Data.SqlClient;
+using MySqlConnector;
 
 namespace Dashboard.ValidateCalculation
 {
@@ -35,11 +35,11 @@ namespace Dashboard.ValidateCalculation
         {
             List<IndicatorData> result = new List<IndicatorData>();
 
-            using (var conn = new SqlConnection(ConnectionString))
+            using (var conn = new MySqlConnection(ConnectionString))
             {
                 // string.Format here has no placeholders, so the query text is used as written;
                 // only indicators flagged isTestReport = 1 are loaded.
-                SqlCommand command = new SqlCommand(string.Format(@"SELECT *
+                MySqlCommand command = new MySqlCommand(string.Format(@"SELECT *
                                     FROM [dbo].[rpt_ByPeriods_Indicators]
                                     WHERE isTestReport = 1"))
                 {
@@ -88,9 +88,9 @@ namespace Dashboard.ValidateCalculation
         {
             List<SourceData> result = new List<SourceData>();
 
-            using (var conn = new SqlConnection(ConnectionString))
+            using (var conn = new MySqlConnection(ConnectionString))
             {
-                SqlCommand command = new SqlCommand(string.Format(@"SELECT *
+                MySqlCommand command = new MySqlCommand(string.Format(@"SELECT *
                                     FROM [dbo].[tst_Source]"))
                 {
                     CommandType = System.Data.CommandType.Text,
@@ -127,7 +127,7 @@ namespace Dashboard.ValidateCalculation
         /// </summary>
         public void DeleteCalculateDataByDate(DateTime period)
         {
-            using (var conn = new SqlConnection(ConnectionString))
+            using (var conn = new MySqlConnection(ConnectionString))
             {
                 // The SQL text comes from the project resources; it must declare @period, since
                 // that is the only parameter bound.
@@ -158,7 +158,7 @@ namespace Dashboard.ValidateCalculation
         /// </summary>
         public void InsertCalculateData(IEnumerable<CalculateData> calculateData)
         {
-            using (var conn = new SqlConnection(ConnectionString))
+            using (var conn = new MySqlConnection(ConnectionString))
             {
                 var insertQuery = Resources.InsertCalculateData;
 
@@ -184,7 +184,7 @@ namespace Dashboard.ValidateCalculation
                         // Built by hand, unlike the other parameters, because AddWithValue on a
                         // null Nullable<decimal> would leave the value null; DBNull.Value is what
                         // makes ADO.NET send SQL NULL.
-                        var parameter = new SqlParameter("@difference", System.Data.DbType.Decimal);
+                        var parameter = new MySqlParameter("@difference", System.Data.DbType.Decimal);
                         if (el.difference.HasValue)
                         {
                             // Assigning the nullable that HasValue has just confirmed boxes the
@@ -214,7 +214,7 @@ namespace Dashboard.ValidateCalculation
         /// </summary>
         public void DeleteCalculateDataByContactsByDate(DateTime period)
         {
-            using (var conn = new SqlConnection(ConnectionString))
+            using (var conn = new MySqlConnection(ConnectionString))
             {
                 var queryText = Resources.DeleteCalculateDataByContactsByDate;
 
@@ -242,7 +242,7 @@ namespace Dashboard.ValidateCalculation
         /// </summary>
         public void InsertCalculateDataByContacts(IEnumerable<CalculateDataByContacts> сalculateDataByContacts)
         {
-            using (var conn = new SqlConnection(ConnectionString))
+            using (var conn = new MySqlConnection(ConnectionString))
             {
                 var insertQuery = Resources.InsertCalculateDataByContacts;
                 conn.Open();
@@ -276,9 +276,9 @@ namespace Dashboard.ValidateCalculation
         /// Binds the query text to the connection the caller passes in; the caller keeps ownership
         /// and must open and dispose it.
         /// </summary>
-        private SqlCommand getSqlCommand(string queryText, SqlConnection connection)
+        private MySqlCommand getSqlCommand(string queryText, MySqlConnection connection)
         {
-            return new SqlCommand(queryText)
+            return new MySqlCommand(queryText)
             {
                 CommandType = System.Data.CommandType.Text,
                 Connection = connection

@@ -2,7 +2,7 @@ using Dashboard.OLAP.DAL;
 using Microsoft.AnalysisServices.AdomdClient;
 using System;
 using System.Collections.Generic;
-using System.Data.SqlClient;
+using MySqlConnector;
 using System.Linq;
 using System.Web.Script.Serialization;
 
@@ -71,7 +71,7 @@ namespace Dashboard.ValidateCalculation
             return _indicatorIndexes.ToDictionary(el => el.Key, el => _summaryRow[el.Value]);
         }
 
-        public void SetIndicatorValuesFromReader(SqlDataReader reader, string keyField, Dictionary<string, string> fields)
+        public void SetIndicatorValuesFromReader(MySqlDataReader reader, string keyField, Dictionary<string, string> fields)
         {
              while (reader.Read())
              {
@@ -91,7 +91,7 @@ namespace Dashboard.ValidateCalculation
              }
         }
 
-        public void SetIndicatorValuesFromReaderWithJson(SqlDataReader reader, string indicator)
+        public void SetIndicatorValuesFromReaderWithJson(MySqlDataReader reader, string indicator)
         {
             // An empty result set leaves every value unchanged; only the first column of the first
             // row is read.

@@ -1,4 +1,3 @@
-using Core.Web;
 using Dashboard.OLAP.DAL;
 using Dashboard.ValidateCalculation.DataStructure;
 using NLog;

@@ -1,6 +1,6 @@
 using System;
 using System.Text;
-using System.Data.SqlClient;
+using MySqlConnector;
 using System.Configuration;
 using System.Data;
 using SystemExt;
@@ -22,13 +22,13 @@ namespace Dashboard.OLAP.DAL.DebitoreDataSelector
             {
                 StringBuilder jsonStringBuilder = new StringBuilder();
                 bool first = true;
-                SqlCommand cmd = new SqlCommand()
+                MySqlCommand cmd = new MySqlCommand()
                 {
                     CommandType = CommandType.Text,
                     CommandText = sqlCommand
                 };
                 string connectionString = ConfigurationManager.ConnectionStrings["ConnectionString"].ConnectionString;
-                using (var connection = new SqlConnection(connectionString))
+                using (var connection = new MySqlConnection(connectionString))
                 {
                     cmd.Connection = connection;
                     connection.Open();

@@ -3,7 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Configuration;
 using NLog;
-using System.Data.SqlClient;
+using MySqlConnector;
 using OLAP.Mdx.MdxElements;
 using OLAP.Mdx.Common;
 using SystemExt;
@@ -39,9 +39,9 @@ namespace Dashboard.OLAP.DAL.FaceInRoleData
         public DateTime FirstDayOfMonthRange { get { return _firstDayOfMonthRange; } }
         public DateTime LastDayOfMonthRange { get { return _lastDayOfMonthRange; } }
 
-        protected SqlCommand GetSqlCommand(string commandText)
+        protected MySqlCommand GetSqlCommand(string commandText)
         {
-            var cmd = new SqlCommand()
+            var cmd = new MySqlCommand()
             {
                 CommandType = System.Data.CommandType.Text,
                 CommandText = commandText

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
-using System.Data.SqlClient;
+using MySqlConnector;
 using System.Linq;
 using System.Text;
 using SystemExt;
@@ -79,7 +79,7 @@ namespace Dashboard.OLAP.DAL.FaceInRoleData
             {
                 var sqlCommand = Resource.SalePlansForManager;
 
-                var cmd = new SqlCommand()
+                var cmd = new MySqlCommand()
                 {
                     CommandType = System.Data.CommandType.Text,
                     CommandText = sqlCommand
@@ -98,7 +98,7 @@ namespace Dashboard.OLAP.DAL.FaceInRoleData
                 var connectionString = GetConnectionString();
 
                 StringBuilder jsonString = new StringBuilder();
-                using (var connection = new SqlConnection(connectionString))
+                using (var connection = new MySqlConnection(connectionString))
                 {
                     cmd.Connection = connection;
                     connection.Open();

@@ -2,7 +2,7 @@ using Dashboard.OLAP.DAL;
 using System;
 using System.Collections.Generic;
 using System.Configuration;
-using System.Data.SqlClient;
+using MySqlConnector;
 using NLog;
 using OLAP.Mdx;
 
@@ -60,11 +60,11 @@ namespace Dashboard.ValidateCalculation.Sources
         /// try and propagates.
         /// </summary>
         public void FillValues(DateTime date, string keyField, Dictionary<string, string> fieldsNameMapping,
-            SqlCommand command)
+            MySqlCommand command)
         {
             var cps = ValuesByContacts[date];
 
-            using (var connection = new SqlConnection(ConnectionString))
+            using (var connection = new MySqlConnection(ConnectionString))
             {
                 command.Connection = connection;
 
@@ -87,11 +87,11 @@ namespace Dashboard.ValidateCalculation.Sources
         /// Fills a single indicator from a reader whose rows carry JSON. Errors are handled as in
         /// FillValues.
         /// </summary>
-        public void FillValuesJson(DateTime date, string indicator, SqlCommand command)
+        public void FillValuesJson(DateTime date, string indicator, MySqlCommand command)
         {
             var cps = ValuesByContacts[date];
 
-            using (var connection = new SqlConnection(ConnectionString))
+            using (var connection = new MySqlConnection(ConnectionString))
             {
                 command.Connection = connection;
 

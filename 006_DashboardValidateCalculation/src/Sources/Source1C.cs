@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using System.Data.SqlClient;
+using MySqlConnector;
 using Dashboard.ValidateCalculation.DataStructure;
 using LinqExtIn;
 
@@ -30,7 +30,7 @@ namespace Dashboard.ValidateCalculation.Sources
             };
             // The join on ent_Contacts keeps only contacts flagged isReport = 1. Rows with a null
             // contact_id are dropped, since they cannot be keyed to a customer.
-            var command = new SqlCommand(@"select rpt.* from 
+            var command = new MySqlCommand(@"select rpt.* from 
                     rep_SumWeightByDay as rpt
 					    join ent_Contacts as c
 						    on rpt.contact_id = c.id_contact
@@ -58,7 +58,7 @@ namespace Dashboard.ValidateCalculation.Sources
             };
             // No isReport filter is applied here, so every contact present in the table for that
             // day is included.
-            var command = new SqlCommand(@"select * from 
+            var command = new MySqlCommand(@"select * from 
                     tst_DebitoreByContacts 
                     where period = @period")
             {
@@ -78,7 +78,7 @@ namespace Dashboard.ValidateCalculation.Sources
                 {"overallDebt", "Просроченная задолженность, руб"},
                 {"from8", "Просроченная задолженность от 8 дней, руб"}
             };
-            var command = new SqlCommand(@"select * from 
+            var command = new MySqlCommand(@"select * from 
                     tst_PastDueAccountsByContacts 
                     where period = @period")
             {
@@ -100,7 +100,7 @@ namespace Dashboard.ValidateCalculation.Sources
             };
             // Rows with isDeleted set are excluded, so deleted returns count toward neither the
             // return sum nor the return count.
-            var command = new SqlCommand(@"select * 
+            var command = new MySqlCommand(@"select * 
                                         from ent_ReturnGoods rd
                                         join ent_Contacts c on rd.contact_id = c.id_contact
                                         where rd.isDeleted = 0
@@ -127,7 +127,7 @@ namespace Dashboard.ValidateCalculation.Sources
             // The COUNT is aliased to [count] so that the column name matches the dictionary key.
             // Grouping by contact gives one row per customer, and customers with no returns that
             // day get no row.
-            var command = new SqlCommand(@"SELECT 
+            var command = new MySqlCommand(@"SELECT 
 		                                COUNT(id) AS [count]
 		                                ,[contact_id]
                                         FROM [dbo].[ent_ReturnGoods] rd

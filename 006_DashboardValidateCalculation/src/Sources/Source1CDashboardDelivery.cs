@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
-using System.Data.SqlClient;
+using MySqlConnector;
 using LinqExtIn;
 
 namespace Dashboard.ValidateCalculation.Sources
@@ -21,7 +21,7 @@ namespace Dashboard.ValidateCalculation.Sources
                                 {"sumAll", "Отгрузка факт, руб"},
                                 {"grossWeight", "Отгрузка факт, кг"},
                           };
-            var command = new SqlCommand
+            var command = new MySqlCommand
             {
                 CommandType = CommandType.Text,
                 Parameters =
@@ -59,7 +59,7 @@ namespace Dashboard.ValidateCalculation.Sources
                               {"delCount", "Количество отгрузок, шт"},
                               {"count", "Количество сработавших точек, шт"}
                           };
-            var command = new SqlCommand
+            var command = new MySqlCommand
             {
                 CommandType = CommandType.Text,
                 Parameters =
@@ -97,7 +97,7 @@ namespace Dashboard.ValidateCalculation.Sources
                                 {"cost", "Себестоимость, руб"},
                                 {"planCost", "Себестоимость (плановая), руб"},
                           };
-            var command = new SqlCommand
+            var command = new MySqlCommand
             {
                 CommandType = CommandType.Text,
                 Parameters =
@@ -252,7 +252,7 @@ namespace Dashboard.ValidateCalculation.Sources
                           {
                                 {"dolgEnd", "Задолженность, руб"},
                           };
-            var command = new SqlCommand
+            var command = new MySqlCommand
             {
                 CommandType = CommandType.Text,
                 Parameters =
@@ -276,7 +276,7 @@ namespace Dashboard.ValidateCalculation.Sources
                               {"overallDebt", "Просроченная задолженность, руб"},
                               {"from8", "Просроченная задолженность от 8 дней, руб"},
                           };
-            var command = new SqlCommand
+            var command = new MySqlCommand
             {
                 CommandType = CommandType.Text,
                 Parameters =
@@ -300,7 +300,7 @@ namespace Dashboard.ValidateCalculation.Sources
                           {
                               {"sumAll", "Возвраты, руб"}
                           };
-            var command = new SqlCommand
+            var command = new MySqlCommand
             {
                 CommandType = CommandType.Text,
                 Parameters =
@@ -323,7 +323,7 @@ namespace Dashboard.ValidateCalculation.Sources
                           {
                               {"count", "Количество возвратов"}
                           };
-            var command = new SqlCommand
+            var command = new MySqlCommand
             {
                 CommandType = CommandType.Text,
                 Parameters =

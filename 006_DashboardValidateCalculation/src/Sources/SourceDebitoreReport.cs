@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
-using System.Data.SqlClient;
+using MySqlConnector;
 using LinqExtIn;
 
 namespace Dashboard.ValidateCalculation.Sources
@@ -19,7 +19,7 @@ namespace Dashboard.ValidateCalculation.Sources
                                 {"debtSum", "Просроченная задолженность, руб"},
                                 {"from8", "Просроченная задолженность от 8 дней, руб"},
                           };
-            var command = new SqlCommand
+            var command = new MySqlCommand
                           {
                               CommandType = CommandType.StoredProcedure,
                               CommandText = "tst_ContactsDebitReports",

@@ -3,7 +3,7 @@ using NLog;
 using System;
 using System.Collections.Generic;
 using System.Data;
-using System.Data.SqlClient;
+using MySqlConnector;
 
 namespace Dashboard.ValidateCalculation.Sources
 {
@@ -25,15 +25,15 @@ namespace Dashboard.ValidateCalculation.Sources
                 indicatorNamesByWebServiceName.Add(24, "Себестоимость, руб");
             foreach (var indicatorNamePair in indicatorNamesByWebServiceName)
             {
-                var command = new SqlCommand
+                var command = new MySqlCommand
                               {
                                   CommandType = CommandType.StoredProcedure,
                                   Parameters =
                                   {
                                       DataContextExt.GetSqlDateParametr("@beginDate", date),
                                       DataContextExt.GetSqlDateParametr("@endDate", date),
-                                      new SqlParameter("@period", SqlDbType.BigInt),
-                                      new SqlParameter("@indicator", indicatorNamePair.Key)
+                                      new MySqlParameter("@period", MySqlDbType.Int64),
+                                      new MySqlParameter("@indicator", indicatorNamePair.Key)
                                   },
                                   CommandText = "rpt_ByPeriods"
                               };

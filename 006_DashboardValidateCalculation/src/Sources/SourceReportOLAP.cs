@@ -8,7 +8,7 @@ using SystemExt;
 using System;
 using System.Configuration;
 using System.Data;
-using System.Data.SqlClient;
+using MySqlConnector;
 using System.Collections.Generic;
 using System.Linq;
 
@@ -111,7 +111,7 @@ namespace Dashboard.ValidateCalculation.Sources
                           {
                               {"count", "Количество возвратов"}
                           };
-            var command = new SqlCommand
+            var command = new MySqlCommand
                               {
                                   CommandText = @"
 	                                    SELECT 

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
-using System.Data.SqlClient;
+using MySqlConnector;
 using LinqExtIn;
 
 namespace Dashboard.ValidateCalculation.Sources
@@ -23,7 +23,7 @@ namespace Dashboard.ValidateCalculation.Sources
                               {"DeliveryCount", "Количество отгрузок, шт"},
                               {"ContactsCount", "Количество сработавших точек, шт"}
                           };
-            var command = new SqlCommand
+            var command = new MySqlCommand
                           {
                               CommandType = CommandType.StoredProcedure,
                               Parameters =

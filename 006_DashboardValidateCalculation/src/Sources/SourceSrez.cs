@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
-using System.Data.SqlClient;
+using MySqlConnector;
 using LinqExtIn;
 
 namespace Dashboard.ValidateCalculation.Sources
@@ -21,7 +21,7 @@ namespace Dashboard.ValidateCalculation.Sources
                               {"delCount", "Количество отгрузок, шт"},
                               {"contactCount", "Количество сработавших точек, шт"},
                           };
-            var command = new SqlCommand
+            var command = new MySqlCommand
                           {
                               CommandType = CommandType.StoredProcedure,
                               CommandText = "FaceSalesByContacts",

@@ -1,0 +1,65 @@
+using System;
+using OLAP.Mdx.MdxElements;
+using SystemExt;
+
+namespace OLAP.Mdx
+{
+    /// <summary>
+    /// Диапазоны дней иерархии [Dates].[Date] (ключи "yyyy-MM-ddT00:00:00").
+    /// </summary>
+    public static class MdxHelper
+    {
+        private const string DatesDate = "[Dates].[Date]";
+
+        /// <summary>
+        /// Дни с from по to.
+        /// </summary>
+        public static MdxRangeElement GetDatesDateRange(DateTime from, DateTime to)
+        {
+            return GetDatesFaceDateRange(from.DateToString(), to.DateToString());
+        }
+
+        /// <summary>
+        /// Дни с from по to, даты - строки "yyyy-MM-dd" (DateToString).
+        /// </summary>
+        public static MdxRangeElement GetDatesFaceDateRange(string from, string to)
+        {
+            var dates = new MdxHierarchy(DatesDate);
+            return new MdxRangeElement(dates.Value(from + "T00:00:00"), dates.Value(to + "T00:00:00"));
+        }
+
+        /// <summary>
+        /// Дни диапазона на иерархии [Dates].[level].
+        /// </summary>
+        public static IMdxElement GetMdxDateRange(string level, Range<DateTime> range)
+        {
+            var dates = new MdxHierarchy("[Dates]." + MdxElement.Bracket(level));
+            return new MdxRangeElement(dates.Value(range.StartValue.DateToString() + "T00:00:00"), dates.Value(range.EndValue.DateToString() + "T00:00:00"));
+        }
+
+        /// <summary>
+        /// Окно от текущего члена иерархии со сдвигом from до сдвига to: "[h].CurrentMember.Lag(from):[h].CurrentMember.Lag(to)".
+        /// </summary>
+        public static IMdxElement GetMonthOffset(string hierarchy, int from, int to)
+        {
+            var current = new MdxHierarchy(hierarchy).CurrentMember();
+            return new MdxRangeElement(current.Lag(from), current.Lag(to));
+        }
+
+        /// <summary>
+        /// Дни диапазона для среза.
+        /// </summary>
+        public static IMdxElement GetWhereDateRange(Range<DateTime> range)
+        {
+            return GetDatesDateRange(range.StartValue, range.EndValue);
+        }
+
+        /// <summary>
+        /// Дни производственного месяца даты для среза.
+        /// </summary>
+        public static IMdxElement GetWhereDateRangeProductionMonth(DateTime month)
+        {
+            return GetDatesDateRange(month.BeginProductionMonth(), month.EndProductionMonth());
+        }
+    }
+}
