@@ -1,4 +1,3 @@
-using Dashboard.BusinessLogic.Tools;
 using DashboardModels.Models;
 using DashboardModels.Models.KPI;
 using Dashboard.DB;
@@ -8,8 +7,6 @@ using System;
 using System.Collections.Generic;
 using System.Data.Entity;
 using SystemExt;
-using SystemExt.ExceptionExt;
-using System.Data.SqlClient;
 
 namespace Dashboard.BusinessLogic
 {

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Dashboard.DB.Models.TaskPlanner;
-using Validate.BusinessLogic.ValidationCore;
 using Validate.Validation.ValidationCore;
 
 namespace Dashboard.BusinessLogic

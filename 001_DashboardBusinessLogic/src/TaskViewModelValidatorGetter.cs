@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Dashboard.DB.Models.TaskPlanner;
 using System;
-using Validate.BusinessLogic.ValidationCore;
 using Validate.Validation.ValidationCore;
 
 namespace Dashboard.BusinessLogic

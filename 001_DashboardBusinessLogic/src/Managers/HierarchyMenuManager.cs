@@ -1,4 +1,3 @@
-using Dashboard.BusinessLogic.Tools;
 using DashboardModels.Models.HierarchyMenu;
 using Dashboard.DB;
 using Dashboard.DB.Models;

@@ -4,9 +4,7 @@ using Dashboard.DB;
 using Dashboard.DB.Models.KPI;
 using Dashboard.DB.Models.ModelExt;
 using DashboardModels.Models.Extensions;
-using DashboardModels.Models.OtherExt;
 using SystemExt;
-using Dashboard.BusinessLogic.Helpers;
 
 namespace Dashboard.BusinessLogic.Managers
 {

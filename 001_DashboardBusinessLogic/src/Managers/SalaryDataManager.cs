@@ -1,5 +1,4 @@
 using DashboardModels.Models.KPI;
-using DashboardModels.Models.Report;
 using DashboardModels.Models.SalaryInfo;
 using System;
 using System.Collections.Generic;
@@ -7,7 +6,6 @@ using System.Data.Entity;
 using System.Linq;
 using System.Web;
 using Dashboard.BusinessLogic.Interfaces;
-using Dashboard.BusinessLogic.Managers.KPIManager.DB;
 using Dashboard.DB;
 using Dashboard.DB.Models;
 using Dashboard.DB.Models.KPI;

@@ -15,11 +15,11 @@ namespace Dashboard.BusinessLogic.Reports
         {
             // The parameter names must match those that SaleReportMngr passes: @beginDate and
             // @endDate here, plus @period for the sales query.
-            get { return "dsh_ReportEmployesByPeriods @beginDate, @endDate"; }
+            get { return "CALL dsh_ReportEmployesByPeriods(@beginDate, @endDate)"; }
         }
         protected override string SaleInfoStoredProcedure
         {
-            get { return "dsh_ReportSaleEmployesByPeriods @beginDate, @endDate, @period"; }
+            get { return "CALL dsh_ReportSaleEmployesByPeriods(@beginDate, @endDate, @period)"; }
         }
     }
 }

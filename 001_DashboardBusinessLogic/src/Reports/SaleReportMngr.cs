@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Data.SqlClient;
-using Dashboard.BusinessLogic.Helpers;
-using Dashboard.BusinessLogic.Helpers.ResponsiveGridHelper;
+using MySqlConnector;
 using Dashboard.DB;
 using Dashboard.DB.Models.Reports;
 using LinqExtIn;
@@ -126,7 +124,7 @@ namespace Dashboard.BusinessLogic.Reports
                                                    DataContextExt.GetSqlDateParametr(
                                                        "@beginDate", beginDate),
                                                    DataContextExt.GetSqlDateParametr("@endDate", endDate),
-                                                   new SqlParameter("@period",period.ToString())).
+                                                   new MySqlParameter("@period",period.ToString())).
                         AsQueryable();
             
         }
@@ -136,7 +134,7 @@ namespace Dashboard.BusinessLogic.Reports
         /// </summary>
         protected virtual string SaleInfoStoredProcedure
         {
-            get { return "dsh_ReportSaleContactsByPeriods @beginDate, @endDate, @period"; }
+            get { return "CALL dsh_ReportSaleContactsByPeriods(@beginDate, @endDate, @period)"; }
         }
 
 
@@ -151,7 +149,7 @@ namespace Dashboard.BusinessLogic.Reports
 
         protected virtual string GetEntityStoredProcedure
         {
-            get { return "dsh_ReportContactsByPeriods @beginDate, @endDate"; }
+            get { return "CALL dsh_ReportContactsByPeriods(@beginDate, @endDate)"; }
         }
 
         /// <summary>

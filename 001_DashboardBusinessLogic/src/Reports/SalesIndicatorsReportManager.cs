@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using System.Data.SqlClient;
+using MySqlConnector;
 using System.Linq;
 using Dashboard.DB;
 using Dashboard.DB.Models.Reports;
@@ -23,12 +23,12 @@ namespace Dashboard.BusinessLogic.Reports
         /// </summary>
         public IEnumerable<SalesIndicatorsView> SalesIndicatorsViews(DateTime beginDate,DateTime endDate, int contact_id)
         {
-            SqlParameter beginSqlDateParam = DataContextExt.GetSqlDateParametr("@beginDate", beginDate);
-            SqlParameter endSqlDateParam = DataContextExt.GetSqlDateParametr("@endDate", endDate);
+            MySqlParameter beginSqlDateParam = DataContextExt.GetSqlDateParametr("@beginDate", beginDate);
+            MySqlParameter endSqlDateParam = DataContextExt.GetSqlDateParametr("@endDate", endDate);
 
              var indicatorsView =
-                Db.Database.SqlQuery<SalesIndicatorsView>("[dsh_SalesIndicatorContactDeliveries] @beginDate, @endDate, @contact_id",
-                                           beginSqlDateParam, endSqlDateParam, new SqlParameter("@contact_id", contact_id)).ToArray();
+                Db.Database.SqlQuery<SalesIndicatorsView>("CALL [dsh_SalesIndicatorContactDeliveries](@beginDate, @endDate, @contact_id)",
+                                           beginSqlDateParam, endSqlDateParam, new MySqlParameter("@contact_id", contact_id)).ToArray();
 
 
              return indicatorsView.OrderByDescending(o => o.Date);
@@ -37,12 +37,12 @@ namespace Dashboard.BusinessLogic.Reports
 
         public IEnumerable<SalesIndicatorsView> GetSalesIndicatorNomenclatureDeliveries(DateTime beginDate, DateTime endDate, int good_id)
         {
-            SqlParameter beginSqlDateParam = DataContextExt.GetSqlDateParametr("@beginDate", beginDate);
-            SqlParameter endSqlDateParam = DataContextExt.GetSqlDateParametr("@endDate", endDate);
+            MySqlParameter beginSqlDateParam = DataContextExt.GetSqlDateParametr("@beginDate", beginDate);
+            MySqlParameter endSqlDateParam = DataContextExt.GetSqlDateParametr("@endDate", endDate);
 
             var indicatorsView =
-               Db.Database.SqlQuery<SalesIndicatorsView>("[dsh_SalesIndicatorNomenclatureDeliveries] @beginDate, @endDate, @good_id",
-                                          beginSqlDateParam, endSqlDateParam, new SqlParameter("@good_id", good_id)).ToArray();
+               Db.Database.SqlQuery<SalesIndicatorsView>("CALL [dsh_SalesIndicatorNomenclatureDeliveries](@beginDate, @endDate, @good_id)",
+                                          beginSqlDateParam, endSqlDateParam, new MySqlParameter("@good_id", good_id)).ToArray();
 
 
             return indicatorsView.OrderByDescending(o => o.Date);
@@ -54,11 +54,11 @@ namespace Dashboard.BusinessLogic.Reports
         /// </summary>
         public IEnumerable<SalesIndicatorContactView> GetContactViewsByDate(DateTime beginDate,DateTime endDate)
         {
-            SqlParameter beginSqlDateParam = DataContextExt.GetSqlDateParametr("@beginDate", beginDate);
-            SqlParameter endSqlDateParam = DataContextExt.GetSqlDateParametr("@endDate", endDate);
+            MySqlParameter beginSqlDateParam = DataContextExt.GetSqlDateParametr("@beginDate", beginDate);
+            MySqlParameter endSqlDateParam = DataContextExt.GetSqlDateParametr("@endDate", endDate);
 
             return
-                Db.Database.SqlQuery<SalesIndicatorContactView>("[dsh_SalesIndicatorContacts]  @beginDate, @endDate",
+                Db.Database.SqlQuery<SalesIndicatorContactView>("CALL [dsh_SalesIndicatorContacts](@beginDate, @endDate)",
                                       beginSqlDateParam, endSqlDateParam).ToArray();    
         }
 
@@ -68,11 +68,11 @@ namespace Dashboard.BusinessLogic.Reports
         /// </summary>
         public IEnumerable<SalesIndicatorsNomenclatureView> GetNomenclatureViewsByDate(DateTime beginDate, DateTime endDate)
         {
-            SqlParameter beginSqlDateParam = DataContextExt.GetSqlDateParametr("@beginDate", beginDate);
-            SqlParameter endSqlDateParam = DataContextExt.GetSqlDateParametr("@endDate", endDate);
+            MySqlParameter beginSqlDateParam = DataContextExt.GetSqlDateParametr("@beginDate", beginDate);
+            MySqlParameter endSqlDateParam = DataContextExt.GetSqlDateParametr("@endDate", endDate);
             return
                 Db.Database.SqlQuery<SalesIndicatorsNomenclatureView>(
-                    "[dsh_SalesIndicatorNomenclature]  @beginDate, @endDate", beginSqlDateParam, endSqlDateParam).
+                    "CALL [dsh_SalesIndicatorNomenclature](@beginDate, @endDate)", beginSqlDateParam, endSqlDateParam).
                     ToArray();
         }
 

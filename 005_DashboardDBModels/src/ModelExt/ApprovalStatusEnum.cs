@@ -9,5 +9,10 @@ namespace Dashboard.DB.Models.ModelExt
         ForApproval = 2,
         NotApproved = 3,
         Approved = 4,
+        // Те же статусы под именами, которыми их читают 001 и 003
+        НЕУТВЕРЖДЕННЫЙ = NotSent, notSend = NotSent,
+        НА_УТВЕРЖДЕНИИ = ForApproval, Sent = ForApproval, sent = ForApproval, UnderReview = ForApproval,
+        ОТКЛОНЕННЫЙ = NotApproved, Declined = NotApproved, approveFail = NotApproved,
+        УТВЕРЖДЕННЫЙ = Approved,
     }
 }
