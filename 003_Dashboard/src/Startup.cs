@@ -1,6 +1,5 @@
 using System.Threading.Tasks;
 using Microsoft.AspNet.Identity;
-using Microsoft.Owin.Security.Cookies;
 using Owin;
 
 namespace Dashboard

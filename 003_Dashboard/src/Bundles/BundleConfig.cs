@@ -4,6 +4,8 @@ using System.Web.Optimization;
 
 namespace Dashboard.Bundles
 {
+    using BundleConfig = Core.Web.BundleConfig;
+
     /// <summary>
     /// Each class below declares bundle nodes: a virtual Key path and the files it contains, listed
     /// in load order.

@@ -22,14 +22,10 @@ using Dashboard.DAL;
 using System.Collections.Generic;
 using OLAP;
 using Kendo.Mvc.Extensions;
-using Kendo.Mvc.Infrastructure;
 using Kendo.Mvc.UI;
-using Kendo.Mvc.UI.Fluent;
 
 using Dashboard.OLAP.DAL.FaceInRoleData;
 
-using Dashboard.Lib.Helpers;
-using Filter = OLAP.Mdx.Common.Filter;
 
 namespace Dashboard.Controllers
 {

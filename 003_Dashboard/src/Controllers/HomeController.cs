@@ -1,6 +1,5 @@
 using DynamicPermissions;
 using DynamicPermissions.DynamicPermissions;
-using DynamicPermissions.Model;
 using System;
 using System.Linq;
 using System.Web;
@@ -9,7 +8,6 @@ using Dashboard.DB;
 using Dashboard.DB.Models;
 using Dashboard.DB.Models.ModelExt;
 using Dashboard.Controllers.Reports;
-using Dashboard.Utils;
 using ServicesExt;
 using SystemExt;
 using Core.Web.Security.Principal;

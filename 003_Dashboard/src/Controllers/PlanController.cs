@@ -5,12 +5,11 @@ using System.Web.Mvc;
 using Core.Web;
 using Core.Web.Helpers;
 using Core.Web.Security.Principal;
-using Dashboard.BusinessLogic.BL;
 using Dashboard.Controllers.Reports;
 using Dashboard.DB.Models;
 using Dashboard.DB.Models.ModelExt;
 using Dashboard.DB.Models.Reports;
-using Dashboard.Security;
+using Role = Dashboard.Models.DashboardRoles;
 using Kendo.Mvc;
 
 namespace Dashboard.Controllers

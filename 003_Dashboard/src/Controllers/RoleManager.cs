@@ -1,4 +1,3 @@
-using Dashboard.DB.Managers;
 using Dashboard.Models;
 using Microsoft.AspNet.Identity;
 using Microsoft.AspNet.Identity.EntityFramework;

@@ -4,14 +4,12 @@ using System.Web.Services;
 using System.Web.Mvc;
 using Core.Web.Helpers;
 using Core.Web.Security.Principal;
-using Dashboard.BusinessLogic.BL;
 using Dashboard.Controllers.Reports;
 using Dashboard.DB.Models;
 using Dashboard.DB.Models.ModelExt;
 using Dashboard.Helpers;
 using Dashboard.Models;
-using Dashboard.OLAP.Mdx.Helpers;
-using Dashboard.Security;
+using Role = Dashboard.Models.DashboardRoles;
 using UserSettings.Interfaces;
 
 namespace Dashboard.Controllers

@@ -4,7 +4,6 @@ using Dashboard.Helpers;
 using Dashboard.Models.Kendo;
 using Dashboard.OLAP.Mdx;
 using OLAP.Mdx.Common;
-using OLAP.Mdx.Dates;
 using System;
 using System.Linq;
 using System.Collections.Generic;

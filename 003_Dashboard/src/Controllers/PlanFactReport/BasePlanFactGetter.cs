@@ -7,7 +7,6 @@ using Dashboard.Controllers.Reports;
 using Dashboard.DB.Models;
 using Dashboard.DB.Models.ModelExt;
 using Dashboard.OLAP.DAL;
-using Dashboard.OLAP.DAL.Extentions;
 using Dashboard.OLAP.DAL.Security;
 using Dashboard.OLAP.Mdx;
 using Dashboard.Views.PlanFactReport;

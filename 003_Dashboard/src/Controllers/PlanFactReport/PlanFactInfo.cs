@@ -1,5 +1,4 @@
 using Dashboard.DB.Models;
-using Dashboard.OLAP.DAL.Extentions;
 using Dashboard.OLAP.DAL.Security;
 using Dashboard.OLAP.Mdx;
 using Microsoft.AnalysisServices.AdomdClient;

@@ -2,12 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Dashboard.DB.Models;
-using Dashboard.Security;
+using Role = Dashboard.Models.DashboardRoles;
 using Dashboard.Views.PlanFactReport;
 using DashboardModels.Models;
 using DashboardModels.Models.KPI;
 using OLAP.Mdx.Common;
-using OLAP.Mdx.Common.KPI.BudgetExec;
 using SystemExt;
 
 namespace Dashboard.Controllers.PlanFactReport
@@ -50,7 +49,7 @@ namespace Dashboard.Controllers.PlanFactReport
         {
             switch (role)
             {
-                case Role.manager:
+                case Role.Manager:
                     return TypePlan.Production; //Производственные месяцы
                 case Role.Administrator:
                 case Role.Director:

@@ -6,7 +6,6 @@ using Dashboard.Helpers;
 using Dashboard.Models.Kendo;
 using Dashboard.OLAP.Mdx;
 using OLAP.Mdx.Common;
-using OLAP.Mdx.Dates;
 using SystemExt;
 using System;
 using System.Linq;
@@ -18,7 +17,6 @@ using System.Web.Script.Serialization;
 using Core.Web;
 using Core.Web.Security.Principal;
 using DashboardModels.Models.PlanFactReport;
-using UserSettings.Controllers;
 using UserSettings.Interfaces;
 using WebGrease.Css.Extensions;
 

@@ -11,7 +11,6 @@ using Dashboard.DB.Models.ModelExt;
 using Dashboard.Helpers;
 using Dashboard.OLAP.DAL;
 using DynamicPermissions;
-using DynamicPermissions.Api;
 using Logging;
 using Microsoft.SqlServer.Server;
 using Newtonsoft.Json;
@@ -21,7 +20,6 @@ using OLAP.Mdx.Common;
 using SystemExt;
 using UserSettings.Interfaces;
 using Dashboard.OLAP.Mdx;
-using MdxToBubbleReports = Dashboard.OLAP.Mdx.MdxToBubbleReports;
 using PeriodsManager = Dashboard.OLAP.Mdx.PeriodsManager;
 
 namespace Dashboard.Controllers.Reports

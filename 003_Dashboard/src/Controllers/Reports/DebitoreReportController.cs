@@ -1,8 +1,6 @@
-using Dashboard.Controllers.ExcelReport;
 using Dashboard.DB;
 using Dashboard.DB.Models.ModelExt;
 using Dashboard.DB.Models.Reports;
-using Dashboard.DB.Queries.Excel;
 using Dashboard.Helpers;
 using Exports.Excel;
 using Linq.Kendo.Filters;

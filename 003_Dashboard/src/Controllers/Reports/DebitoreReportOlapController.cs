@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Data.Entity;
 using System.Web.Mvc;
-using Dashboard.Data;
 using Dashboard.DB;
 using Dashboard.DB.Models;
 using Dashboard.DB.Models.ModelExt;

@@ -5,13 +5,8 @@ using System.Security.Principal;
 using System.Web;
 using System.Web.Mvc;
 using System.Web.Services;
-using Core.ConfigurationManager;
-using Core.Extensions;
-using Core.Web.NLog;
 using Core.Web.Security.Principal;
-using Dashboard.DataModels.EventHandlers;
 using Dashboard.DB;
-using Dashboard.DB.Models.DataEnums;
 using Dashboard.DB.Models.ModelExt;
 using Dashboard.Extensions;
 using Dashboard.Helpers;
@@ -24,11 +19,7 @@ using OLAP.Mdx;
 using OLAP.Mdx.Common;
 using Exports.Excel;
 using SystemExt;
-using Exports.Excel.Attributes;
-using Dashboard.DB.Models.Attributes;
-using OLAP.Mdx.AdomdClientAbstractionLayer;
 using Newtonsoft.Json.Linq;
-using AdomdExt;
 using Microsoft.AnalysisServices.AdomdClient;
 
 namespace Dashboard.Controllers.Reports

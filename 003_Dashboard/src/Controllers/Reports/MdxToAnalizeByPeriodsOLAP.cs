@@ -11,7 +11,6 @@ namespace Dashboard.Controllers.Reports
     using Dashboard.OLAP.DAL;
     using Dashboard.OLAP.Mdx;
     using ServicesExt;
-    using ServicesExt.DB;
     using SystemExt;
 
     using System.Collections.Generic;

@@ -1,8 +1,6 @@
-using MdxQueryEx;
 using Newtonsoft.Json;
 using OLAP.Mdx;
 using OLAP.Mdx.Common;
-using OLAP.Mdx.LinqExt;
 using OLAP.Mdx.MdxElements;
 using Dashboard.DAL;
 using Dashboard.DB;

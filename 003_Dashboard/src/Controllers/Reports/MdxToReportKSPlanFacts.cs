@@ -9,12 +9,9 @@ using System.Linq.Expressions;
 using System.Web;
 using System.Web.Optimization;
 
-using MdxQueryEx;
 using OLAP.Mdx;
 using OLAP.Mdx.Common;
-using OLAP.Mdx.LinqExt;
 using OLAP.Mdx.MdxElements;
-using OLAP.Mdx.TiFuncs;
 using Dashboard.DAL;
 using Dashboard.DB;
 using Dashboard.DB.Models;
@@ -23,7 +20,6 @@ using Dashboard.Models;
 using Dashboard.Models.Kendo;
 using Dashboard.OLAP.DAL;
 using Dashboard.OLAP.Mdx;
-using Dashboard.Utils;
 
 using DashboardModels.Models.KPI;
 using Microsoft.AnalysisServices.AdomdClient;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Dashboard.Helpers;
 using Dashboard.Models.Kendo;
-using Dashboard.OLAP.DimensionProviders;
 using Dashboard.OLAP.Mdx;
 using Dashboard.OLAP.DAL;
 using NLog;

@@ -9,7 +9,6 @@ using Core.Web;
 using Dashboard.DB;
 using Dashboard.DB.Models;
 using Dashboard.DB.Models.ModelExt;
-using Dashboard.Filters;
 using Dashboard.Helpers;
 using Dashboard.DAL;
 using Dashboard.Models.Kendo;

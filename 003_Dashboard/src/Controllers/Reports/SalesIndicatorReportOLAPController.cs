@@ -7,7 +7,6 @@ using System.Web.Script.Serialization;
 using Dashboard.DB.Models;
 using Dashboard.DB.Models.ModelExt;
 using Dashboard.BusinessLogic.Reports;
-using DynamicPermissions.Filters;
 using Kendo.Mvc.Extensions;
 using Kendo.Mvc.UI;
 using Core.Web;
