@@ -58,7 +58,7 @@ namespace Dashboard.Controllers
                 var result = 
                     from el in db.mdxFilters
                     join lm in InjectionHelper.Resolve<IMdxSecurityProvider>().GetMdxSecuriryValue(db) on new { h = el.hierarchyValueId, hh = el.hierarchyId } equals new { h = lm.id ,hh = lm.hierarchyId}
-                    select new { el.id, el.userName, lm.name, lm.hierarchyId, lm.value };
+                    select new { el.id, el.userName, lm.name, lm.hierarchyId, value = lm.name };
 
                 if (!String.IsNullOrEmpty(userName)) {
                     result = from el in result where  el.userName == userName select el ;

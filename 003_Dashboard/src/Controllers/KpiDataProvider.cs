@@ -156,6 +156,24 @@ namespace Dashboard.Controllers
             return db.Employees.Where(el => el.parent_id == employee_id);
         }
 
+        /// <summary>
+        /// Планы подчиненных сотрудника по показателю за месяц: по строке на подчиненного (id, ФИО,
+        /// план; без плана - 0), по ФИО.
+        /// </summary>
+        public IEnumerable<SalesPlansInfo> GetSalesPlansInfosByEmployee(int indicator_id)
+        {
+            var children = GetChildEmployees().ToArray();
+            var plans = GetPlans(children.Select(el => el.id).ToArray(), indicator_id).ToArray();
+            return children.LeftJoin(plans, el => el.id, el => el.employee_id, (employee, plan) => new SalesPlansInfo
+                {
+                    id = employee.id,
+                    name = employee.surname + " " + employee.name,
+                    plan = plan == null ? 0 : plan.plan
+                })
+                .OrderBy(el => el.name)
+                .ToArray();
+        }
+
         public IEnumerable<SalesPlans> GetPlans(IEnumerable<int> emploeesIds, int indicator_id)
         {
             return db.SalesPlans.ByMonth(month).Where(el => emploeesIds.Contains(el.employee_id) && el.indicator_id == indicator_id);

@@ -10,6 +10,7 @@ using ServicesExt;
 using Dashboard.DB.Models;
 using Core.Web;
 using NLog;
+using MdxHierarchy = OLAP.Mdx.MdxElements.MdxHierarchy;
 
 namespace Dashboard.DAL
 {

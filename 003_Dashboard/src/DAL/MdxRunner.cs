@@ -18,7 +18,7 @@ namespace Dashboard.DAL
         /// </summary>
         private static readonly string _connectionString = ConfigurationManager.ConnectionStrings["olap"].ConnectionString;
 
-        public static CellSet Execute(string mdxQuery, string queryLogMessage)
+        public static CellSet Execute(string mdxQuery, string queryLogMessage = "")
         {
             // The whole query is logged at Info level, prefixed with the caller's message.
             logger.Info(queryLogMessage + mdxQuery);

@@ -10,6 +10,10 @@ namespace Dashboard.DB.Models.Reports
         for8to14Days = 3,
         for15to21Days = 4,
         for22to28Days = 5,
-        More29Days = 6
+        More29Days = 6,
+
+        // Те же категории под именами, которыми их читает отчет по ДЗ (003, SqlQueryMngr)
+        Debitore0Days = InTime, Debitore7Days = Less7Days, Debitore14Days = for8to14Days,
+        Debitore21Days = for15to21Days, Debitore28Days = for22to28Days, DebitoreMoreThen28Days = More29Days
     }
 }

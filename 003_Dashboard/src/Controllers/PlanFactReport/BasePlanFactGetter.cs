@@ -22,6 +22,7 @@ using SystemExt.Collections.Generic;
 using WebGrease.Css.Extensions;
 using Employee = Dashboard.DB.Models.Employee;
 using MdxHelper = OLAP.Mdx.MdxHelper;
+using MdxHierarchy = OLAP.Mdx.MdxElements.MdxHierarchy;
 
 /*
  * Реализация для календарных месяцев : Базовый класс 

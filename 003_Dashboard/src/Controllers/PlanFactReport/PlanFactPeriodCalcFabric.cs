@@ -193,7 +193,7 @@ namespace Dashboard.Controllers.PlanFactReport
                 currentEndDate = currentEndDate.Date;
 
                 var nextPeriodStartDate = currentEndDate.AddDays(1);
-                memoryPeriod = memoryPeriod.OrderBy(mP => mP.Date); //важно чтобы сохранение периодов было по упорядоченное
+                memoryPeriod = memoryPeriod.OrderBy(m => m.Date); //важно чтобы сохранение периодов было по упорядоченное
                 var mP = memoryPeriod.LastOrDefault(m => m.Date <= currentStartDate);
                 if (mP == null)
                     break;

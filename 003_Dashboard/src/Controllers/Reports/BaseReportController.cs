@@ -1,5 +1,5 @@
 using System;
-using System.Data.SqlClient;
+using System.Linq;
 using System.Web;
 using System.Web.Mvc;
 using Core.Web;
@@ -7,6 +7,7 @@ using Core.Web.Security.Principal;
 using Dashboard.DB;
 using Dashboard.DB.Models;
 using Dashboard.DB.Models.ModelExt;
+using SystemExt;
 using Dashboard.Helpers;
 using Dashboard.OLAP.Mdx;
 using DynamicPermissions;
@@ -91,5 +92,26 @@ namespace Dashboard.Controllers.Reports
 
         protected abstract IDefaultUserSettingProvider<UserSettingsEnum, UserSettingGroup> GetDefaultProvider(Guid? settingsGuid);
         #endregion
+
+        /// <summary>
+        /// Страница план-факта: date (месяц отчета; lastMonth - предыдущий месяц) задает интервал дат
+        /// DateInterval, затем настройки, показатели для планов, варианты отображения и типы периода
+        /// (periodType -1 - не выбран) уходят во ViewBag.
+        /// </summary>
+        protected void InitViewBag(string date, int? indicator, int? displayIndex, int periodType, bool lastMonth, Guid? guid = null)
+        {
+            if (!string.IsNullOrEmpty(date) || lastMonth)
+            {
+                var month = (string.IsNullOrEmpty(date) ? DateTime.Today : date.ParseJS()).BeginOfMonth().AddMonths(lastMonth ? -1 : 0);
+                UserSettingsJsonBuilder.Override(UserSettingsEnum.DateInterval, DashboardDefaultUserSettingProvider.ToDateRangeSettingValue(month, month.EndOfMonth()));
+            }
+            SaveUserSettingsBuilderToViewBag(guid);
+            ViewBag.indicators = new IndicatorsGetter().ByCurrentUser(db.IndicatorsByPeriodRpt.OnlyWithMeasureName()).WithoutGrowthIndicators().ForPlans().OrderBy(i => i.name).ToArray();
+            ViewBag.selectedIndicator = indicator;
+            ViewBag.displayVariants = Constants.Const.DisplayVariants;
+            ViewBag.selectedDisplayIndex = displayIndex ?? Constants.Const.DisplayVariants.First().id;
+            ViewBag.periodTypes = PeriodsManager.PeriodNames.Select(el => new { id = (int)el.Key, name = el.Value }).ToArray();
+            ViewBag.selectedPeriodType = periodType;
+        }
     }
 }

@@ -67,6 +67,19 @@ namespace Dashboard.Controllers.Reports
             }
         }
 
+        /// <summary>
+        /// Настройки отчета во ViewBag; непустая дата из запроса заменяет сохраненную дату отчета.
+        /// </summary>
+        private void InitUserSettingsViewBagByDebitoreReport(string date)
+        {
+            UserSettingsJsonBuilder.Add(UserSettingsEnum.DebitoreGroupersDefault, UserSettingsEnum.DebitoreGridDefault, UserSettingsEnum.DebitoreDateDefault);
+            if (!string.IsNullOrEmpty(date))
+            {
+                UserSettingsJsonBuilder.Override(UserSettingsEnum.DebitoreDateDefault, date.ParseJS().ToShortDateString());
+            }
+            SaveUserSettingsBuilderToViewBag();
+        }
+
         protected override UserSettingGroup UserSettingGroup
         {
             get { return UserSettingGroup.DebitoreReportFilter; }

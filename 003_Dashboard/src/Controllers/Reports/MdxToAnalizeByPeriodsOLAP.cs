@@ -14,6 +14,7 @@ namespace Dashboard.Controllers.Reports
     using SystemExt;
 
     using System.Collections.Generic;
+    using MdxHierarchy = global::OLAP.Mdx.MdxElements.MdxHierarchy;
 
     // ReSharper disable once InconsistentNaming
     internal class MdxToAnalizeByPeriodsOLAP

@@ -15,6 +15,7 @@ using ServicesExt;
 using SystemExt.Collections;
 using System;
 using System.Collections.Generic;
+using MdxHierarchy = OLAP.Mdx.MdxElements.MdxHierarchy;
 
 namespace Dashboard.Controllers.Reports
 {

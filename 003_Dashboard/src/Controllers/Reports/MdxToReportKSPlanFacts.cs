@@ -26,6 +26,7 @@ using Microsoft.AnalysisServices.AdomdClient;
 using ServicesExt;
 using SystemExt;
 using WebGrease.Css.Extensions;
+using MdxHierarchy = OLAP.Mdx.MdxElements.MdxHierarchy;
 
 namespace Dashboard.Controllers.Reports
 {

@@ -36,7 +36,7 @@ namespace Dashboard.Helpers.Debitore
             for (int i = groupIds.Length - 1; i > 0; i--)
             {
                 var current = groupIds[i];
-                if (current.field.Parse<MdxHierarchies>() == MdxHierarchies.Agreement)
+                if (current.field.Parse<MdxHierarchies>() == MdxHierarchies.Contact_Agreement)
                 {
                     if (current.id.HasValue)
                     {

@@ -30,7 +30,7 @@ namespace Reactive.Controllers
         {
             get 
             {
-                return int.Parse(Dashboard.Models.ConfigurationValueExt.ConfigurationValue(db, ConfigurationFields.maxTaskFileSize));
+                return int.Parse(Dashboard.Models.ConfigurationValueExt.ConfigurationValue(db, ConfigurationFields.MaxTaskFileSize));
             }
         }
         

@@ -216,5 +216,15 @@ namespace Dashboard.DB.Models
                  /// Сумма с учетом скидки
                  /// </summary>
         public decimal sumAfterDiscount { get; set; }
+
+        /// <summary>
+        /// Цена
+        /// </summary>
+        public decimal price { get; set; }
+
+        /// <summary>
+        /// Количество
+        /// </summary>
+        public int count { get; set; }
     }
 }
