@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using System.Configuration;
-using System.Data.SqlClient;
+using MySqlConnector;
 using System.Linq;
 using UserSettings.Entities;
 using UserSettings.Interfaces;
@@ -23,11 +23,11 @@ namespace Dashboard.DB
             _connectionString = ConfigurationManager.ConnectionStrings["ConnectionString"].ConnectionString;
         }
 
-        private SqlConnection GetOpenedConnection()
+        private MySqlConnection GetOpenedConnection()
         {
             try
             {
-                var connection = new SqlConnection(_connectionString);
+                var connection = new MySqlConnection(_connectionString);
                 connection.Open();
                 return connection;
             }
@@ -70,7 +70,7 @@ namespace Dashboard.DB
         /// Unlike GetUserByName, this throws ArgumentException when the user does not exist, so
         /// updates and inserts fail before any SQL runs.
         /// </summary>
-        static User GetUserByUserName(string userName, SqlConnection connection)
+        static User GetUserByUserName(string userName, MySqlConnection connection)
         {
             var user = UserSettingRepository.AdoNetManager.GetUserByUserName(userName, connection);
             if (user == null)
@@ -85,25 +85,25 @@ namespace Dashboard.DB
                 var user = GetUserByUserName(userName, connection);
                 // A guid picks the link-value statement; without one, guid is still sent as DBNull
                 // so both statements get the same parameter set.
-                var command = new SqlCommand();
+                var command = new MySqlCommand();
 
                 if (settingsGuid.HasValue)
                 {
                     command.CommandText = UserSettingRepository.Resources.UpdateUserSettingLinkValue;
                     // The guid is sent as its string form, not as a uniqueidentifier value.
-                    command.Parameters.Add(new System.Data.SqlClient.SqlParameter("guid", settingsGuid.Value.ToString()));
+                    command.Parameters.Add(new MySqlConnector.MySqlParameter("guid", settingsGuid.Value.ToString()));
                 }
                 else
                 {
                     command.CommandText = UserSettingRepository.Resources.UpdateUserSettingValue;
-                    command.Parameters.Add(new System.Data.SqlClient.SqlParameter("guid", System.DBNull.Value));
+                    command.Parameters.Add(new MySqlConnector.MySqlParameter("guid", System.DBNull.Value));
                 }
 
                 command.Connection = connection;
-                command.Parameters.Add(new System.Data.SqlClient.SqlParameter("settingValue", userSettingValue));
-                command.Parameters.Add(new System.Data.SqlClient.SqlParameter("user_id", user.id));
-                command.Parameters.Add(new System.Data.SqlClient.SqlParameter("userSetting_id", userSetting_id));
-                command.Parameters.Add(new System.Data.SqlClient.SqlParameter("userSettingGroup_id", userSettingGroup_id));
+                command.Parameters.Add(new MySqlConnector.MySqlParameter("settingValue", userSettingValue));
+                command.Parameters.Add(new MySqlConnector.MySqlParameter("user_id", user.id));
+                command.Parameters.Add(new MySqlConnector.MySqlParameter("userSetting_id", userSetting_id));
+                command.Parameters.Add(new MySqlConnector.MySqlParameter("userSettingGroup_id", userSettingGroup_id));
                 // The affected row count is ignored, so an update that matches no row completes
                 // silently.
                 command.ExecuteNonQuery();
@@ -117,7 +117,7 @@ namespace Dashboard.DB
             {
                 // The user lookup shares this connection, and no transaction joins it to the
                 // insert.
-                var command = new SqlCommand(UserSettingRepository.Resources.InsertUserSettingValue, connection);
+                var command = new MySqlCommand(UserSettingRepository.Resources.InsertUserSettingValue, connection);
                 var user = GetUserByUserName(userName, connection);
                 var newSettings = new UserSettingValue
                 {
@@ -128,21 +128,21 @@ namespace Dashboard.DB
                     guid = settingsGuid
                 };
 
-                command.Parameters.Add(new System.Data.SqlClient.SqlParameter("user_id", newSettings.user_id));
-                command.Parameters.Add(new System.Data.SqlClient.SqlParameter("userSetting_id", newSettings.userSetting_id));
-                command.Parameters.Add(new System.Data.SqlClient.SqlParameter("settingValue", newSettings.SettingValue));
-                command.Parameters.Add(new System.Data.SqlClient.SqlParameter("userSettingGroup_id", newSettings.userSettingGroup_id));
+                command.Parameters.Add(new MySqlConnector.MySqlParameter("user_id", newSettings.user_id));
+                command.Parameters.Add(new MySqlConnector.MySqlParameter("userSetting_id", newSettings.userSetting_id));
+                command.Parameters.Add(new MySqlConnector.MySqlParameter("settingValue", newSettings.SettingValue));
+                command.Parameters.Add(new MySqlConnector.MySqlParameter("userSettingGroup_id", newSettings.userSettingGroup_id));
                 // Local server time, not UTC, is stored as the timestamp.
-                command.Parameters.Add("@hst_datetime", System.Data.SqlDbType.DateTime).Value = System.DateTime.Now;
+                command.Parameters.Add("@hst_datetime", MySqlDbType.DateTime).Value = System.DateTime.Now;
                 if (settingsGuid.HasValue)
                 {
-                    command.Parameters.Add(new System.Data.SqlClient.SqlParameter("guid", settingsGuid.Value.ToString()));
+                    command.Parameters.Add(new MySqlConnector.MySqlParameter("guid", settingsGuid.Value.ToString()));
                 }
                 else
                 {
                     // DBNull is required here; a parameter whose value is null is not sent at all
                     // and the statement would fail.
-                    command.Parameters.Add(new System.Data.SqlClient.SqlParameter("guid", System.DBNull.Value));
+                    command.Parameters.Add(new MySqlConnector.MySqlParameter("guid", System.DBNull.Value));
                 }
 
 
@@ -214,8 +214,8 @@ namespace Dashboard.DB
                 command.CommandText = UserSettingRepository.Resources.InsertUserSetting;
                 // The id comes from the caller, not the database, so inserting an existing id is
                 // rejected by the database.
-                command.Parameters.Add(new System.Data.SqlClient.SqlParameter("id", userSetting.id));
-                command.Parameters.Add(new System.Data.SqlClient.SqlParameter("SettingName", userSetting.SettingName));
+                command.Parameters.Add(new MySqlConnector.MySqlParameter("id", userSetting.id));
+                command.Parameters.Add(new MySqlConnector.MySqlParameter("SettingName", userSetting.SettingName));
                 command.ExecuteNonQuery();
             }
         }
@@ -224,8 +224,8 @@ namespace Dashboard.DB
         {
             using (var connection = GetOpenedConnection())
             {
-                var command = new SqlCommand(UserSettingRepository.Resources.GetUserSettingsGroup, connection);
-                command.Parameters.Add(new System.Data.SqlClient.SqlParameter("id", userSettingsGroup_id));
+                var command = new MySqlCommand(UserSettingRepository.Resources.GetUserSettingsGroup, connection);
+                command.Parameters.Add(new MySqlConnector.MySqlParameter("id", userSettingsGroup_id));
                 UserSettingsGroup userSettingsGroup = null;
                 using (var reader = command.ExecuteReader())
                 {
@@ -247,15 +247,15 @@ namespace Dashboard.DB
         {
             using (var connection = GetOpenedConnection())
             {
-                var command = new SqlCommand(UserSettingRepository.Resources.InsertNewUserSettingsGroup, connection);
+                var command = new MySqlCommand(UserSettingRepository.Resources.InsertNewUserSettingsGroup, connection);
                 // Copies only id and Name from the caller's object; the caller supplies the id.
                 var newUserSettingsGroup = new UserSettingsGroup
                 {
                     id = usersettingsGroup.id,
                     Name = usersettingsGroup.Name
                 };
-                command.Parameters.Add(new System.Data.SqlClient.SqlParameter("id", newUserSettingsGroup.id));
-                command.Parameters.Add(new System.Data.SqlClient.SqlParameter("Name", newUserSettingsGroup.Name));
+                command.Parameters.Add(new MySqlConnector.MySqlParameter("id", newUserSettingsGroup.id));
+                command.Parameters.Add(new MySqlConnector.MySqlParameter("Name", newUserSettingsGroup.Name));
 
                 command.ExecuteNonQuery();
             }

@@ -4,7 +4,7 @@ namespace Dashboard.DB
     using System.Collections.Generic;
     using System.Configuration;
     using System.Data;
-    using System.Data.SqlClient;
+    using MySqlConnector;
     using System.IO;
     using System.Text;
 
@@ -22,25 +22,25 @@ namespace Dashboard.DB
         /// <param name="showPreambule">показывать ли предамбулу в файле (маркер UTF-8)</param>
         /// <param name="sqlParams">Параметры запроса.</param>
         /// <returns>Количество записанных байт.</returns>
-        public long StoredToStream(Stream outputStream, string storeName, bool showPreambule, params SqlParameter[] sqlParams)
+        public long StoredToStream(Stream outputStream, string storeName, bool showPreambule, params MySqlParameter[] sqlParams)
         {
             // Byte count of the UTF-8 text written, without the preamble; stays 0 when the
             // procedure returns no row.
             long length = 0;
             // The connection string comes from the "ConnectionString" entry in the application
             // config, and the connection is closed when the block ends.
-            using (SqlConnection conn = new SqlConnection(ConfigurationManager.ConnectionStrings["ConnectionString"].ConnectionString))
+            using (MySqlConnection conn = new MySqlConnection(ConfigurationManager.ConnectionStrings["ConnectionString"].ConnectionString))
             {
                 // The procedure name is put straight into the command text, so it must be a plain
                 // procedure name. Values go only through sqlParams.
-                SqlCommand cmdBlob = new SqlCommand(string.Format("exec {0}", storeName), conn);
+                MySqlCommand cmdBlob = new MySqlCommand(string.Format("CALL {0}", storeName), conn);
                 cmdBlob.Parameters.AddRange(sqlParams);
                 // The connection is opened only after the command is built, so it stays open just
                 // for the read.
                 conn.Open();
                 // SequentialAccess streams large values instead of loading the whole row, but the
                 // bytes of column 0 must then be read in rising order.
-                SqlDataReader reader = cmdBlob.ExecuteReader(CommandBehavior.SequentialAccess);
+                MySqlDataReader reader = cmdBlob.ExecuteReader(CommandBehavior.SequentialAccess);
                 // Only the first column of the first row is written.
                 if (reader.Read())
                 { //If returns blob
@@ -57,7 +57,7 @@ namespace Dashboard.DB
         /// <param name="reader">Результат запроса.</param>
         /// <param name="showPreambule">показывать ли предамбулу в файле (маркер UTF-8)</param>
         /// <returns>Количество записанных байт.</returns>
-        private static long WriteValue(Stream outputStream, SqlDataReader reader, bool showPreambule)
+        private static long WriteValue(Stream outputStream, MySqlDataReader reader, bool showPreambule)
         {
             // Counts UTF-8 output bytes, not source bytes. Example: 1024 Cyrillic source bytes
             // give 2048 UTF-8 bytes.

@@ -2,7 +2,7 @@ namespace Dashboard.DB.UserSettingRepository
 {
     using System;
     using System.Collections.Generic;
-    using System.Data.SqlClient;
+    using MySqlConnector;
     using System.Linq;
     using System.Linq.Expressions;
     using UserSettings.Entities;
@@ -19,13 +19,13 @@ namespace Dashboard.DB.UserSettingRepository
         /// <param name="userName">The name of user.</param>
         /// <param name="connection">SqlConnection.</param>
         /// <returns>The user</returns>
-        public static User GetUserByUserName(string userName, System.Data.SqlClient.SqlConnection connection)
+        public static User GetUserByUserName(string userName, MySqlConnector.MySqlConnection connection)
         {
-            global::System.Data.SqlClient.SqlCommand sqlCommand2 = new global::System.Data.SqlClient.SqlCommand(Resources.UserByUserName, connection);
-            sqlCommand2.Parameters.Add(new global::System.Data.SqlClient.SqlParameter("UserName", userName));
+            global::MySqlConnector.MySqlCommand sqlCommand2 = new global::MySqlConnector.MySqlCommand(Resources.UserByUserName, connection);
+            sqlCommand2.Parameters.Add(new global::MySqlConnector.MySqlParameter("UserName", userName));
             User user;
             
-            using (global::System.Data.SqlClient.SqlDataReader reader2 = sqlCommand2.ExecuteReader())
+            using (global::MySqlConnector.MySqlDataReader reader2 = sqlCommand2.ExecuteReader())
             {
                 if (reader2.Read())
                 {
@@ -49,18 +49,18 @@ namespace Dashboard.DB.UserSettingRepository
         /// <param name="userName">The name of user.</param>
         /// <param name="connection">SqlConnection.</param>
         /// <returns>The inserted user.</returns>
-        public static User CreateNewUser(string userName, System.Data.SqlClient.SqlConnection connection)
+        public static User CreateNewUser(string userName, MySqlConnector.MySqlConnection connection)
         {
             User user = new User();
             user.UserName = userName;
             
-            global::System.Data.SqlClient.SqlCommand sqlCommand3 = new global::System.Data.SqlClient.SqlCommand();
+            global::MySqlConnector.MySqlCommand sqlCommand3 = new global::MySqlConnector.MySqlCommand();
             sqlCommand3.CommandText = Resources.InsertUser;
             sqlCommand3.Connection = connection;
-            global::System.Data.SqlClient.SqlCommand sqlCommand4 = new global::System.Data.SqlClient.SqlCommand();
+            global::MySqlConnector.MySqlCommand sqlCommand4 = new global::MySqlConnector.MySqlCommand();
             sqlCommand4.CommandText = "SELECT @@IDENTITY";
             sqlCommand4.Connection = connection;
-            sqlCommand3.Parameters.Add(new global::System.Data.SqlClient.SqlParameter("UserName", user.UserName));
+            sqlCommand3.Parameters.Add(new global::MySqlConnector.MySqlParameter("UserName", user.UserName));
             sqlCommand3.ExecuteNonQuery();
             object sqlCommand4Result = sqlCommand4.ExecuteScalar();
             
@@ -81,7 +81,7 @@ namespace Dashboard.DB.UserSettingRepository
         /// <param name="connection">SqlConnection.</param>
         /// <param name="guid">The guid key.</param>
         /// <returns>Collection of userSettingValues.</returns>
-        public static IEnumerable<UserSettingValue> GetUserSettingsByUserIdOrGuid(int user_id, int? userSettingGroupId, IEnumerable<int> userSettingsIds, System.Data.SqlClient.SqlConnection connection, Guid? guid = null)
+        public static IEnumerable<UserSettingValue> GetUserSettingsByUserIdOrGuid(int user_id, int? userSettingGroupId, IEnumerable<int> userSettingsIds, MySqlConnector.MySqlConnection connection, Guid? guid = null)
         {
             string ids = string.Join(",", userSettingsIds.Select(el => el.ToString()).ToArray());
             var basicCommandText = guid.HasValue ? Resources.UserSettingsByGuid : Resources.UserSettingsByUserId;
@@ -90,20 +90,20 @@ namespace Dashboard.DB.UserSettingRepository
             {    
                 commandText = string.Format("{0} and [userSettingGroup_id] = {1}", commandText, userSettingGroupId);
             }
-            var command = new System.Data.SqlClient.SqlCommand(commandText, connection);
+            var command = new MySqlConnector.MySqlCommand(commandText, connection);
 
             if (guid.HasValue)
             {
-                command.Parameters.Add(new SqlParameter("guid", guid));
+                command.Parameters.Add(new MySqlParameter("guid", guid));
             }
             else
             {
-                command.Parameters.Add(new System.Data.SqlClient.SqlParameter("user_id", user_id));                    
+                command.Parameters.Add(new MySqlConnector.MySqlParameter("user_id", user_id));                    
             }
             
             var userSettingValues = new List<UserSettingValue>();
             
-            using (System.Data.SqlClient.SqlDataReader reader = command.ExecuteReader())
+            using (MySqlConnector.MySqlDataReader reader = command.ExecuteReader())
             {
                 while (reader.Read())
                 {
@@ -140,10 +140,10 @@ namespace Dashboard.DB.UserSettingRepository
         /// <param name="userSettingsIds">Ids of usersettings</param>
         /// <param name="connection">SQL Connection</param>
         /// <returns>Complete command</returns>
-        public static SqlCommand CreateCommandWithWhereCondition(string basicCommandText, IEnumerable<int> userSettingsIds, SqlConnection connection)
+        public static MySqlCommand CreateCommandWithWhereCondition(string basicCommandText, IEnumerable<int> userSettingsIds, MySqlConnection connection)
         {
             string ids = string.Join(",", userSettingsIds.Select(el => el.ToString()).ToArray());
-            return new SqlCommand(string.Format("{0} where [id] in ({1})", basicCommandText, ids), connection);
+            return new MySqlCommand(string.Format("{0} where [id] in ({1})", basicCommandText, ids), connection);
         }   
     }
 }
