@@ -196,6 +196,9 @@ namespace EntityFramework.MySqlConnector
                     s = new Stmt { IsJoin = true, Row = new Sym { Fields = new List<KeyValuePair<string, Sym>>() } };
                     s.From = string.Join(" CROSS JOIN ", ((DbCrossJoinExpression)e).Inputs.Select(b => FromItem(b, s)).ToList());
                     return s;
+                case DbExpressionKind.CrossApply:
+                case DbExpressionKind.OuterApply:
+                    return Apply((DbApplyExpression)e);
                 case DbExpressionKind.UnionAll:
                 case DbExpressionKind.Intersect:
                 case DbExpressionKind.Except:
@@ -214,7 +217,7 @@ namespace EntityFramework.MySqlConnector
                         SetSelect(row, Value(a));
                         return row;
                     }).ToList();
-                    return new Stmt { From = "(" + string.Join(" UNION ALL ", rows.Select(ToSql)) + ") AS " + Q(alias), Row = Requalify(rows[0].Out, Q(alias) + ".") };
+                    return new Stmt { From = "(" + string.Join(" UNION ALL ", rows.Select(r => ToSql(r))) + ") AS " + Q(alias), Row = Requalify(rows[0].Out, Q(alias) + ".") };
                 default:
                     throw new NotSupportedException("MariaDB: выражение " + e.ExpressionKind + " не поддерживается");
             }
@@ -264,6 +267,38 @@ namespace EntityFramework.MySqlConnector
             SetSelect(s, new Sym { Fields = fields });
             s.Grouped = true;
             return s;
+        }
+
+        // В MariaDB нет LATERAL: правая часть APPLY (не больше одной строки) становится скалярными
+        // подзапросами, по одному на каждый её столбец.
+        private Stmt Apply(DbApplyExpression apply)
+        {
+            var s = Rel(apply.Input.Expression, apply.Input.VariableName);
+            if (!s.Plain)
+            {
+                s = Wrap(s, apply.Input.VariableName);
+            }
+            vars[apply.Input.VariableName] = s.Row;
+            var right = Rel(apply.Apply.Expression, apply.Apply.VariableName);
+            if (right.Offset != null || right.Limit != "1" && !(right.Grouped && right.GroupBy.Count == 0))
+            {
+                throw new NotSupportedException("MariaDB: APPLY с несколькими строками справа не поддерживается");
+            }
+            var values = Scalars(right, right.Row);
+            if (apply.ExpressionKind == DbExpressionKind.CrossApply)
+            {
+                Seal(right);
+                s.Where.Add("EXISTS (" + ToSql(right) + ")");
+            }
+            s.Row = new Sym { Fields = new List<KeyValuePair<string, Sym>> { Field(apply.Input.VariableName, s.Row), Field(apply.Apply.VariableName, values) } };
+            return s;
+        }
+
+        private static Sym Scalars(Stmt s, Sym value)
+        {
+            return value.Fields == null
+                ? new Sym { Sql = "(" + ToSql(s, value.Sql + " AS `C1`") + ")" }
+                : new Sym { Fields = value.Fields.Select(f => Field(f.Key, Scalars(s, f.Value))).ToList() };
         }
 
         private string FromItem(DbExpressionBinding input, Stmt join)
@@ -338,14 +373,14 @@ namespace EntityFramework.MySqlConnector
             return new Sym { Fields = value.Fields.Select(f => Field(f.Key, Flatten(f.Value, select))).ToList() };
         }
 
-        private static string ToSql(Stmt s)
+        private static string ToSql(Stmt s, string select = null)
         {
             var sql = new StringBuilder("SELECT ");
             if (s.Distinct)
             {
                 sql.Append("DISTINCT ");
             }
-            sql.Append(string.Join(", ", s.Select));
+            sql.Append(select ?? string.Join(", ", s.Select));
             if (s.From != null)
             {
                 sql.Append(" FROM ").Append(s.From);

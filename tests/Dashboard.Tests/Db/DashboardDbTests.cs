@@ -1,0 +1,231 @@
+using System;
+using System.Collections.Generic;
+using System.Data.Entity;
+using System.IO;
+using System.Linq;
+using System.Text;
+using Dashboard.DB;
+using Dashboard.DB.Models;
+using Dashboard.DB.Models.ModelExt;
+using Dashboard.DB.Models.Reports;
+using Dashboard.DB.Models.TaskPlanner;
+using MySqlConnector;
+using UserSettings.Entities;
+using Xunit;
+
+namespace Dashboard.Tests.Db
+{
+    /// <summary>
+    /// Запросы, которые строит код, через DashboardDB к MariaDB (db/mariadb.sh start и load).
+    /// Каждый тест заводит свои строки с уникальной меткой.
+    /// </summary>
+    public class DashboardDbTests
+    {
+        private readonly string mark = Guid.NewGuid().ToString("N").Substring(0, 8);
+
+        private Employee AddEmployee(DashboardDB db, string userName, int? parentId = null)
+        {
+            var position = new Position { name = "Менеджер " + mark };
+            var employee = new Employee { surname = "Иванов", name = userName, userName = userName + mark, Position = position, parent_id = parentId, isVisible = true };
+            db.Employees.Add(employee);
+            db.SaveChanges();
+            return employee;
+        }
+
+        // Список задач сотрудника, как его строит TasksController: ByUserName, ToViewModel, сортировка и страница.
+        [Fact]
+        public void Tasks_OfUser_AreJoinedWithLastPostsOrderedAndPaged()
+        {
+            using (var db = DashboardDB.Create())
+            {
+                var to = AddEmployee(db, "to");
+                var other = AddEmployee(db, "other");
+                var start = new DateTime(2026, 3, 2);
+                var tasks = new List<Task>();
+                foreach (var i in new[] { 3, 1, 2 })
+                {
+                    var task = new Task { CreationDate = start, Theme = "Задача " + i, employeeFrom_id = other.id, employeeTo_id = to.id };
+                    task.CreateDefaultPost(start.AddDays(i));
+                    db.Tasks.Add(task);
+                    tasks.Add(task);
+                }
+                var foreign = new Task { CreationDate = start, Theme = "Чужая", employeeTo_id = other.id };
+                foreign.CreateDefaultPost(start);
+                db.Tasks.Add(foreign);
+                db.SaveChanges();
+
+                // Ключи, выданные базой, дошли до задач и их постов
+                Assert.All(tasks, t => Assert.Equal(t.id, t.TaskPosts.Single().task_id));
+                Assert.Equal(3, tasks.Select(t => t.id).Distinct().Count());
+
+                var page = db.Tasks.ByUserName(new[] { to.userName }).ToViewModel(db.TaskPosts, db.Contacts)
+                    .OrderBy(t => t.PlannedDate).Skip(1).Take(2).ToList();
+
+                Assert.Equal(new[] { "Задача 2", "Задача 3" }, page.Select(t => t.Theme));
+                Assert.All(page, t => Assert.Equal(to.userName, t.To.userName));
+                Assert.All(page, t => Assert.Equal((int)TaskStates.Open, t.State.id));
+            }
+        }
+
+        // Закрытие задачи (TasksController.CloseTask): задача с постами (Include), обновление прежнего поста и новый пост.
+        [Fact]
+        public void Task_Closed_GetsClosedLastPost()
+        {
+            int taskId, closerId;
+            using (var db = DashboardDB.Create())
+            {
+                var employee = AddEmployee(db, "closer");
+                closerId = employee.id;
+                var task = new Task { CreationDate = new DateTime(2026, 3, 2), Theme = "Закрыть", employeeTo_id = closerId };
+                task.CreateDefaultPost(new DateTime(2026, 3, 9));
+                db.Tasks.Add(task);
+                db.SaveChanges();
+                taskId = task.id;
+            }
+            using (var db = DashboardDB.Create())
+            {
+                var task = db.Tasks.ById(taskId);
+                db.TaskPosts.Add(task.CloseTask(closerId));
+                db.SaveChanges();
+            }
+            using (var db = DashboardDB.Create())
+            {
+                var posts = db.TaskPosts.ByTaskId(taskId).OrderBy(p => p.id).ToList();
+                Assert.Equal(new[] { false, true }, posts.Select(p => p.IsLastPost));
+                Assert.Equal((int)TaskStates.Closed, posts[1].taskState_id);
+                Assert.Equal(new DateTime(2026, 3, 9), posts[1].PlannedDate);
+            }
+        }
+
+        // Планы подчинённых по показателям за месяц (KPIVariantsDBManager.GetChildPlans): соединение, группировка, сумма.
+        [Fact]
+        public void ChildPlans_AreSummedPerIndicator()
+        {
+            using (var db = DashboardDB.Create())
+            {
+                var chief = AddEmployee(db, "chief");
+                var first = AddEmployee(db, "first", chief.id);
+                var second = AddEmployee(db, "second", chief.id);
+                var kategory = new Kategory { Name = "Продажи " + mark };
+                var rub = new IndicatorsByPeriodRpt { name = "Отгрузка, руб " + mark, Kategory = kategory };
+                var kg = new IndicatorsByPeriodRpt { name = "Отгрузка, кг " + mark, Kategory = kategory };
+                var month = new DateTime(2026, 2, 23);
+                db.SalesPlans.Add(new SalesPlans { Employee = first, Indicator = rub, month = month, plan = 100.5m });
+                db.SalesPlans.Add(new SalesPlans { Employee = second, Indicator = rub, month = month, plan = 200m });
+                db.SalesPlans.Add(new SalesPlans { Employee = second, Indicator = kg, month = month, plan = 7m });
+                db.SalesPlans.Add(new SalesPlans { Employee = second, Indicator = kg, month = month.AddDays(28), plan = 1000m });
+                db.SaveChanges();
+
+                var plans = (from employee in db.Employees.Where(el => el.parent_id == chief.id)
+                             join plan in db.SalesPlans.ByMonth(month) on employee.id equals plan.employee_id
+                             select new { employee.parent_id, plan.indicator_id, plan.plan })
+                    .GroupBy(el => el.indicator_id)
+                    .Select(el => new { indicator_id = el.Key, childPlan = el.Sum(gr => gr.plan) })
+                    .ToDictionary(el => el.indicator_id, el => el.childPlan);
+
+                Assert.Equal(2, plans.Count);
+                Assert.Equal(300.5m, plans[rub.id]);
+                Assert.Equal(7m, plans[kg.id]);
+            }
+        }
+
+        // Фильтры доступа пользователя (MdxSecurityProvider: filters.Any()) и удаление зарплаты с её штрафами (каскад).
+        [Fact]
+        public void Filters_AreFoundByUserName_AndSalaryDeleteTakesItsFines()
+        {
+            using (var db = DashboardDB.Create())
+            {
+                var user = "user" + mark;
+                Assert.False(db.mdxFilters.ByUserName(user).Any());
+                db.mdxFilters.Add(new MdxFilter { userName = user.ToUpper(), hierarchyId = 10, hierarchyValueId = 1 });
+                var salary = new Salary { Employee = AddEmployee(db, "paid"), month = new DateTime(2026, 2, 23), amount = 50000m };
+                db.Salary.Add(salary);
+                db.SaveChanges();
+                db.SalaryFines.Add(new SalaryFines { salary_id = salary.id, fineName = "Опоздание", fineValue = 500m });
+                db.SaveChanges();
+                Assert.True(db.mdxFilters.ByUserName(user).Any());
+            }
+            using (var db = DashboardDB.Create())
+            {
+                var salary = db.Salary.Single(s => s.Employee.userName == "paid" + mark);
+                db.Salary.Remove(salary);
+                db.SaveChanges();
+                Assert.False(db.SalaryFines.Any(f => f.salary_id == salary.id));
+            }
+        }
+
+        // Документы с долгом контакта (DebitoreReportController.DeliveryWithContacts): процедура по категориям просрочки.
+        [Fact]
+        public void DeliveryDebitReports_ReturnsDocumentsOfChosenDelayCategories()
+        {
+            var byDate = new DateTime(2026, 3, 31);
+            using (var db = DashboardDB.Create())
+            {
+                var contact = new Contact { name = "ООО Ромашка " + mark };
+                db.Contacts.Add(contact);
+                db.SaveChanges();
+                db.Database.ExecuteSqlCommand("UPDATE ent_Contacts SET dayLimit = 5, limitSum = 1000 WHERE id_contact = @id", new MySqlParameter("id", contact.id));
+                foreach (var document in new[] { Tuple.Create("в срок", 3, (DateTime?)null), Tuple.Create("10 дней", 15, (DateTime?)null),
+                    Tuple.Create("35 дней", 40, (DateTime?)null), Tuple.Create("оплачен", 15, (DateTime?)byDate.AddDays(-1)) })
+                {
+                    db.Database.ExecuteSqlCommand("INSERT INTO ent_Debitore (`key`, contact_id, `date`, dateCompensation, sumDebt) VALUES (@key, @contact, @date, @paid, 100)",
+                        new MySqlParameter("key", document.Item1), new MySqlParameter("contact", contact.id),
+                        new MySqlParameter("date", byDate.AddDays(-document.Item2)), new MySqlParameter("paid", (object)document.Item3 ?? DBNull.Value));
+                }
+
+                var rows = db.Database.SqlQuery<DeliveryWithContact>("CALL dsh_DeliveryDebitReports(@byDate, @categories, @contact_id)",
+                    new MySqlParameter("@byDate", byDate), new MySqlParameter("@categories", "1,3"), new MySqlParameter("@contact_id", contact.id)).ToArray();
+
+                Assert.Equal(new[] { "10 дней", "в срок" }, rows.Select(r => r.key));
+                Assert.Equal(new[] { DelayCategory.for8to14Days, DelayCategory.InTime }, rows.Select(r => r.category).ToArray());
+                Assert.Equal(new[] { 10, -2 }, rows.Select(r => r.realDebtDays));
+                Assert.All(rows, r => Assert.Equal(1000m, r.LimitSum));
+            }
+        }
+
+        // Пользовательские настройки (W20): тексты запросов из Resources.resx и дописанные к ним условия.
+        [Fact]
+        public void UserSettings_AreSavedUpdatedAndSharedByGuid()
+        {
+            var repository = new DashboardAdoNetUserSettingRepository();
+            var userName = "settings" + mark;
+            Assert.Null(repository.GetUserByName(userName));
+            var user = repository.CreateNewUser(userName);
+            Assert.Equal(user.id, repository.GetUserByName(userName).id);
+
+            repository.InsertNewUserSettingValue(userName, 1, 11, "01.03.2026-31.03.2026");
+            repository.InsertNewUserSettingValue(userName, 2, 11, "другая группа");
+            repository.UpdateUserSettingValue(userName, 1, 11, "01.04.2026-30.04.2026");
+            var link = Guid.NewGuid();
+            repository.InsertNewUserSettingValue(userName, 1, 11, "ссылка", link);
+
+            var own = repository.GetUserSettingsValues(user.id, new[] { 10, 11 }, null, 1).ToArray();
+            Assert.Equal(new[] { "01.04.2026-30.04.2026" }, own.Select(v => v.SettingValue));
+            var shared = repository.GetUserSettingsValues(0, new[] { 11 }, link).Single();
+            Assert.Equal("ссылка", shared.SettingValue);
+            Assert.Equal(link, shared.guid);
+
+            Assert.Equal(new[] { 10, 11 }, repository.GetUserSettings(new[] { 10, 11, 999 }).OrderBy(i => i));
+            Assert.True(repository.MissingUserSettingsExist(new[] { 10, 999 }));
+            Assert.False(repository.MissingUserSettingsExist(new[] { 10, 11 }));
+            Assert.Equal("ReportByPeriod", repository.GetUserSettingsGroup(2).Name);
+        }
+
+        // Справочник контактов для отчёта (SharedReportController.GetContacts): процедура отдаёт windows-1251, поток - UTF-8.
+        [Fact]
+        public void StoredToStream_WritesContactsAsUtf8()
+        {
+            using (var db = DashboardDB.Create())
+            {
+                db.Contacts.Add(new Contact { name = "Пекарня " + mark });
+                db.SaveChanges();
+            }
+            var stream = new MemoryStream();
+            var length = new DataProvider().StoredToStream(stream, "[rpt_GetContacts]", false);
+
+            var text = Encoding.UTF8.GetString(stream.ToArray());
+            Assert.Equal(stream.Length, length);
+            Assert.Contains("\"name\": \"Пекарня " + mark + "\"", text);
+        }
+    }
+}
