@@ -145,7 +145,8 @@ namespace Dashboard.Tests.Db
                 db.SaveChanges();
                 Assert.True(db.mdxFilters.ByUserName(user).Any());
             }
-            using (var db = DashboardDB.Create())
+            // Конструктор по имени строки подключения, как в AccessRightsController
+            using (var db = new DashboardDB())
             {
                 var salary = db.Salary.Single(s => s.Employee.userName == "paid" + mark);
                 db.Salary.Remove(salary);
