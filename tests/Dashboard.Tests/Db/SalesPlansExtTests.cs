@@ -4,7 +4,7 @@ using Dashboard.DB.Models.ModelExt;
 using SystemExt;
 using Xunit;
 
-namespace Dashboard.Tests.DB
+namespace Dashboard.Tests.Db
 {
     public class SalesPlansExtTests
     {
