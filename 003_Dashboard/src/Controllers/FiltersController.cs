@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using System.Data.SqlClient;
+using MySqlConnector;
 using System.Globalization;
 using System.Linq;
 using System.Web;
@@ -86,8 +86,8 @@ namespace Dashboard.Controllers
                     String groupLocal = group;
                     // Ids are formatted with the invariant culture, so they compare the same way
                     // as the string ids in Pair and SearchModel.
-                    return db.Database.SqlQuery<GroupElement>("dsh_GetGroupItems @Group",
-                                                              new SqlParameter("Group", groupLocal)).Select(
+                    return db.Database.SqlQuery<GroupElement>("CALL dsh_GetGroupItems(@Group)",
+                                                              new MySqlParameter("Group", groupLocal)).Select(
                                                                   e =>
                                                                   new Pair(
                                                                       e.id.ToString(
@@ -103,7 +103,7 @@ namespace Dashboard.Controllers
 
         private String GetGroupValuesFromDb(DateTime begin, DateTime end)
         {
-            return JsonConvert.SerializeObject(db.Database.SqlQuery<String>("dsh_GetGroupsByPeriod @strDate, @end",
+            return JsonConvert.SerializeObject(db.Database.SqlQuery<String>("CALL dsh_GetGroupsByPeriod(@strDate, @end)",
                                                                             db.GetSqlDateParametr("@strDate",
                                                                                                   begin),
                                                                             db.GetSqlDateParametr("@end", end)));

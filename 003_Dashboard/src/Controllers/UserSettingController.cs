@@ -1,4 +1,3 @@
-using System.Data.SqlClient;
 using Dashboard.BusinessLogic;
 using Dashboard.DAL;
 using Dashboard.DB;

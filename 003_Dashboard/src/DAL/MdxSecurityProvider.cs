@@ -85,7 +85,7 @@ namespace Dashboard.DAL
 
         public IQueryable<MdxHierarchyValueView> GetMdxSecuriryValueByHierarchyId(DashboardDB db, int hierarchyId)
         {
-            var result = db.Database.SqlQuery<MdxHierarchyValueView>("dsh_GetMdxFilters @hierarchyId", new System.Data.SqlClient.SqlParameter("hierarchyId", hierarchyId));
+            var result = db.Database.SqlQuery<MdxHierarchyValueView>("CALL dsh_GetMdxFilters(@hierarchyId)", new MySqlConnector.MySqlParameter("hierarchyId", hierarchyId));
             return result.AsQueryable();
         }
 

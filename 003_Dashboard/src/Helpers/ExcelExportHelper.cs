@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Configuration;
-using System.Data.SqlClient;
+using MySqlConnector;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -219,16 +219,16 @@ namespace Dashboard.Helpers
         /// </summary>
         private static void ExcelWorkBookFromSQL(SubGroupParameter data, string reportTitle, string sqlCommand, List<string> allCaptions, string fileFullPath)
         {
-            using (SqlConnection conn = new SqlConnection(
+            using (MySqlConnection conn = new MySqlConnection(
                 ConfigurationManager.ConnectionStrings["ConnectionString"].ConnectionString))
             {
-                SqlCommand command = new SqlCommand();
+                MySqlCommand command = new MySqlCommand();
                 command.CommandType = System.Data.CommandType.Text;
                 command.CommandText = sqlCommand;
                 command.CommandTimeout = 1200000;
                 command.Connection = conn;
                 conn.Open();
-                SqlDataReader dataReader = command.ExecuteReader();
+                MySqlDataReader dataReader = command.ExecuteReader();
 
                 var file = ResourceManager.CopyResourceToFile(
                       "Exports.Excel.BaseExcelWorkbook.xlsx", fileFullPath);

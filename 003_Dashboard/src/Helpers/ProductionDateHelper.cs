@@ -2,7 +2,7 @@ using ServicesExt;
 using System;
 using System.Collections.Generic;
 using System.Configuration;
-using System.Data.SqlClient;
+using MySqlConnector;
 using System.Linq;
 using NLog;
 
@@ -28,7 +28,7 @@ namespace Dashboard.Helpers
     /// </summary>
     public class ProductionDateHelper
     {
-        private SqlConnection _connectionDashboard;
+        private MySqlConnection _connectionDashboard;
         private Logger _logger;
 
         private readonly string _getProductionMonthsByYearQuery = "SELECT [date],monthNumberProd,weekNumberProd FROM ProductionDates WHERE yearProd= @YearProd";
@@ -40,7 +40,7 @@ namespace Dashboard.Helpers
         /// </summary>
         public ProductionDateHelper(string connectionStringName, Logger logger)
         {
-            _connectionDashboard = new SqlConnection(ConfigurationManager.ConnectionStrings[connectionStringName].ConnectionString);
+            _connectionDashboard = new MySqlConnection(ConfigurationManager.ConnectionStrings[connectionStringName].ConnectionString);
             _logger = logger;
         }
 
@@ -54,7 +54,7 @@ namespace Dashboard.Helpers
             var dataTemp = new List<Tuple<int, DateTime>>();
             var data = new List<ProductionDateName>();
 
-            SqlCommand command = new SqlCommand(_getProductionWeeksByYearQuery, _connectionDashboard);
+            MySqlCommand command = new MySqlCommand(_getProductionWeeksByYearQuery, _connectionDashboard);
             command.Parameters.AddWithValue("@YearProd", year);
 
             try
@@ -105,7 +105,7 @@ namespace Dashboard.Helpers
             var dataTemp = new List<Tuple<DateTime, int, int>>();
             var data = new List<ProductionDateName>();
 
-            SqlCommand command = new SqlCommand(_getProductionMonthsByYearQuery, _connectionDashboard);
+            MySqlCommand command = new MySqlCommand(_getProductionMonthsByYearQuery, _connectionDashboard);
             command.Parameters.AddWithValue("@YearProd", year);
 
             try

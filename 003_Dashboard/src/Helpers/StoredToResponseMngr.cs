@@ -1,4 +1,4 @@
-using System.Data.SqlClient;
+using MySqlConnector;
 using System.Web;
 using ServicesExt;
 using NLog;
@@ -7,12 +7,12 @@ namespace Dashboard.Helpers
 {
     public class StoredToResponseMngr
     {
-        public static void StoredToJsResponse(string procedure, params SqlParameter[] sqlParams)
+        public static void StoredToJsResponse(string procedure, params MySqlParameter[] sqlParams)
         {
             StoredJsonToResponse(HttpContext.Current.Response, procedure, "application/javascript", true, sqlParams);
         }
 
-        public static void StoredJsonToResponse(HttpResponse response, string storedProcedure, string contentType, bool showPreambule, params SqlParameter[] sqlParams)
+        public static void StoredJsonToResponse(HttpResponse response, string storedProcedure, string contentType, bool showPreambule, params MySqlParameter[] sqlParams)
         {
             // Clearing first discards anything already buffered so only the procedure output is
             // sent.

@@ -9,7 +9,7 @@ using Microsoft.AspNet.Identity;
 using Microsoft.Owin;
 using System;
 using System.Collections.Generic;
-using System.Data.SqlClient;
+using MySqlConnector;
 using System.Linq;
 using System.Web.Mvc;
 using System.Data.Entity;
@@ -129,8 +129,8 @@ namespace Dashboard.Controllers.Reports
 
                 // The stored procedure runs once; sorting and filtering afterwards act on its
                 // materialised rows in memory, not in SQL.
-                var contactRowsDB = ((DbContext) db).Database.SqlQuery<ContactGridRow>("dsh_ContactsDebitReports @byDate, @categories = @categories",
-                        new object[] { DataContextExt.GetSqlDateParametr("@byDate", now), new SqlParameter("@categories", categories) })
+                var contactRowsDB = ((DbContext) db).Database.SqlQuery<ContactGridRow>("CALL dsh_ContactsDebitReports(@byDate, @categories)",
+                        new object[] { DataContextExt.GetSqlDateParametr("@byDate", now), new MySqlParameter("@categories", categories) })
                         .AsQueryable();
                 contactRowsDB = ApplySortAndFilter(sort, filter, contactRowsDB);
 
@@ -177,10 +177,10 @@ namespace Dashboard.Controllers.Reports
         public static IQueryable<DeliveryWithContact> DeliveryWithContacts(DashboardDB dc, DateTime byDate, int contactID, string categories)
         {
 
-            var query = from i in dc.Database.SqlQuery<DeliveryWithContact>("dsh_DeliveryDebitReports @byDate, @categories, @contact_id",
+            var query = from i in dc.Database.SqlQuery<DeliveryWithContact>("CALL dsh_DeliveryDebitReports(@byDate, @categories, @contact_id)",
                      DataContextExt.GetSqlDateParametr("@byDate", byDate),
-                     new SqlParameter("@categories", categories),
-                     new SqlParameter("@contact_id", contactID)).AsQueryable()
+                     new MySqlParameter("@categories", categories),
+                     new MySqlParameter("@contact_id", contactID)).AsQueryable()
                         select i;
             return query;
         }

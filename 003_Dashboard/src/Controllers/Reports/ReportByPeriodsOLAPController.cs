@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data.Entity.Spatial;
-using System.Data.SqlClient;
+using MySqlConnector;
 using System.Linq;
 using System.Web.Mvc;
 using System.Web.Script.Serialization;
@@ -124,7 +124,7 @@ namespace Dashboard.Controllers.Reports
 
                     message = "Задание на выгрузку в Excel принято. Дождитесь уведомление об окончании операции.";
                 }
-                catch (SqlException exp)
+                catch (MySqlException exp)
                 {
                     logger.Error(string.Format("Ошибка выполнения SQL-запроса в ReportByPeriodsOLAPController/ExportExcel ({0}). Ошибка: {1}", data, exp));
                     error = "Ошибка формирования Excel документа. Обратитесь к администратору.";

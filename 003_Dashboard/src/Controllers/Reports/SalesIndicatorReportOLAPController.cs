@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using System.Data.SqlClient;
+using MySqlConnector;
 using System.Linq;
 using System.Web.Mvc;
 using System.Web.Script.Serialization;
@@ -55,7 +55,7 @@ namespace Dashboard.Controllers.Reports
                                                                userName,
                                                                "Показатели продаж");
                 }
-                catch (SqlException exp)
+                catch (MySqlException exp)
                 {
                     logger.Error(string.Format("Ошибка выполнения SQL-запроса в SalesIndicatorReportOLAPController/ExportExcel ({0}). Ошибка: {1}", data, exp));
                     error = "Ошибка формирования Excel документа. Обратитесь к администратору.";

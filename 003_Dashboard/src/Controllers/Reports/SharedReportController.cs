@@ -1,5 +1,5 @@
 using System;
-using System.Data.SqlClient;
+using MySqlConnector;
 using System.Web.Services;
 using Core.Web;
 using Core.Web.Helpers;
@@ -29,7 +29,7 @@ namespace Dashboard.Controllers.Reports
             {
                 // The stored procedure's result is written straight to the response, so nothing is
                 // returned from this method.
-                StoredToResponseMngr.StoredToJsResponse("[rpt_GetNomenclature]", new SqlParameter[0]);
+                StoredToResponseMngr.StoredToJsResponse("[rpt_GetNomenclature]", new MySqlParameter[0]);
             }
             catch (Exception e)
             {
@@ -47,7 +47,7 @@ namespace Dashboard.Controllers.Reports
         {
             try
             {
-                StoredToResponseMngr.StoredToJsResponse("[rpt_GetContacts]", new SqlParameter[0]);
+                StoredToResponseMngr.StoredToJsResponse("[rpt_GetContacts]", new MySqlParameter[0]);
             }
             catch (Exception e)
             {

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Web;
-using System.Data.SqlClient;
+using MySqlConnector;
 using System.Configuration;
 using Dashboard.DB.Models.Reports;
 using SystemExt;
@@ -64,9 +64,9 @@ namespace Dashboard.Helpers.Debitore
             }
             string jsonString = null;
 
-            using (SqlConnection connection = new SqlConnection(Configuration.DashboardConnection))
+            using (MySqlConnection connection = new MySqlConnection(Configuration.DashboardConnection))
             {
-                using (SqlCommand command = new SqlCommand(SqlQuery, connection))
+                using (MySqlCommand command = new MySqlCommand(SqlQuery, connection))
                 {
                     connection.Open();
                     using (var reader = command.ExecuteReader())
