@@ -82,9 +82,8 @@ http {
         location / {
             fastcgi_read_timeout 300s;
             fastcgi_pass 127.0.0.1:$fcgi_port;
-            include /etc/nginx/fastcgi_params;
-            fastcgi_param PATH_INFO "";
-            fastcgi_param SCRIPT_FILENAME \$document_root\$fastcgi_script_name;
+            # fastcgi_params с SCRIPT_FILENAME: без него fastcgi-mono-server4 отвечает 400 (path is null).
+            include /etc/nginx/fastcgi.conf;
         }
     }
 }
