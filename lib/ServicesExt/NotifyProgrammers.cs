@@ -1,10 +1,12 @@
+using System.Configuration;
+using System.Net.Configuration;
 using System.Net.Mail;
 
 namespace ServicesExt
 {
     /// <summary>
     /// Письмо программистам. Отправляется через SmtpClient по настройкам system.net/mailSettings файла конфигурации
-    /// (там же адрес отправителя).
+    /// (там же адрес отправителя); способ доставки и папка писем берутся оттуда явно, так как SmtpClient в Mono их не читает.
     /// </summary>
     public class NotifyProgrammers
     {
@@ -36,6 +38,12 @@ namespace ServicesExt
             using (var message = new MailMessage { Subject = Caption, Body = Message, IsBodyHtml = true })
             using (var client = new SmtpClient())
             {
+                var smtp = (SmtpSection)ConfigurationManager.GetSection("system.net/mailSettings/smtp");
+                if (smtp != null)
+                {
+                    client.DeliveryMethod = smtp.DeliveryMethod;
+                    client.PickupDirectoryLocation = smtp.SpecifiedPickupDirectory.PickupDirectoryLocation;
+                }
                 message.To.Add(_mailTo.Replace(';', ','));
                 client.Send(message);
             }
