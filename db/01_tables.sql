@@ -278,6 +278,8 @@ CREATE TABLE `ent_Contacts` (
     `binaryGuid` LONGBLOB NULL,
     `dayLimit` INT NOT NULL DEFAULT 0,
     `limitSum` DECIMAL(18,2) NOT NULL DEFAULT 0,
+    `category_id` INT NULL,
+    `group_id` INT NULL,
     PRIMARY KEY (`id_contact`)
 );
 
@@ -327,6 +329,8 @@ CREATE TABLE `ent_DeliveryDetails` (
     `amount` DECIMAL(18,3) NOT NULL DEFAULT 0,
     `price` DECIMAL(18,2) NOT NULL DEFAULT 0,
     `count` INT NOT NULL DEFAULT 0,
+    `cost` DECIMAL(18,2) NOT NULL DEFAULT 0,
+    `costPlan` DECIMAL(18,2) NOT NULL DEFAULT 0,
     PRIMARY KEY (`id`)
 );
 
@@ -368,6 +372,7 @@ CREATE TABLE `ent_Goods` (
     `brend_id` INT NULL,
     `kindPacking_id` INT NULL,
     `binaryGuid` LONGBLOB NULL,
+    `goodsType_id` INT NULL,
     PRIMARY KEY (`id_good`),
     FOREIGN KEY (`groupNMK_id`) REFERENCES `ent_GroupNMK` (`id`)
 );
@@ -691,6 +696,7 @@ CREATE TABLE `ent_ReturnGoods` (
     `isDeleted` BOOLEAN NOT NULL DEFAULT 0,
     `date` DATE NOT NULL,
     `sumAll` DECIMAL(18,2) NOT NULL DEFAULT 0,
+    `causeReturn_id` INT NULL,
     PRIMARY KEY (`id`)
 );
 

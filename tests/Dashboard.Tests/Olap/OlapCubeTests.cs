@@ -1,0 +1,160 @@
+using System;
+using System.Configuration;
+using System.Linq;
+using Dashboard.OLAP.DAL;
+using Dashboard.OLAP.DAL.FaceInRoleData;
+using Dashboard.OLAP.Mdx;
+using Dashboard.ValidateCalculation;
+using MySqlConnector;
+using OLAP.Mdx;
+using OLAP.Mdx.MdxElements;
+using ServicesExt;
+using Xunit;
+
+namespace Dashboard.Tests.Olap
+{
+    /// <summary>
+    /// MDX отчётов через MdxExecutor.RunMdx и заменитель Analysis Services над строками фактов в MariaDB
+    /// (db/mariadb.sh start и load). Каждый тест заводит своих контрагентов с уникальной меткой.
+    /// </summary>
+    public class OlapCubeTests
+    {
+        private readonly string mark = Guid.NewGuid().ToString("N").Substring(0, 8);
+
+        public OlapCubeTests()
+        {
+            InjectionHelper.RegisterType<IMdxBuilderFactory, MdxBuilderFactory>();
+            InjectionHelper.RegisterType<IHierarchiesMap, HierrarhiesMapGetter>();
+        }
+
+        private static int Insert(string sql, params object[] values)
+        {
+            using (var connection = new MySqlConnection(ConfigurationManager.ConnectionStrings["ConnectionString"].ConnectionString))
+            {
+                connection.Open();
+                var command = new MySqlCommand(sql + "; SELECT LAST_INSERT_ID()", connection);
+                for (var i = 0; i < values.Length; i++)
+                {
+                    command.Parameters.AddWithValue("@p" + i, values[i]);
+                }
+                return Convert.ToInt32(command.ExecuteScalar());
+            }
+        }
+
+        private int Contact(int employee)
+        {
+            return Insert("INSERT INTO ent_Contacts (name, employe_id) VALUES (@p0, @p1)", "Контрагент " + mark + Guid.NewGuid().ToString("N").Substring(0, 4), employee);
+        }
+
+        /// <summary>
+        /// Отгрузка контрагента: строки (сумма, вес, себестоимость) одного документа.
+        /// </summary>
+        private void Delivery(int contact, DateTime date, params decimal[][] details)
+        {
+            Delivery(contact, date, false, details);
+        }
+
+        private void Delivery(int contact, DateTime date, bool deleted, params decimal[][] details)
+        {
+            var good = Insert("INSERT INTO ent_Goods (name, hst_datetime, isGroup, Price) VALUES (@p0, NOW(), 0, 0)", "Товар " + mark);
+            var delivery = Insert("INSERT INTO ent_Delivery (dateOpen, dateClose, contact_id, `key`, isDeleted, `date`) VALUES (@p0, @p0, @p1, @p2, @p3, @p0)",
+                date, contact, "ОТ-" + mark, deleted);
+            foreach (var d in details)
+            {
+                Insert("INSERT INTO ent_DeliveryDetails (good_id, delivery_id, sumBeforeDiscount, sumAfterDiscount, sumPrice, weight, cost) VALUES (@p0, @p1, @p2, @p2, @p2, @p3, @p4)",
+                    good, delivery, d[0], d[1], d[2]);
+            }
+        }
+
+        // Сверка источника OLAP (006): отгрузки, возвраты и долг на день - суммы строк фактов по контрагентам и ТП.
+        [Fact]
+        public void OlapSource_SumsTheFactRowsOfEachContactOnTheDay()
+        {
+            var day = new DateTime(2025, 3, 5);
+            var employee = Insert("INSERT INTO ent_Employe (name) VALUES (@p0)", "ТП " + mark);
+            var first = Contact(employee);
+            var second = Contact(employee);
+            Delivery(first, day, new[] { 100m, 10m, 80m }, new[] { 50m, 5m, 30m });
+            Delivery(first, day, new[] { 20m, 2m, 15m });
+            Delivery(second, day, new[] { 7m, 1m, 5m });
+            // Другой день и удалённый документ не считаются
+            Delivery(first, day.AddDays(1), new[] { 1000m, 100m, 1m });
+            Delivery(first, day, true, new[] { 1000m, 100m, 1m });
+            Insert("INSERT INTO ent_ReturnGoods (contact_id, `date`, sumAll) VALUES (@p0, @p1, 12.5)", first, day);
+            // Долг на день: не погашенный, погашенный позже и погашенный раньше (не считается)
+            Insert("INSERT INTO ent_Debitore (`key`, contact_id, `date`, dateCompensation, sumDebt) VALUES (@p0, @p1, @p2, NULL, 300)", mark, first, day.AddDays(-10));
+            Insert("INSERT INTO ent_Debitore (`key`, contact_id, `date`, dateCompensation, sumDebt) VALUES (@p0, @p1, @p2, @p3, 60)", mark, second, day.AddDays(-3), day.AddDays(2));
+            Insert("INSERT INTO ent_Debitore (`key`, contact_id, `date`, dateCompensation, sumDebt) VALUES (@p0, @p1, @p2, @p3, 40)", mark, second, day.AddDays(-5), day.AddDays(-1));
+
+            var source = SourceFabric.GetSourceProvider(SourceStrings.OLAP);
+            source.GetValue("Отгрузка факт, руб", day);
+            Func<string, int, decimal> value = (indicator, key) =>
+                source.TransformIndicatorPair(indicator, day, (id, v) => new { id, v }).Where(p => p.id == key).Select(p => p.v).SingleOrDefault();
+
+            Assert.Equal(170m, value("Отгрузка факт, руб", first));
+            Assert.Equal(17m, value("Отгрузка факт, кг", first));
+            Assert.Equal(125m, value("Себестоимость, руб", first));
+            Assert.Equal(2m, value("Количество отгрузок, шт", first));
+            Assert.Equal(1m, value("Количество сработавших точек, шт", first));
+            Assert.Equal(7m, value("Отгрузка факт, руб", second));
+            Assert.Equal(12.5m, value("Возвраты, руб", first));
+            Assert.Equal(360m, value("Задолженность, руб", employee));
+        }
+
+        // Главная страница (004 FaceData): по дням - сумма, средняя отгрузка (вычисляемая мера delKg) и число отгрузок контрагента.
+        [Fact]
+        public void FaceSaleIndicators_GiveTheAverageDeliveryOfTheFilteredContactPerDay()
+        {
+            var day = new DateTime(2025, 6, 11);
+            var contact = Contact(Insert("INSERT INTO ent_Employe (name) VALUES (@p0)", "ТП " + mark));
+            var other = Contact(0);
+            Delivery(contact, day, new[] { 100m, 10m, 80m }, new[] { 50m, 5m, 30m });
+            Delivery(contact, day, new[] { 30m, 3m, 20m });
+            Delivery(other, day, new[] { 1000m, 100m, 800m });
+            string name;
+            using (var connection = new MySqlConnection(ConfigurationManager.ConnectionStrings["ConnectionString"].ConnectionString))
+            {
+                connection.Open();
+                var command = new MySqlCommand("SELECT name FROM ent_Contacts WHERE id_contact = @id", connection);
+                command.Parameters.AddWithValue("@id", contact);
+                name = (string)command.ExecuteScalar();
+            }
+            var filters = new System.Collections.Generic.Dictionary<string, System.Collections.Generic.IEnumerable<string>> { { "Contact_name", new[] { name } } };
+
+            var json = new FaceData(new ProdutionMonthAccounting(null, day), filters, 1).GetFaceData();
+
+            Assert.StartsWith("[{\"reportDaysDataProduction\":[", json);
+            Assert.Contains("{\"period\":\"2025.06.11\",\"delRub\":\"180.00\",\"delKg\":\"90.00\",\"delCount\":\"2.00\"}", json);
+            Assert.Contains("{\"period\":\"2025.06.12\",\"delRub\":\"0.00\",\"delKg\":\"0.00\",\"delCount\":\"0.00\"}", json);
+            Assert.Contains("{\"period\":\"2024.06.11\",", json);
+        }
+
+        // Член без строк фактов: пустая ячейка (null), а NON EMPTY убирает его строку.
+        [Fact]
+        public void MemberWithoutFactRows_IsAnEmptyCellAndNonEmptyDropsIt()
+        {
+            var day = new DateTime(2025, 9, 17);
+            var sold = Contact(0);
+            var idle = Contact(0);
+            Delivery(sold, day, new[] { 40m, 4m, 30m });
+            var contacts = new MdxHierarchy("[Ent Contacts].[Contact - Id]");
+            var builder = new MdxBuilderFactory().Create().Cube("Dashboard")
+                .Columns(new TypedMdxElement("SumPrice"))
+                .Rows(new TypedMdxElement(contacts.Value(sold.ToString()), contacts.Value(idle.ToString())))
+                .Where(new[] { MdxHelper.GetDatesDateRange(day, day) });
+            var olap = ConfigurationManager.ConnectionStrings["olap"].ConnectionString;
+
+            var cs = MdxExecutor.RunMdx(builder.Build(), olap);
+
+            Assert.Equal(new[] { sold.ToString(), idle.ToString() }, new[] { 0, 1 }.Select(i => cs.Axes[1].Set.Tuples[i].Members[0].Caption));
+            Assert.Equal(40m, cs.ToNullableDecimal(0, 0));
+            Assert.Null(cs.ToNullableDecimal(1, 0));
+
+            builder.Rows(new MdxNonEmpty(new TypedMdxElement(contacts.Value(sold.ToString()), contacts.Value(idle.ToString()))));
+            cs = MdxExecutor.RunMdx(builder.Build(), olap);
+
+            Assert.Equal(1, cs.Axes[1].Set.Tuples.Count);
+            Assert.Equal(sold.ToString(), cs.Axes[1].Set.Tuples[0].Members[0].Caption);
+        }
+    }
+}
