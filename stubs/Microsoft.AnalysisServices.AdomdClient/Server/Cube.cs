@@ -32,7 +32,7 @@ namespace Microsoft.AnalysisServices.AdomdClient.Server
     }
 
     /// <summary>
-    /// Мера: агрегат (sum, count, distinct) выражения строк группы.
+    /// Мера: агрегат (sum, distinct) выражения строк группы.
     /// </summary>
     internal class MeasureDef
     {

@@ -1,6 +1,6 @@
 // Stand-in for the Analysis Services server: parser of the MDX that lib/OLAP.Mdx (MdxBuilder.cs describes the form)
 // and the project's texts send: WITH MEMBER/SET, SELECT axes with NON EMPTY, FROM, WHERE; sets, tuples, ranges,
-// member paths with keys and functions, function calls, arithmetic and comparisons.
+// member paths with keys and methods, function calls, arithmetic.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -61,7 +61,7 @@ namespace Microsoft.AnalysisServices.AdomdClient.Server
     }
 
     /// <summary>
-    /// Двуместная операция: + - * / : (диапазон), сравнения, AND, OR.
+    /// Двуместная операция: + - * / и : (диапазон).
     /// </summary>
     internal class BinaryNode : Node
     {
@@ -71,7 +71,7 @@ namespace Microsoft.AnalysisServices.AdomdClient.Server
     }
 
     /// <summary>
-    /// Унарный минус или NOT.
+    /// Унарный минус.
     /// </summary>
     internal class UnaryNode : Node
     {
@@ -191,10 +191,8 @@ namespace Microsoft.AnalysisServices.AdomdClient.Server
                 }
                 else
                 {
-                    var two = i + 1 < text.Length ? text.Substring(i, 2) : "";
-                    var op = two == "<=" || two == ">=" || two == "<>" ? two : c.ToString();
-                    Add('o', op);
-                    i += op.Length;
+                    Add('o', c.ToString());
+                    i++;
                 }
             }
             Add('e', "");
@@ -288,43 +286,6 @@ namespace Microsoft.AnalysisServices.AdomdClient.Server
         }
 
         private Node Expression()
-        {
-            var left = AndExpression();
-            while (Accept("OR"))
-            {
-                left = new BinaryNode { Op = "OR", Left = left, Right = AndExpression() };
-            }
-            return left;
-        }
-
-        private Node AndExpression()
-        {
-            var left = Comparison();
-            while (Accept("AND"))
-            {
-                left = new BinaryNode { Op = "AND", Left = left, Right = Comparison() };
-            }
-            return left;
-        }
-
-        private Node Comparison()
-        {
-            if (Accept("NOT"))
-            {
-                return new UnaryNode { Op = "NOT", Operand = Comparison() };
-            }
-            var left = Additive();
-            foreach (var op in new[] { "=", "<>", "<", ">", "<=", ">=" })
-            {
-                if (Accept(op))
-                {
-                    return new BinaryNode { Op = op, Left = left, Right = Additive() };
-                }
-            }
-            return left;
-        }
-
-        private Node Additive()
         {
             var left = Multiplicative();
             while (IsOp("+") || IsOp("-"))

@@ -2,8 +2,8 @@
 // its coordinates (slicer, column tuple, row tuple): a measure aggregates the fact rows that match every coordinate
 // of a hierarchy its group has (others are ignored), a calculated measure evaluates its expression there.
 // Supported: members by key, ranges, Children, Members, CurrentMember, Lag, Parent, tuples, sets and crossjoins,
-// NON EMPTY, NonEmpty, WHERE, WITH MEMBER/SET, arithmetic, comparisons, IIf, IsEmpty, Sum, Avg, Count, Divide,
-// Round, TopCount, Order, Generate, PeriodsToDate, Filter.
+// NON EMPTY, NonEmpty, WHERE, WITH MEMBER/SET, arithmetic, IIf, IsEmpty, Sum, Avg, Count, Divide, Round,
+// TopCount, Order, Generate, PeriodsToDate, Properties("KEY").
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -261,11 +261,7 @@ namespace Microsoft.AnalysisServices.AdomdClient.Server
                 return distinct == 0 ? null : (object)distinct;
             }
             var values = rows.Select(r => r.Values[index]).Where(v => v != null).Cast<double>().ToList();
-            if (values.Count == 0)
-            {
-                return null;
-            }
-            return measure.Aggregate == "count" ? (object)values.Count : values.Sum();
+            return values.Count == 0 ? null : (object)values.Sum();
         }
 
         /// <summary>
@@ -410,7 +406,6 @@ namespace Microsoft.AnalysisServices.AdomdClient.Server
             var unary = node as UnaryNode;
             if (unary != null)
             {
-                if (unary.Op == "NOT") return !Truth(unary.Operand, context);
                 return -Number(unary.Operand, context);
             }
             var binary = (BinaryNode)node;
@@ -418,10 +413,6 @@ namespace Microsoft.AnalysisServices.AdomdClient.Server
             {
                 case ":":
                     return Range(AsMember(Eval(binary.Left, context)), AsMember(Eval(binary.Right, context)));
-                case "AND":
-                    return Truth(binary.Left, context) && Truth(binary.Right, context);
-                case "OR":
-                    return Truth(binary.Left, context) || Truth(binary.Right, context);
             }
             var left = Eval(binary.Left, context);
             if (binary.Op == "*" && (left is SetValue || binary.Right is ListNode && ((ListNode)binary.Right).Set))
@@ -435,13 +426,7 @@ namespace Microsoft.AnalysisServices.AdomdClient.Server
                 case "+": return a == null && b == null ? null : (object)((a ?? 0) + (b ?? 0));
                 case "-": return a == null && b == null ? null : (object)((a ?? 0) - (b ?? 0));
                 case "*": return a * b;
-                case "/": return b == 0 ? null : a / b;
-                case "=": return (a ?? 0) == (b ?? 0);
-                case "<>": return (a ?? 0) != (b ?? 0);
-                case "<": return (a ?? 0) < (b ?? 0);
-                case ">": return (a ?? 0) > (b ?? 0);
-                case "<=": return (a ?? 0) <= (b ?? 0);
-                default: return (a ?? 0) >= (b ?? 0);
+                default: return b == 0 ? null : a / b;
             }
         }
 
@@ -450,7 +435,6 @@ namespace Microsoft.AnalysisServices.AdomdClient.Server
             switch (name)
             {
                 case "SUM":
-                case "AGGREGATE":
                     return Sum(AsSet(Eval(args[0], context)), args.Count > 1 ? args[1] : null, context);
                 case "AVG":
                     var values = Values(AsSet(Eval(args[0], context)), args.Count > 1 ? args[1] : null, context).Where(v => v != null).ToList();
@@ -475,8 +459,6 @@ namespace Microsoft.AnalysisServices.AdomdClient.Server
                     return new SetValue(set.Tuples.Where(t => measures == null
                         ? Exists(context.With(t))
                         : measures.Any(m => CellValue(context.With(t).With(m)) != null)).ToList());
-                case "FILTER":
-                    return new SetValue(AsSet(Eval(args[0], context)).Tuples.Where(t => Truth(args[1], context.With(t))).ToList());
                 case "TOPCOUNT":
                     var top = AsSet(Eval(args[0], context)).Tuples;
                     if (args.Count > 2)
@@ -497,8 +479,6 @@ namespace Microsoft.AnalysisServices.AdomdClient.Server
                         generated.AddRange(AsSet(Eval(args[1], context.With(tuple))).Tuples.Where(t => seen.Add(string.Join("|", t.Select(m => m.Id)))));
                     }
                     return new SetValue(generated);
-                case "CROSSJOIN":
-                    return args.Select(a => AsSet(Eval(a, context))).Aggregate(Crossjoin);
                 case "PERIODSTODATE":
                     var level = Eval(args[0], context);
                     var levelName = level is Level ? ((Level)level).Name : ((Hierarchy)level).DateLevel;
@@ -528,7 +508,7 @@ namespace Microsoft.AnalysisServices.AdomdClient.Server
         }
 
         /// <summary>
-        /// Выражение - мера с агрегатом sum или count (возможно, со знаком минус или через вычисляемую меру-синоним):
+        /// Выражение - мера с агрегатом sum (возможно, со знаком минус или через вычисляемую меру-синоним):
         /// её сумма по множеству - агрегат по строкам всех его членов сразу.
         /// </summary>
         private bool AdditiveMeasure(Node expression, Context context, out MeasureDef measure, out int sign)
@@ -553,7 +533,7 @@ namespace Microsoft.AnalysisServices.AdomdClient.Server
             {
                 return AdditiveMeasure(calculation, context, out measure, out sign);
             }
-            return _cube.Def.Measures.TryGetValue(name, out measure) && measure.Aggregate != "distinct";
+            return _cube.Def.Measures.TryGetValue(name, out measure) && measure.Aggregate == "sum";
         }
 
         private IEnumerable<double?> Values(SetValue set, Node expression, Context context)
@@ -632,10 +612,8 @@ namespace Microsoft.AnalysisServices.AdomdClient.Server
                 switch (name)
                 {
                     case "CURRENTMEMBER": return context.Current(hierarchy);
-                    case "DEFAULTMEMBER": return hierarchy.All;
                     case "CHILDREN": return SetValue.Of(hierarchy.Members);
-                    case "MEMBERS":
-                    case "ALLMEMBERS": return SetValue.Of(new[] { hierarchy.All }.Concat(hierarchy.Members));
+                    case "MEMBERS": return SetValue.Of(new[] { hierarchy.All }.Concat(hierarchy.Members));
                 }
             }
             var level = target as Level;
@@ -654,13 +632,8 @@ namespace Microsoft.AnalysisServices.AdomdClient.Server
                 switch (name)
                 {
                     case "LAG": return member.Lag((int)Number(segment.Args[0], context).Value);
-                    case "LEAD": return member.Lag(-(int)Number(segment.Args[0], context).Value);
-                    case "PREVMEMBER": return member.Lag(1);
-                    case "NEXTMEMBER": return member.Lag(-1);
                     case "PARENT": return member.Parent();
                     case "CHILDREN": return SetValue.Of(member.Children());
-                    case "NAME":
-                    case "CAPTION": return member.Caption;
                     case "PROPERTIES":
                         return Eval(segment.Args[0], context).ToString().ToUpperInvariant() == "KEY" ? member.Key : member.Caption;
                 }
