@@ -1,4 +1,4 @@
--- Базовые строки новой установки. Учётная запись администратора - отдельно (позже).
+-- Базовые строки новой установки. Учётная запись администратора - в 04_admin.sql.
 -- Роли (003 Models/DashboardRoles.cs).
 INSERT INTO `AspNetRoles` (`Id`, `Name`) VALUES
     (UUID(), 'Administrator'),

@@ -2,7 +2,8 @@
 # Веб-приложение на этой машине: MariaDB с db/, fastcgi-mono-server4 и nginx на 127.0.0.1.
 #   run/web.sh start [app-dir]   собирает проект папки (по умолчанию 003_Dashboard) в её bin/, запускает
 #                                приложение (bin/, Web.config, Views/ этой папки) и печатает URL
-#   run/web.sh stop              останавливает fastcgi-mono-server4 и nginx
+#   run/web.sh stop              останавливает fastcgi-mono-server4, nginx и MariaDB
+# ADMIN_PASSWORD - пароль, который start ставит администратору admin (иначе начальный, admin).
 # WEB_PORT (8080) — порт nginx, WEB_FASTCGI_PORT (WEB_PORT+1) — порт fastcgi-mono-server4,
 # WEB_STATE (/tmp/dashboard-web) — папка pid-файлов, журналов и временных файлов обоих.
 set -euo pipefail
@@ -32,6 +33,9 @@ stop()
 {
     stop_pid "$state/nginx.pid"
     stop_pid "$state/fastcgi.pid"
+    if [ -f "$root/db/mariadb.sh" ]; then
+        bash "$root/db/mariadb.sh" stop
+    fi
 }
 
 start()
@@ -57,6 +61,14 @@ start()
     if [ -f "$root/db/mariadb.sh" ]; then
         bash "$root/db/mariadb.sh" start
         bash "$root/db/mariadb.sh" load
+        # Пароль администратора admin (начальный - admin, db/04_admin.sql) - из ADMIN_PASSWORD, если он задан.
+        if [ -n "${ADMIN_PASSWORD:-}" ]; then
+            local hash
+            hash="$(csharp -r:"$app/bin/Microsoft.AspNet.Identity.dll" \
+                -e 'print(new Microsoft.AspNet.Identity.PasswordHasher().HashPassword(System.Environment.GetEnvironmentVariable("ADMIN_PASSWORD")));')"
+            mariadb -h127.0.0.1 -P"${MARIADB_PORT:-3306}" -udashboard -pdashboard dbo \
+                -e "UPDATE AspNetUsers SET PasswordHash = '$hash' WHERE UserName = 'admin'"
+        fi
     fi
     # --- конец MariaDB ---
 

@@ -1,0 +1,64 @@
+using System;
+using System.Web;
+using System.Web.Mvc;
+using System.Web.Security;
+using Dashboard.Models;
+using Microsoft.AspNet.Identity;
+
+namespace Dashboard.Controllers
+{
+    /// <summary>
+    /// Вход и выход: пользователи и пароли в таблицах AspNet* (ApplicationUserManager), билет входа -
+    /// cookie forms-аутентификации с Id пользователя в UserData.
+    /// </summary>
+    [Authorize]
+    public class AccountController : Controller
+    {
+        /// <summary>
+        /// Страница входа; returnUrl - куда вернуться после входа.
+        /// </summary>
+        [AllowAnonymous]
+        public ActionResult Login(string returnUrl)
+        {
+            ViewBag.ReturnUrl = returnUrl;
+            return View();
+        }
+
+        /// <summary>
+        /// Вход по имени и паролю; неверная пара или пустое поле - та же страница с сообщением.
+        /// </summary>
+        [HttpPost]
+        [AllowAnonymous]
+        public ActionResult Login(LoginViewModel model, string returnUrl)
+        {
+            if (ModelState.IsValid)
+            {
+                var user = UserManagerWrapper.UserManager.Find(model.UserName, model.Password);
+                if (user != null)
+                {
+                    var ticket = new FormsAuthenticationTicket(1, user.UserName, DateTime.Now,
+                        DateTime.Now.Add(FormsAuthentication.Timeout), model.RememberMe, user.Id);
+                    var cookie = new HttpCookie(FormsAuthentication.FormsCookieName, FormsAuthentication.Encrypt(ticket)) { HttpOnly = true };
+                    if (ticket.IsPersistent)
+                    {
+                        cookie.Expires = ticket.Expiration;
+                    }
+                    Response.Cookies.Add(cookie);
+                    return Url.IsLocalUrl(returnUrl) ? (ActionResult)Redirect(returnUrl) : RedirectToAction("Index", "Home");
+                }
+                ModelState.AddModelError("", "Неверное имя пользователя или пароль.");
+            }
+            ViewBag.ReturnUrl = returnUrl;
+            return View(model);
+        }
+
+        /// <summary>
+        /// Выход: билет входа удаляется.
+        /// </summary>
+        public ActionResult LogOff()
+        {
+            FormsAuthentication.SignOut();
+            return RedirectToAction("Login");
+        }
+    }
+}

@@ -1,0 +1,112 @@
+using System;
+using System.Configuration;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Security.Principal;
+using System.Web;
+using System.Web.Mvc;
+using System.Web.Routing;
+using System.Web.Security;
+using Dashboard.Controllers;
+using Dashboard.DB;
+using Dashboard.DB.Models;
+using Dashboard.Models;
+using Xunit;
+
+namespace Dashboard.Tests.Web
+{
+    /// <summary>
+    /// Вход (Account/Login) и начальная страница по роли и правам (Home/Index) с MariaDB, со связями старта приложения.
+    /// </summary>
+    [Collection("System.Web")]
+    public class SignInTests
+    {
+        private readonly string mark = Guid.NewGuid().ToString("N").Substring(0, 8);
+
+        // Mono вне веб-сервера: System.Web строит адреса и читает свои настройки от виртуального пути приложения ("/"
+        // здесь), а запустившись, подменяет чтение конфигурации своим, без App.config тестов: прежнее возвращается.
+        static SignInTests()
+        {
+            var configSystem = typeof(ConfigurationManager).GetField("configSystem", BindingFlags.NonPublic | BindingFlags.Static);
+            var own = configSystem.GetValue(null);
+            AppDomain.CurrentDomain.SetData(".appVPath", "/");
+            AppDomain.CurrentDomain.SetData(".appPath", AppDomain.CurrentDomain.BaseDirectory);
+            FormsAuthentication.Initialize();
+            configSystem.SetValue(null, own);
+        }
+
+        public SignInTests()
+        {
+            MvcApplication.RegisterTypes();
+        }
+
+        // Действие в запросе пользователя user. HttpContext.Current (из него менеджер пользователей и права берут
+        // пользователя) задан только на время действия: с ним Mono читает конфигурацию как у веб-приложения.
+        private static ActionResult Act<T>(T controller, IPrincipal user, Func<T, ActionResult> action) where T : Controller
+        {
+            var context = new HttpContext(new HttpRequest("", "http://127.0.0.1/", ""), new HttpResponse(new StringWriter())) { User = user };
+            controller.ControllerContext = new ControllerContext(new HttpContextWrapper(context), new RouteData(), controller);
+            controller.Url = new UrlHelper(controller.ControllerContext.RequestContext);
+            HttpContext.Current = context;
+            try
+            {
+                return action(controller);
+            }
+            finally
+            {
+                HttpContext.Current = null;
+            }
+        }
+
+        [Fact]
+        public void Login_RightPasswordSetsTicketWithUserId_WrongPasswordShowsMessage()
+        {
+            var anonymous = new GenericPrincipal(new GenericIdentity(""), new string[0]);
+            var user = new ApplicationUser { UserName = mark };
+            Assert.True(ApplicationUserManager.Create().CreateAsync(user, "пароль-1").Result.Succeeded);
+
+            var refused = new AccountController();
+            Assert.IsType<ViewResult>(Act(refused, anonymous, c => c.Login(new LoginViewModel { UserName = mark, Password = "пароль-2" }, "/Home/About")));
+            Assert.Equal("Неверное имя пользователя или пароль.", refused.ModelState[""].Errors[0].ErrorMessage);
+            Assert.Equal(0, refused.Response.Cookies.Count);
+
+            var accepted = new AccountController();
+            var redirect = (RedirectResult)Act(accepted, anonymous, c => c.Login(new LoginViewModel { UserName = mark, Password = "пароль-1" }, "/Home/About"));
+            Assert.Equal("/Home/About", redirect.Url);
+            var ticket = FormsAuthentication.Decrypt(accepted.Response.Cookies[FormsAuthentication.FormsCookieName].Value);
+            Assert.Equal(mark, ticket.Name);
+            Assert.Equal(user.Id, ticket.UserData);
+        }
+
+        [Fact]
+        public void Index_FinancierGoesToBasicMaterial_SectionRightToSection_OthersToSalesSalary()
+        {
+            using (var db = DashboardDB.Create())
+            {
+                var section = db.Modules.Single(el => el.name == "Section").id;
+                db.ModulesRights.Add(new ModulesRight { role = "fin" + mark, module_id = section, right = 4 });
+                db.ModulesRights.Add(new ModulesRight { role = "sec" + mark, module_id = section, right = 4 });
+                db.SaveChanges();
+            }
+
+            Assert.Equal("BasicMaterial", StartPage("fin" + mark, "Financier"));
+            Assert.Equal("Section", StartPage("sec" + mark, "manager"));
+            Assert.Equal("SalesSalary", StartPage("none" + mark, "manager"));
+        }
+
+        private static object StartPage(string userName, string role)
+        {
+            var user = new GenericPrincipal(new GenericIdentity(userName), new[] { role });
+            return ((RedirectToRouteResult)Act(new HomeController(), user, c => c.Index())).RouteValues["controller"];
+        }
+    }
+
+    /// <summary>
+    /// Тесты, запускающие System.Web, идут отдельно от остальных (см. SignInTests).
+    /// </summary>
+    [CollectionDefinition("System.Web", DisableParallelization = true)]
+    public class SystemWebCollection
+    {
+    }
+}
