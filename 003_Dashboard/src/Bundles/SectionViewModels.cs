@@ -10,6 +10,14 @@ namespace Dashboard.Bundles
     public static class SectionViewModels
     {
         /// <summary>
+        /// Явный статический конструктор: без него Mono заполняет поля класса уже при компиляции обращающегося
+        /// к ним метода (инициализатора BundleConfig), раньше, чем готов BundleConfig.viewModelsBundles.
+        /// </summary>
+        static SectionViewModels()
+        {
+        }
+
+        /// <summary>
         /// Shared view-model scripts first, then this page's configuration script last, so it can
         /// rely on everything loaded before it.
         /// </summary>

@@ -10,6 +10,14 @@ namespace Dashboard.Bundles
     public static class SectionViewModelsTest
     {
         /// <summary>
+        /// Явный статический конструктор: без него Mono заполняет поля класса уже при компиляции обращающегося
+        /// к ним метода (инициализатора BundleConfig), раньше, чем готов BundleConfig.viewModelsBundles.
+        /// </summary>
+        static SectionViewModelsTest()
+        {
+        }
+
+        /// <summary>
         /// Same shared view-model scripts as SectionViewModels, but ending with the test provider
         /// configuration instead, under its own key.
         /// </summary>

@@ -1,5 +1,3 @@
-using System;
-using System.Web;
 using System.Web.Mvc;
 using System.Web.Security;
 using Dashboard.Models;
@@ -36,13 +34,11 @@ namespace Dashboard.Controllers
                 var user = UserManagerWrapper.UserManager.Find(model.UserName, model.Password);
                 if (user != null)
                 {
-                    var ticket = new FormsAuthenticationTicket(1, user.UserName, DateTime.Now,
-                        DateTime.Now.Add(FormsAuthentication.Timeout), model.RememberMe, user.Id);
-                    var cookie = new HttpCookie(FormsAuthentication.FormsCookieName, FormsAuthentication.Encrypt(ticket)) { HttpOnly = true };
-                    if (ticket.IsPersistent)
-                    {
-                        cookie.Expires = ticket.Expiration;
-                    }
+                    // Билет по настройкам forms-аутентификации, с Id пользователя в UserData (GetUserId).
+                    var cookie = FormsAuthentication.GetAuthCookie(user.UserName, model.RememberMe);
+                    var ticket = FormsAuthentication.Decrypt(cookie.Value);
+                    cookie.Value = FormsAuthentication.Encrypt(new FormsAuthenticationTicket(ticket.Version, ticket.Name,
+                        ticket.IssueDate, ticket.Expiration, ticket.IsPersistent, user.Id));
                     Response.Cookies.Add(cookie);
                     return Url.IsLocalUrl(returnUrl) ? (ActionResult)Redirect(returnUrl) : RedirectToAction("Index", "Home");
                 }
