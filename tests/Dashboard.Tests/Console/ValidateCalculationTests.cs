@@ -74,6 +74,9 @@ namespace Dashboard.Tests.Console
             Query("INSERT INTO rep_SumWeightByDay (contact_id, period, sum, planSum, weight, delCount, count) VALUES " +
                   "(@first, @period, 1000.50, 800, 120.5, 2, 1), (@second, @period, 500, 400, 50, 1, 1)",
                 period, new MySqlParameter("@first", first), new MySqlParameter("@second", second));
+            Query("INSERT INTO ent_Delivery (dateOpen, dateClose, contact_id, date) VALUES (@period, @period, @first, @period); " +
+                  "INSERT INTO ent_DeliveryDetails (good_id, delivery_id, sumBeforeDiscount, sumAfterDiscount, sumPrice, weight) VALUES (1, LAST_INSERT_ID(), 0, 0, 900, 100)",
+                period, new MySqlParameter("@first", first));
             Directory.CreateDirectory(MailFolder);
             var mailsBefore = Directory.GetFiles(MailFolder);
 
@@ -87,14 +90,20 @@ namespace Dashboard.Tests.Console
             Assert.Equal(1500.50m, totals["Отчет 1С|Отгрузка факт, руб"]);
             Assert.Equal(170.50m, totals["Отчет 1С|Отгрузка факт, кг"]);
             Assert.Equal(2m, totals["Отчет 1С|Количество сработавших точек, шт"]);
-            var byContacts = Query("SELECT contact_id, value FROM tst_CalculateDataByContacts WHERE period = @period AND indicator_id = 2 AND source_id = 1", period)
-                .ToDictionary(r => (int)r[0], r => (decimal)r[1]);
-            Assert.Equal(1000.50m, byContacts[first]);
-            Assert.Equal(500m, byContacts[second]);
+            Assert.Equal(900m, totals["OLAP|Отгрузка факт, руб"]);
+            Assert.Equal(100m, totals["OLAP|Отгрузка факт, кг"]);
+            Assert.Equal(1m, totals["OLAP|Количество сработавших точек, шт"]);
+            var byContacts = Query("SELECT source_id, contact_id, value FROM tst_CalculateDataByContacts WHERE period = @period AND indicator_id = 2", period)
+                .ToDictionary(r => r[0] + "|" + r[1], r => (decimal)r[2]);
+            Assert.Equal(1000.50m, byContacts["1|" + first]);
+            Assert.Equal(500m, byContacts["1|" + second]);
+            Assert.Equal(900m, byContacts["2|" + first]);
 
             var mail = Directory.GetFiles(MailFolder).Except(mailsBefore).Single();
             var body = Encoding.UTF8.GetString(Convert.FromBase64String(File.ReadAllText(mail).Split(new[] { "\r\n\r\n" }, 2, StringSplitOptions.None)[1]));
             Assert.Contains("<th style='padding: 4px; word-wrap: break-word;'>Отклонение OLAP</th>", body);
+            Assert.Contains(string.Format("Отгрузка факт, руб</td><td align='right' style='padding: 4px'>{0}</td>", 1500.50m), body);
+            Assert.Contains(string.Format("<td align='right' style='padding: 4px'>{0}</td></tr>", 600.50m), body);
         }
 
         // Дата, которую не разобрать: ошибка в журнале, проверки нет.
