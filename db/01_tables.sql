@@ -700,7 +700,7 @@ CREATE TABLE `ent_ReturnGoods` (
     PRIMARY KEY (`id`)
 );
 
--- Документы, загруженные для куба (ent_type = 2 - отгрузка).
+-- Документы, загруженные для куба (ent_type = 2 - возврат).
 CREATE TABLE `olap_Delivery` (
     `id` INT NOT NULL AUTO_INCREMENT,
     `contact_id` INT NULL,
