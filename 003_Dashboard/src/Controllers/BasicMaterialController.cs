@@ -4,6 +4,7 @@ using System.Web.Mvc;
 using Dashboard.DB.Models;
 using Dashboard.DB.Models.ModelExt;
 using Core.Web;
+using BasicMaterialPrices = Dashboard.DB.Models.BasicMaterialPrice;
 
 namespace Dashboard.Controllers
 {
@@ -30,14 +31,14 @@ namespace Dashboard.Controllers
             // Edit and Delete follow the same rule.
             if (id == null)
             {
-                logger.WebError($"В метод {nameof(db.BasicMaterialPrices)} - 'Details' передан параметр id = null");
+                logger.WebError($"В метод {nameof(BasicMaterialPrices)} - 'Details' передан параметр id = null");
                 return View("Error");
             }
 
             var model = this.db.BasicMaterialPrices.FirstOrDefault(el => el.id == id);
             if (model == null)
             {
-                logger.WebError($"Не удалось найти запись {nameof(db.BasicMaterialPrices)} с id = {id}");
+                logger.WebError($"Не удалось найти запись {nameof(BasicMaterialPrices)} с id = {id}");
                 return View("Error");
             }
 
@@ -97,7 +98,7 @@ namespace Dashboard.Controllers
                 }
                 catch (Exception e)
                 {
-                    logger.WebError($"Не удалось выполнить операцию {nameof(db.BasicMaterialPrices)} - 'Create'. Ошибка: {e}");
+                    logger.WebError($"Не удалось выполнить операцию {nameof(BasicMaterialPrices)} - 'Create'. Ошибка: {e}");
                     return View("Error");
                 }
             }
@@ -115,14 +116,14 @@ namespace Dashboard.Controllers
         {
             if (id == null)
             {
-                logger.WebError($"В метод {nameof(db.BasicMaterialPrices)} - 'Edit' передан параметр id = null");
+                logger.WebError($"В метод {nameof(BasicMaterialPrices)} - 'Edit' передан параметр id = null");
                 return View("Error");
             }
 
             var model = this.db.BasicMaterialPrices.FirstOrDefault(el => el.id == id);
             if (model == null)
             {
-                logger.WebError($"Не удалось найти запись {nameof(db.BasicMaterialPrices)} с id = {id}");
+                logger.WebError($"Не удалось найти запись {nameof(BasicMaterialPrices)} с id = {id}");
                 return View("Error");
             }
 
@@ -151,7 +152,7 @@ namespace Dashboard.Controllers
                     var model = this.db.BasicMaterialPrices.FirstOrDefault(el => el.id == basicMaterialPrice.id);
                     if (model == null)
                     {
-                        logger.WebError($"Не удалось найти запись {nameof(db.BasicMaterialPrices)} с id = {basicMaterialPrice.id}");
+                        logger.WebError($"Не удалось найти запись {nameof(BasicMaterialPrices)} с id = {basicMaterialPrice.id}");
                         return View("Error");
                     }
 
@@ -165,7 +166,7 @@ namespace Dashboard.Controllers
                 }
                 catch (Exception e)
                 {
-                    logger.WebError($"Не удалось выполнить операцию {nameof(db.BasicMaterialPrices)} - 'Edit'. Ошибка: {e}");
+                    logger.WebError($"Не удалось выполнить операцию {nameof(BasicMaterialPrices)} - 'Edit'. Ошибка: {e}");
                     return View("Error");
                 }
             }
@@ -210,14 +211,14 @@ namespace Dashboard.Controllers
         {
             if (id == null)
             {
-                logger.WebError($"В метод {nameof(db.BasicMaterialPrices)} - 'Delete' передан параметр id = null");
+                logger.WebError($"В метод {nameof(BasicMaterialPrices)} - 'Delete' передан параметр id = null");
                 return View("Error");
             }
 
             var model = this.db.BasicMaterialPrices.FirstOrDefault(el => el.id == id);
             if (model == null)
             {
-                logger.WebError($"Не удалось найти запись {nameof(db.BasicMaterialPrices)} с id = {id}");
+                logger.WebError($"Не удалось найти запись {nameof(BasicMaterialPrices)} с id = {id}");
                 return View("Error");
             }
 
@@ -236,7 +237,7 @@ namespace Dashboard.Controllers
                 var basicMaterial = this.db.BasicMaterialPrices.FirstOrDefault(el => el.id == id);
                 if (basicMaterial == null)
                 {
-                    logger.WebError($"Не удалось найти запись {nameof(db.BasicMaterialPrices)} с id = {id}");
+                    logger.WebError($"Не удалось найти запись {nameof(BasicMaterialPrices)} с id = {id}");
                     return View("Error");
                 }
 
@@ -248,7 +249,7 @@ namespace Dashboard.Controllers
             }
             catch (Exception e)
             {
-                logger.WebError($"Не удалось выполнить операцию {nameof(db.BasicMaterialPrices)} - 'DeleteConfirmed'. Ошибка: {e}");
+                logger.WebError($"Не удалось выполнить операцию {nameof(BasicMaterialPrices)} - 'DeleteConfirmed'. Ошибка: {e}");
                 return Json(new j<bool>(false));
             }
         }
