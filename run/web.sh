@@ -1,9 +1,8 @@
 #!/usr/bin/env bash
 # Веб-приложение на этой машине: MariaDB с db/, fastcgi-mono-server4 и nginx на 127.0.0.1.
-#   run/web.sh start [app-dir]   собирает проект папки (по умолчанию 003_Dashboard) в её bin/, запускает
-#                                приложение (bin/, Web.config, Views/ этой папки) и печатает URL
-#   run/web.sh stop              останавливает fastcgi-mono-server4, nginx и MariaDB
-# ADMIN_PASSWORD - пароль, который start ставит администратору admin (иначе начальный, admin).
+#   run/web.sh start   собирает 003_Dashboard в её bin/, загружает db/ в новую базу, запускает приложение
+#                      (bin/, Web.config, Views/ папки 003_Dashboard) и печатает URL
+#   run/web.sh stop    останавливает fastcgi-mono-server4, nginx и MariaDB
 # WEB_PORT (8080) — порт nginx, WEB_FASTCGI_PORT (WEB_PORT+1) — порт fastcgi-mono-server4,
 # WEB_STATE (/tmp/dashboard-web) — папка pid-файлов, журналов и временных файлов обоих.
 set -euo pipefail
@@ -33,44 +32,21 @@ stop()
 {
     stop_pid "$state/nginx.pid"
     stop_pid "$state/fastcgi.pid"
-    if [ -f "$root/db/mariadb.sh" ]; then
-        bash "$root/db/mariadb.sh" stop
-    fi
+    bash "$root/db/mariadb.sh" stop
 }
 
 start()
 {
-    local app
-    app="$(cd "${1:-$root/003_Dashboard}" && pwd)"
+    local app="$root/003_Dashboard"
     stop
     mkdir -p "$state/log" "$state/tmp"
     # Проект веб-приложения собирается в свою папку bin/ рядом с Web.config и Views/.
-    for csproj in "$app"/*.csproj; do
-        [ -f "$csproj" ] || continue
-        if ! dotnet build -nologo -v q "$csproj" > "$state/log/build.log" 2>&1; then
-            tail -n 30 "$state/log/build.log" >&2
-            exit 1
-        fi
-    done
-    if [ ! -f "$app/Web.config" ] || [ ! -d "$app/bin" ]; then
-        echo "$app: no Web.config or bin/" >&2
+    if ! dotnet build -nologo -v q "$app/Dashboard.csproj" > "$state/log/build.log" 2>&1; then
+        tail -n 30 "$state/log/build.log" >&2
         exit 1
     fi
-
-    # --- MariaDB: база из db/ (db/mariadb.sh другого участника; вызывается, если он есть) ---
-    if [ -f "$root/db/mariadb.sh" ]; then
-        bash "$root/db/mariadb.sh" start
-        bash "$root/db/mariadb.sh" load
-        # Пароль администратора admin (начальный - admin, db/04_admin.sql) - из ADMIN_PASSWORD, если он задан.
-        if [ -n "${ADMIN_PASSWORD:-}" ]; then
-            local hash
-            hash="$(csharp -r:"$app/bin/Microsoft.AspNet.Identity.dll" \
-                -e 'print(new Microsoft.AspNet.Identity.PasswordHasher().HashPassword(System.Environment.GetEnvironmentVariable("ADMIN_PASSWORD")));')"
-            mariadb -h127.0.0.1 -P"${MARIADB_PORT:-3306}" -udashboard -pdashboard dbo \
-                -e "UPDATE AspNetUsers SET PasswordHash = '$hash' WHERE UserName = 'admin'"
-        fi
-    fi
-    # --- конец MariaDB ---
+    bash "$root/db/mariadb.sh" start
+    bash "$root/db/mariadb.sh" load
 
     cat > "$state/nginx.conf" <<CONF
 worker_processes 1;
@@ -138,7 +114,7 @@ CONF
 }
 
 case "${1:-}" in
-    start) start "${2:-}" ;;
+    start) start ;;
     stop) stop ;;
-    *) echo "usage: $0 start [app-dir] | stop" >&2; exit 2 ;;
+    *) echo "usage: $0 start | stop" >&2; exit 2 ;;
 esac
