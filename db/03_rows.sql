@@ -62,7 +62,7 @@ WHERE r.`Name` = 'Administrator' OR m.`name` NOT IN ('AccessRights', 'Расче
 -- Значения настроек (ConfigurationFields): MaxTaskFileSize = 7, байт.
 INSERT INTO `ConfigurationValues` (`hst_datetime`, `field`, `value`) VALUES (NOW(), 7, '10485760');
 
--- Группы и виды пользовательских настроек (005 ModelExt/UserSettingsEnum.cs).
+-- Группы пользовательских настроек (005 ModelExt/UserSettingsEnum.cs); виды настроек менеджер настроек добавляет сам.
 INSERT INTO `dsh_UserSettingsGroup` (`id`, `Name`) VALUES
     (0, 'DefaultGroup'),
     (1, 'SalesIndicatorReport'),
@@ -74,19 +74,6 @@ INSERT INTO `dsh_UserSettingsGroup` (`id`, `Name`) VALUES
     (7, 'BubbleChart'),
     (8, 'PlanFactKS'),
     (9, 'AnalizeByPeriod');
-
-INSERT INTO `dsh_UserSetting` (`id`, `SettingName`) VALUES
-    (10, 'activeColumns'),
-    (11, 'dateRange'),
-    (12, 'singleDate'),
-    (13, 'selectedPeriod'),
-    (14, 'selectedIndicator'),
-    (15, 'selectedDisplayVariant'),
-    (16, 'byPeriods'),
-    (17, 'selectedFilters'),
-    (18, 'openHierarchy'),
-    (19, 'selectedPeriodValue'),
-    (20, 'debitoreExpiredPeriod');
 
 -- Состояния задач (005 ModelExt/TaskStates.cs) и статусы согласования KPI (ApprovalStatusEnum.cs).
 INSERT INTO `dsh_TaskState` (`id`, `name`) VALUES

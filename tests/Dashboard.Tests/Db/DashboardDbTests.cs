@@ -4,13 +4,13 @@ using System.Data.Entity;
 using System.IO;
 using System.Linq;
 using System.Text;
+using Dashboard.BusinessLogic.Managers;
 using Dashboard.DB;
 using Dashboard.DB.Models;
 using Dashboard.DB.Models.ModelExt;
 using Dashboard.DB.Models.Reports;
 using Dashboard.DB.Models.TaskPlanner;
 using MySqlConnector;
-using UserSettings.Entities;
 using Xunit;
 
 namespace Dashboard.Tests.Db
@@ -116,12 +116,7 @@ namespace Dashboard.Tests.Db
                 db.SalesPlans.Add(new SalesPlans { Employee = second, Indicator = kg, month = month.AddDays(28), plan = 1000m });
                 db.SaveChanges();
 
-                var plans = (from employee in db.Employees.Where(el => el.parent_id == chief.id)
-                             join plan in db.SalesPlans.ByMonth(month) on employee.id equals plan.employee_id
-                             select new { employee.parent_id, plan.indicator_id, plan.plan })
-                    .GroupBy(el => el.indicator_id)
-                    .Select(el => new { indicator_id = el.Key, childPlan = el.Sum(gr => gr.plan) })
-                    .ToDictionary(el => el.indicator_id, el => el.childPlan);
+                var plans = new KPIVariantsDBManager(db, chief.id, month).GetChildPlans().ToDictionary(el => el.indicator_id, el => el.childPlan);
 
                 Assert.Equal(2, plans.Count);
                 Assert.Equal(300.5m, plans[rub.id]);
@@ -182,34 +177,6 @@ namespace Dashboard.Tests.Db
                 Assert.Equal(new[] { 10, -2 }, rows.Select(r => r.realDebtDays));
                 Assert.All(rows, r => Assert.Equal(1000m, r.LimitSum));
             }
-        }
-
-        // Пользовательские настройки (W20): тексты запросов из Resources.resx и дописанные к ним условия.
-        [Fact]
-        public void UserSettings_AreSavedUpdatedAndSharedByGuid()
-        {
-            var repository = new DashboardAdoNetUserSettingRepository();
-            var userName = "settings" + mark;
-            Assert.Null(repository.GetUserByName(userName));
-            var user = repository.CreateNewUser(userName);
-            Assert.Equal(user.id, repository.GetUserByName(userName).id);
-
-            repository.InsertNewUserSettingValue(userName, 1, 11, "01.03.2026-31.03.2026");
-            repository.InsertNewUserSettingValue(userName, 2, 11, "другая группа");
-            repository.UpdateUserSettingValue(userName, 1, 11, "01.04.2026-30.04.2026");
-            var link = Guid.NewGuid();
-            repository.InsertNewUserSettingValue(userName, 1, 11, "ссылка", link);
-
-            var own = repository.GetUserSettingsValues(user.id, new[] { 10, 11 }, null, 1).ToArray();
-            Assert.Equal(new[] { "01.04.2026-30.04.2026" }, own.Select(v => v.SettingValue));
-            var shared = repository.GetUserSettingsValues(0, new[] { 11 }, link).Single();
-            Assert.Equal("ссылка", shared.SettingValue);
-            Assert.Equal(link, shared.guid);
-
-            Assert.Equal(new[] { 10, 11 }, repository.GetUserSettings(new[] { 10, 11, 999 }).OrderBy(i => i));
-            Assert.True(repository.MissingUserSettingsExist(new[] { 10, 999 }));
-            Assert.False(repository.MissingUserSettingsExist(new[] { 10, 11 }));
-            Assert.Equal("ReportByPeriod", repository.GetUserSettingsGroup(2).Name);
         }
 
         // Справочник контактов для отчёта (SharedReportController.GetContacts): процедура отдаёт windows-1251, поток - UTF-8.

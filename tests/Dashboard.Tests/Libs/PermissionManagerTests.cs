@@ -6,35 +6,25 @@ namespace Dashboard.Tests.Libs
 {
     public class PermissionManagerTests
     {
-        // Права роли в базе: маска разрешений и её дополнение до четырёх бит как запреты
-        private static Permissions FromDb(string module, Rights rights)
+        private static PermissionManager Allow(string module, Rights rights)
         {
-            var mask = (int)rights;
-            return new Permissions
-            {
-                AllowRights = new[] { new DbConcretePermission { Module = module, maskRights = mask } },
-                DenyRights = new[] { new DbConcretePermission { Module = module, maskRights = ~mask & 15 } }
-            };
+            return new PermissionManager(new Permissions { AllowRights = new[] { new ConcretePermission { Module = module, maskRights = (int)rights } } });
         }
 
+        // Действие требует права, которое значит начало его имени (иначе чтения); именованное право - чтения.
         [Fact]
         public void ActionNeedsTheRightItsNameStandsFor()
         {
-            var manager = new PermissionManager(FromDb("SalesPlansKpi", Rights.Read));
+            var manager = Allow("SalesPlansKpi", Rights.Read);
 
             Assert.True(manager.HasAccess("SalesPlansKpi", "GetSalesPlans"));
             Assert.True(manager.HasAccess("salesplanskpi", "Index"));
             Assert.False(manager.HasAccess("SalesPlansKpi", "UpdateSalesPlans"));
             Assert.False(manager.HasAccess("SalesPlansKpi", "Delete"));
             Assert.False(manager.HasAccess("Section", "Index"));
-            Assert.True(new PermissionManager(FromDb("SalesPlansKpi", Rights.Read | Rights.Edit)).HasAccess("SalesPlansKpi", "UpdateSalesPlans"));
-        }
-
-        [Fact]
-        public void NamedModuleNeedsRead()
-        {
-            Assert.True(new PermissionManager(FromDb("РасчетМотивации", Rights.Read)).HasAccess("РасчетМотивации"));
-            Assert.False(new PermissionManager(FromDb("РасчетМотивации", Rights.Edit)).HasAccess("РасчетМотивации"));
+            Assert.True(Allow("SalesPlansKpi", Rights.Read | Rights.Edit).HasAccess("SalesPlansKpi", "UpdateSalesPlans"));
+            Assert.True(Allow("РасчетМотивации", Rights.Read).HasAccess("РасчетМотивации"));
+            Assert.False(Allow("РасчетМотивации", Rights.Edit).HasAccess("РасчетМотивации"));
         }
 
         [Fact]

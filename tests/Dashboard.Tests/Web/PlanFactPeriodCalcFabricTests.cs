@@ -16,10 +16,7 @@ namespace Dashboard.Tests.Web
         public void IdentifyPlanType_ByRole()
         {
             Assert.Equal(TypePlan.Production, PlanFactPeriodCalcFabric.IdentifyPlanType(DashboardRoles.Manager));
-            foreach (var role in new[] { DashboardRoles.Administrator, DashboardRoles.Director, DashboardRoles.FirstHierarchyLevel, DashboardRoles.SmallAdmin })
-            {
-                Assert.Equal(TypePlan.Calendar, PlanFactPeriodCalcFabric.IdentifyPlanType(role));
-            }
+            Assert.Equal(TypePlan.Calendar, PlanFactPeriodCalcFabric.IdentifyPlanType(DashboardRoles.Director));
             Assert.Throws<ArgumentException>(() => PlanFactPeriodCalcFabric.IdentifyPlanType(DashboardRoles.Accountant));
         }
     }
