@@ -1,3 +1,4 @@
+using System.Data.SqlClient;
 using Dashboard.BusinessLogic;
 using Dashboard.DAL;
 using Dashboard.DB;
