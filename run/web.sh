@@ -3,6 +3,7 @@
 #   run/web.sh start   собирает 003_Dashboard в её bin/, загружает db/ в новую базу, запускает приложение
 #                      (bin/, Web.config, Views/ папки 003_Dashboard) и печатает URL
 #   run/web.sh stop    останавливает fastcgi-mono-server4, nginx и MariaDB
+# ADMIN_PASSWORD - пароль, который start ставит администратору admin (иначе начальный, admin).
 # WEB_PORT (8080) — порт nginx, WEB_FASTCGI_PORT (WEB_PORT+1) — порт fastcgi-mono-server4,
 # WEB_STATE (/tmp/dashboard-web) — папка pid-файлов, журналов и временных файлов обоих.
 set -euo pipefail
@@ -47,6 +48,14 @@ start()
     fi
     bash "$root/db/mariadb.sh" start
     bash "$root/db/mariadb.sh" load
+    # Пароль администратора admin (начальный - admin, db/04_admin.sql) - из ADMIN_PASSWORD, если он задан.
+    if [ -n "${ADMIN_PASSWORD:-}" ]; then
+        local hash
+        hash="$(csharp -r:"$app/bin/Microsoft.AspNet.Identity.dll" \
+            -e 'print(new Microsoft.AspNet.Identity.PasswordHasher().HashPassword(System.Environment.GetEnvironmentVariable("ADMIN_PASSWORD")));')"
+        mariadb -h127.0.0.1 -P"${MARIADB_PORT:-3306}" -udashboard -pdashboard dbo \
+            -e "UPDATE AspNetUsers SET PasswordHash = '$hash' WHERE UserName = 'admin'"
+    fi
 
     cat > "$state/nginx.conf" <<CONF
 worker_processes 1;
