@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 
 namespace SystemExt
 {
@@ -10,11 +11,13 @@ namespace SystemExt
     public static class EnumExt
     {
         /// <summary>
-        /// Значения перечисления: число -> имя.
+        /// Значения перечисления: число -> имя; у значения с несколькими именами - первое объявленное.
         /// </summary>
         public static Dictionary<int, string> ToDictionary<TEnum>() where TEnum : struct
         {
-            return Enum.GetValues(typeof(TEnum)).Cast<object>().ToDictionary(Convert.ToInt32, v => v.ToString());
+            return typeof(TEnum).GetFields(BindingFlags.Public | BindingFlags.Static)
+                .GroupBy(f => Convert.ToInt32(f.GetValue(null)))
+                .ToDictionary(g => g.Key, g => g.First().Name);
         }
     }
 }
