@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Dashboard.DB.Models;
 using Dashboard.DB.Models.KPI;
+using Dashboard.DB.Models.ModelExt;
 using DashboardModels.Models.KPI;
 
 namespace DashboardModels.Models.Extensions
@@ -16,7 +17,7 @@ namespace DashboardModels.Models.Extensions
         /// </summary>
         public static IQueryable<Variants> GetVariants(this IQueryable<KpiVariant> variants, int position_id)
         {
-            return variants.Where(el => el.position_id == position_id)
+            return variants.ByPosition(position_id)
                 .OrderBy(el => el.id)
                 .Select(el => new Variants { id = el.id, name = el.name, description = el.description });
         }
