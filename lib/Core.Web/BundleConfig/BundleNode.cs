@@ -27,7 +27,7 @@ namespace Core.Web.BundleConfig
         /// <summary>
         /// Файлы бандла, затем файлы вложенных; каждый файл один раз.
         /// </summary>
-        public IEnumerable<string> AllFileUrls()
+        internal IEnumerable<string> AllFileUrls()
         {
             var own = fileUrls ?? new string[0];
             var nested = (childs ?? new BundleNode[0]).SelectMany(el => el.AllFileUrls());

@@ -53,7 +53,7 @@ namespace DynamicPermissions.DynamicPermissions
         /// <summary>
         /// Право разрешено хотя бы одной записью и не запрещено ни одной.
         /// </summary>
-        public bool HasRight(string module, Rights right)
+        private bool HasRight(string module, Rights right)
         {
             return _permissions != null
                    && Contains(_permissions.AllowRights, module, right)
@@ -63,7 +63,7 @@ namespace DynamicPermissions.DynamicPermissions
         /// <summary>
         /// Право, которого требует действие.
         /// </summary>
-        public static Rights RightOfAction(string action)
+        private static Rights RightOfAction(string action)
         {
             var prefix = ActionPrefixes.FirstOrDefault(el => (action ?? "").StartsWith(el.Item1, StringComparison.OrdinalIgnoreCase));
             return prefix == null ? Rights.Read : prefix.Item2;

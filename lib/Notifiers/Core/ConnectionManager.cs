@@ -17,7 +17,7 @@ namespace Notifiers.Core
         /// <summary>
         /// Пользователи, у которых открыто хотя бы одно подключение.
         /// </summary>
-        public IEnumerable<string> UserNames
+        internal IEnumerable<string> UserNames
         {
             get { return _userNames.Values.Where(el => !string.IsNullOrEmpty(el)).Distinct().ToArray(); }
         }
@@ -25,7 +25,7 @@ namespace Notifiers.Core
         /// <summary>
         /// Подключение пользователя открыто.
         /// </summary>
-        public void Connect(string connectionId, string userName)
+        internal void Connect(string connectionId, string userName)
         {
             _userNames[connectionId] = userName;
         }
@@ -33,7 +33,7 @@ namespace Notifiers.Core
         /// <summary>
         /// Подключение закрыто.
         /// </summary>
-        public void Disconnect(string connectionId)
+        internal void Disconnect(string connectionId)
         {
             string userName;
             _userNames.TryRemove(connectionId, out userName);

@@ -39,7 +39,7 @@ namespace Notifiers.Core
         /// <summary>
         /// Отправляет подключённым пользователям уведомления источника; ошибка пишется в трассировку.
         /// </summary>
-        public static void Notify(INotificationDataProvider provider, string clientMethod)
+        private static void Notify(INotificationDataProvider provider, string clientMethod)
         {
             try
             {

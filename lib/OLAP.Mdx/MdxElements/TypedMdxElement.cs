@@ -199,7 +199,7 @@ namespace OLAP.Mdx.MdxElements
         /// <summary>
         /// Ось из элементов; содержимое MdxNonEmpty становится уровнями оси с NON EMPTY.
         /// </summary>
-        public MdxRowElement(IEnumerable<IMdxElement> elements)
+        internal MdxRowElement(IEnumerable<IMdxElement> elements)
         {
             foreach (var element in elements)
             {
