@@ -23,15 +23,10 @@ namespace Validate
         }
 
         /// <summary>
-        /// True, если таблица есть и в ней все ожидаемые колонки.
+        /// True, если в таблице все ожидаемые колонки.
         /// </summary>
         public bool Validate(DataTable table)
         {
-            if (table == null)
-            {
-                _log.Error("Нет таблицы для проверки колонок");
-                return false;
-            }
             var missing = _columns.Where(el => !table.Columns.Contains(el)).ToArray();
             if (missing.Length > 0)
             {
