@@ -5,6 +5,9 @@ namespace Dashboard.BusinessLogic.Models
     /// </summary>
     public class OperationResultModel<T>
     {
+        /// <summary>
+        /// Успешный ответ с результатом result.
+        /// </summary>
         public OperationResultModel(T result)
         {
             success = true;
