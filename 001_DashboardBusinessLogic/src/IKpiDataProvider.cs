@@ -7,6 +7,7 @@ using System;
 using System.Collections.Generic;
 using System.Data.Entity;
 using SystemExt;
+using System.Data.SqlClient;
 
 namespace Dashboard.BusinessLogic
 {
