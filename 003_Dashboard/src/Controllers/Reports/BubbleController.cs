@@ -48,7 +48,7 @@ namespace Dashboard.Controllers.Reports
             // YearToMonth is left out of the period choices; the rest are sorted by display name
             // with the first value preselected.
             ViewBag.periodTypes = new SelectList(Enum.GetValues(typeof(PeriodType))
-                .OfType<PeriodType>().Where(t=>t!= PeriodType.YearToMonth)
+                .OfType<PeriodType>().Distinct().Where(t=>t!= PeriodType.YearToMonth)
                 .Select(v => new { Text = PeriodsManager.PeriodNames[v], Value = (int)v })
                 .OrderBy(el => el.Text), "Value", "Text", 0);
             // Only indicators available to the current user are offered, with growth indicators
