@@ -1,11 +1,11 @@
-// Stand-in for Kendo.Mvc (not served here): the paging, sorting, filtering and grouping a Kendo grid asks for.
+// Stand-in for Kendo.Mvc (not served here): the paging, sorting and filtering a Kendo grid asks for.
 using System.Collections.Generic;
 using System.ComponentModel;
 
 namespace Kendo.Mvc.UI
 {
     /// <summary>
-    /// What a grid asks of its data: page (from 1), page size (0: all rows), sort, filter and grouping.
+    /// What a grid asks of its data: page (from 1), page size (0: all rows), sort and filter.
     /// </summary>
     public class DataSourceRequest
     {
@@ -33,23 +33,18 @@ namespace Kendo.Mvc.UI
         public IList<SortDescriptor> Sorts { get; set; }
 
         /// <summary>
-        /// The grouping, outermost first; null when the grid sent none.
-        /// </summary>
-        internal IList<SortDescriptor> Groups { get; set; }
-
-        /// <summary>
         /// The filter; null when the grid sent none.
         /// </summary>
         internal FilterNode Filter { get; set; }
     }
 
     /// <summary>
-    /// A field to sort (or group) by and its direction.
+    /// A field to sort by and its direction.
     /// </summary>
     public class SortDescriptor
     {
         /// <summary>
-        /// The field, a property of the rows (a dotted path reaches nested properties).
+        /// The field, a property of the rows.
         /// </summary>
         public string Member { get; set; }
 

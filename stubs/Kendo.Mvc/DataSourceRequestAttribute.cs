@@ -1,5 +1,5 @@
 // Stand-in for Kendo.Mvc (not served here): binds a DataSourceRequest from the parameters a Kendo grid sends
-// (page, pageSize, sort "name-asc~id-desc", group in the same form, filter "name~contains~'abc'~and~id~gt~3").
+// (page, pageSize, sort "name-asc~id-desc", filter "name~contains~'abc'~and~id~gt~3").
 using System.Web.Mvc;
 
 namespace Kendo.Mvc.UI
@@ -19,7 +19,7 @@ namespace Kendo.Mvc.UI
     }
 
     /// <summary>
-    /// Reads page, pageSize, sort, group and filter; gives null when the request holds none of them.
+    /// Reads page, pageSize, sort and filter; gives null when the request holds none of them.
     /// </summary>
     internal class DataSourceRequestModelBinder : IModelBinder
     {
@@ -28,9 +28,8 @@ namespace Kendo.Mvc.UI
             var page = Value(bindingContext, "page");
             var pageSize = Value(bindingContext, "pageSize");
             var sort = Value(bindingContext, "sort");
-            var group = Value(bindingContext, "group");
             var filter = Value(bindingContext, "filter");
-            if (page == null && pageSize == null && sort == null && group == null && filter == null)
+            if (page == null && pageSize == null && sort == null && filter == null)
             {
                 return null;
             }
@@ -46,7 +45,6 @@ namespace Kendo.Mvc.UI
                 request.PageSize = number;
             }
             request.Sorts = RequestParser.ParseSorts(sort);
-            request.Groups = RequestParser.ParseSorts(group);
             request.Filter = RequestParser.ParseFilter(filter);
             return request;
         }

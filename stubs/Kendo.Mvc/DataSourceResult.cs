@@ -4,12 +4,12 @@ using System.Collections;
 namespace Kendo.Mvc.UI
 {
     /// <summary>
-    /// The answer to a grid: the rows of the page asked for (or their groups) and the total count after filtering.
+    /// The answer to a grid: the rows of the page asked for and the total count after filtering.
     /// </summary>
     public class DataSourceResult
     {
         /// <summary>
-        /// The rows of the page, or the groups of those rows when grouping was asked for.
+        /// The rows of the page.
         /// </summary>
         public IEnumerable Data { get; set; }
 

@@ -4,6 +4,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Globalization;
 using System.Linq;
 using System.Linq.Expressions;
 using Kendo.Mvc.UI;
@@ -38,8 +39,8 @@ namespace Kendo.Mvc.Extensions
             var total = queryable.Provider.Execute<int>(
                 Expression.Call(typeof(Queryable), "Count", new[] { queryable.ElementType }, queryable.Expression));
 
-            var orders = (request.Groups ?? new SortDescriptor[0]).Concat(request.Sorts ?? new SortDescriptor[0]).ToList();
-            if (!orders.Any() && request.PageSize > 0 && !(queryable is EnumerableQuery) && !IsOrdered(queryable.Expression))
+            var orders = (request.Sorts ?? new SortDescriptor[0]).ToList();
+            if (!orders.Any() && request.PageSize > 0 && !(queryable is EnumerableQuery))
             {
                 // Entity Framework pages only ordered rows: the first simple property orders them.
                 var first = queryable.ElementType.GetProperties().First(el => IsSimple(el.PropertyType));
@@ -48,15 +49,11 @@ namespace Kendo.Mvc.Extensions
             for (var i = 0; i < orders.Count; i++)
             {
                 var method = (i == 0 ? "OrderBy" : "ThenBy") + (orders[i].SortDirection == ListSortDirection.Descending ? "Descending" : "");
-                queryable = Call(queryable, method, Expression.Lambda(Member(row, orders[i].Member), row));
+                queryable = Call(queryable, method, Expression.Lambda(Expression.PropertyOrField(row, orders[i].Member), row));
             }
             if (request.PageSize > 0)
             {
-                var skip = Math.Max(0, (request.Page - 1) * request.PageSize);
-                if (skip > 0)
-                {
-                    queryable = Call(queryable, "Skip", Expression.Constant(skip));
-                }
+                queryable = Call(queryable, "Skip", Expression.Constant((request.Page - 1) * request.PageSize));
                 queryable = Call(queryable, "Take", Expression.Constant(request.PageSize));
             }
 
@@ -65,11 +62,7 @@ namespace Kendo.Mvc.Extensions
             {
                 rows.Add(item);
             }
-            return new DataSourceResult
-            {
-                Data = request.Groups == null ? (IEnumerable)rows : Group(rows, queryable.ElementType, request.Groups, 0),
-                Total = total
-            };
+            return new DataSourceResult { Data = rows, Total = total };
         }
 
         /// <summary>
@@ -90,25 +83,10 @@ namespace Kendo.Mvc.Extensions
                 lambda == null ? argument : Expression.Quote(lambda)));
         }
 
-        private static bool IsOrdered(Expression expression)
-        {
-            var call = expression as MethodCallExpression;
-            return call != null && (call.Method.Name.StartsWith("OrderBy") || call.Method.Name.StartsWith("ThenBy"));
-        }
-
         private static bool IsSimple(Type type)
         {
             type = Nullable.GetUnderlyingType(type) ?? type;
-            return type.IsPrimitive || type.IsEnum || type == typeof(string) || type == typeof(decimal)
-                || type == typeof(DateTime) || type == typeof(Guid);
-        }
-
-        /// <summary>
-        /// row.A.B for the member "A.B".
-        /// </summary>
-        private static Expression Member(Expression row, string member)
-        {
-            return member.Split('.').Aggregate(row, Expression.PropertyOrField);
+            return type.IsPrimitive || type == typeof(string) || type == typeof(decimal) || type == typeof(DateTime);
         }
 
         private static Expression FilterExpression(FilterNode node, ParameterExpression row)
@@ -120,7 +98,7 @@ namespace Kendo.Mvc.Extensions
                 return node.Logic == "and" ? Expression.AndAlso(left, right) : Expression.OrElse(left, right);
             }
 
-            var member = Member(row, node.Member);
+            var member = Expression.PropertyOrField(row, node.Member);
             var type = member.Type;
             var canBeNull = !type.IsValueType || Nullable.GetUnderlyingType(type) != null;
             var isNull = canBeNull ? Expression.Equal(member, Expression.Constant(null, type)) : (Expression)Expression.Constant(false);
@@ -138,22 +116,9 @@ namespace Kendo.Mvc.Extensions
 
             if (type == typeof(string))
             {
-                return StringCondition(member, node.Operator, node.Value == null ? null : Convert.ToString(node.Value).ToLower());
+                return StringCondition(member, node.Operator, Convert.ToString(node.Value).ToLower());
             }
-            return Compare(node.Operator, member, Expression.Constant(ChangeType(node.Value, type), type));
-        }
-
-        /// <summary>
-        /// The comparison eq, neq, lt, lte, gt or gte of the two.
-        /// </summary>
-        private static Expression Compare(string op, Expression left, Expression right)
-        {
-            ExpressionType comparison;
-            if (!Comparisons.TryGetValue(op, out comparison))
-            {
-                throw new NotSupportedException("Оператор фильтра " + op + " не применим к " + left.Type.Name);
-            }
-            return Expression.MakeBinary(comparison, left, right);
+            return Expression.MakeBinary(Comparisons[node.Operator], member, Expression.Constant(ChangeType(node.Value, type), type));
         }
 
         private static readonly Dictionary<string, ExpressionType> Comparisons = new Dictionary<string, ExpressionType>
@@ -169,70 +134,28 @@ namespace Kendo.Mvc.Extensions
         };
 
         /// <summary>
-        /// A condition on a text, regardless of letter case; a null text passes only the negative operators.
+        /// A condition on a text (eq, neq, contains, doesnotcontain, startswith, endswith), regardless of letter case;
+        /// a null text passes only the negative operators.
         /// </summary>
         private static Expression StringCondition(Expression member, string op, string value)
         {
-            var notNull = Expression.NotEqual(member, Expression.Constant(null, typeof(string)));
-            if (value == null && (op == "eq" || op == "neq"))
-            {
-                return op == "eq" ? Expression.Not(notNull) : (Expression)notNull;
-            }
             if (op == "neq" || op == "doesnotcontain")
             {
                 return Expression.Not(StringCondition(member, op == "neq" ? "eq" : "contains", value));
             }
             var lower = Expression.Call(member, "ToLower", Type.EmptyTypes);
             var constant = Expression.Constant(value);
-            string method;
-            var condition = TextMethods.TryGetValue(op, out method)
-                ? Expression.Call(lower, method, null, constant)
-                : op == "eq" ? Expression.Equal(lower, constant)
-                : Compare(op, Expression.Call(typeof(string), "Compare", null, lower, constant), Expression.Constant(0));
-            return Expression.AndAlso(notNull, condition);
+            var condition = op == "eq" ? Expression.Equal(lower, constant) : (Expression)Expression.Call(lower, TextMethods[op], null, constant);
+            return Expression.AndAlso(Expression.NotEqual(member, Expression.Constant(null, typeof(string))), condition);
         }
 
         /// <summary>
-        /// The value as the member's type: text of a number, date, flag, Guid or enum member is read in the invariant culture.
+        /// The value as the member's type: text of a number, date or flag is read in the invariant culture.
         /// </summary>
         private static object ChangeType(object value, Type type)
         {
             var target = Nullable.GetUnderlyingType(type) ?? type;
-            if (value == null || target.IsInstanceOfType(value))
-            {
-                return value;
-            }
-            if (target.IsEnum)
-            {
-                return Enum.Parse(target, Convert.ToString(value), true);
-            }
-            if (target == typeof(Guid))
-            {
-                return new Guid(Convert.ToString(value));
-            }
-            return Convert.ChangeType(value, target, System.Globalization.CultureInfo.InvariantCulture);
-        }
-
-        /// <summary>
-        /// The rows of a page in nested groups by the group members, in the order the rows come.
-        /// </summary>
-        private static IEnumerable Group(IEnumerable<object> rows, Type rowType, IList<SortDescriptor> groups, int level)
-        {
-            if (level == groups.Count)
-            {
-                return rows.ToList();
-            }
-            var row = Expression.Parameter(typeof(object), "row");
-            var key = Expression.Lambda<Func<object, object>>(
-                Expression.Convert(Member(Expression.Convert(row, rowType), groups[level].Member), typeof(object)), row).Compile();
-            return rows.GroupBy(key).Select(el => new
-            {
-                Key = el.Key,
-                Member = groups[level].Member,
-                HasSubgroups = level + 1 < groups.Count,
-                Items = Group(el, rowType, groups, level + 1),
-                Aggregates = new Dictionary<string, object>()
-            }).ToList();
+            return value == null || target.IsInstanceOfType(value) ? value : Convert.ChangeType(value, target, CultureInfo.InvariantCulture);
         }
     }
 }

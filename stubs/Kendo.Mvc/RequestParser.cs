@@ -58,14 +58,8 @@ namespace Kendo.Mvc.UI
             {
                 return null;
             }
-            var tokens = Tokenize(text);
             var position = 0;
-            var node = ParseOr(tokens, ref position);
-            if (position != tokens.Count)
-            {
-                throw new FormatException("Неверный фильтр: " + text);
-            }
-            return node;
+            return ParseOr(Tokenize(text), ref position);
         }
 
         private static FilterNode ParseOr(List<object> tokens, ref int position)
@@ -91,10 +85,7 @@ namespace Kendo.Mvc.UI
             {
                 position++;
                 var inner = ParseOr(tokens, ref position);
-                if (!IsWord(tokens[position++], ")"))
-                {
-                    throw new FormatException("Неверный фильтр: нет ')'");
-                }
+                position++;
                 return inner;
             }
             var node = new FilterNode
@@ -153,8 +144,7 @@ namespace Kendo.Mvc.UI
                     if (word == "datetime" && i < text.Length && text[i] == '\'')
                     {
                         var date = ReadQuoted(text, ref i);
-                        tokens.Add(DateTime.ParseExact(date, new[] { "yyyy-MM-ddTHH-mm-ss", "yyyy-MM-ddTHH-mm-ss.fff", "yyyy-MM-dd" },
-                            CultureInfo.InvariantCulture, DateTimeStyles.None));
+                        tokens.Add(DateTime.ParseExact(date, "yyyy-MM-ddTHH-mm-ss", CultureInfo.InvariantCulture));
                     }
                     else
                     {
@@ -168,23 +158,20 @@ namespace Kendo.Mvc.UI
         private static string ReadQuoted(string text, ref int i)
         {
             var value = new StringBuilder();
-            i++;
-            while (i < text.Length)
+            for (i++; i < text.Length; i++)
             {
                 if (text[i] == '\'')
                 {
-                    if (i + 1 < text.Length && text[i + 1] == '\'')
+                    if (i + 1 == text.Length || text[i + 1] != '\'')
                     {
-                        value.Append('\'');
-                        i += 2;
-                        continue;
+                        break;
                     }
                     i++;
-                    return value.ToString();
                 }
-                value.Append(text[i++]);
+                value.Append(text[i]);
             }
-            throw new FormatException("Неверный фильтр: незакрытая кавычка");
+            i++;
+            return value.ToString();
         }
 
         private class Word
