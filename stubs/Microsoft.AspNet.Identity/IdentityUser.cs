@@ -27,16 +27,10 @@ namespace Microsoft.AspNet.Identity.EntityFramework
         public virtual bool EmailConfirmed { get; set; }
         /// <summary>The password hash (PasswordHasher).</summary>
         public virtual string PasswordHash { get; set; }
-        /// <summary>Changes when the credentials change.</summary>
-        public virtual string SecurityStamp { get; set; }
-        /// <summary>Phone number.</summary>
-        public virtual string PhoneNumber { get; set; }
         /// <summary>Whether the phone number is confirmed.</summary>
         public virtual bool PhoneNumberConfirmed { get; set; }
         /// <summary>Whether two-factor sign-in is on.</summary>
         public virtual bool TwoFactorEnabled { get; set; }
-        /// <summary>End of the lockout, UTC.</summary>
-        public virtual DateTime? LockoutEndDateUtc { get; set; }
         /// <summary>Whether the user can be locked out.</summary>
         public virtual bool LockoutEnabled { get; set; }
         /// <summary>Failed sign-ins in a row.</summary>

@@ -1,5 +1,5 @@
-// Stand-in for Microsoft.AspNet.Identity.Core (not served here): finds users, checks passwords, reads roles, creates users and
-// their claims identity. Runs synchronously; the Task results are completed.
+// Stand-in for Microsoft.AspNet.Identity.Core (not served here): finds a user by name and password, reads a user's roles,
+// creates a user and a user's claims identity. Runs synchronously; the Task results are completed.
 using System.Collections.Generic;
 using System.Linq;
 using System.Security.Claims;
@@ -14,23 +14,14 @@ namespace Microsoft.AspNet.Identity
     public class UserManager<TUser> where TUser : IdentityUser
     {
         /// <summary>
-        /// A manager of the store's users, hashing with PasswordHasher.
+        /// A manager of the store's users.
         /// </summary>
         public UserManager(UserStore<TUser> store)
         {
             Store = store;
-            PasswordHasher = new PasswordHasher();
         }
 
-        /// <summary>
-        /// The store.
-        /// </summary>
-        protected UserStore<TUser> Store { get; private set; }
-
-        /// <summary>
-        /// Hashes and checks passwords.
-        /// </summary>
-        public PasswordHasher PasswordHasher { get; set; }
+        internal UserStore<TUser> Store { get; private set; }
 
         /// <summary>
         /// All users.
@@ -41,84 +32,38 @@ namespace Microsoft.AspNet.Identity
         }
 
         /// <summary>
-        /// The user with the Id, or null.
-        /// </summary>
-        public virtual Task<TUser> FindByIdAsync(string userId)
-        {
-            return Task.FromResult(Users.FirstOrDefault(el => el.Id == userId));
-        }
-
-        /// <summary>
-        /// The user with the name, or null.
-        /// </summary>
-        public virtual Task<TUser> FindByNameAsync(string userName)
-        {
-            return Task.FromResult(Users.FirstOrDefault(el => el.UserName == userName));
-        }
-
-        /// <summary>
-        /// The user with the name if the password is his, else null.
-        /// </summary>
-        public virtual async Task<TUser> FindAsync(string userName, string password)
-        {
-            var user = await FindByNameAsync(userName);
-            return user != null && await CheckPasswordAsync(user, password) ? user : null;
-        }
-
-        /// <summary>
-        /// Whether the password is the user's.
-        /// </summary>
-        public virtual Task<bool> CheckPasswordAsync(TUser user, string password)
-        {
-            return Task.FromResult(user.PasswordHash != null && PasswordHasher.VerifyHashedPassword(user.PasswordHash, password));
-        }
-
-        /// <summary>
         /// Saves a new user with the password's hash; fails if the name is taken.
         /// </summary>
-        public virtual async Task<IdentityResult> CreateAsync(TUser user, string password)
+        public virtual Task<IdentityResult> CreateAsync(TUser user, string password)
         {
-            if (await FindByNameAsync(user.UserName) != null)
+            if (Users.Any(el => el.UserName == user.UserName))
             {
-                return new IdentityResult("Имя " + user.UserName + " уже занято.");
+                return Task.FromResult(new IdentityResult(false));
             }
-            user.PasswordHash = PasswordHasher.HashPassword(password);
-            user.SecurityStamp = System.Guid.NewGuid().ToString();
+            user.PasswordHash = new PasswordHasher().HashPassword(password);
             Store.Context.Set<TUser>().Add(user);
             Store.Context.SaveChanges();
-            return IdentityResult.Success;
-        }
-
-        /// <summary>
-        /// The names of the user's roles.
-        /// </summary>
-        public virtual Task<IList<string>> GetRolesAsync(string userId)
-        {
-            var roles = from userRole in Store.Context.Set<IdentityUserRole>()
-                        where userRole.UserId == userId
-                        join role in Store.Context.Set<IdentityRole>() on userRole.RoleId equals role.Id
-                        select role.Name;
-            return Task.FromResult<IList<string>>(roles.ToList());
+            return Task.FromResult(new IdentityResult(true));
         }
 
         /// <summary>
         /// The user as a claims identity: Id (NameIdentifier), name and roles.
         /// </summary>
-        public virtual async Task<ClaimsIdentity> CreateIdentityAsync(TUser user, string authenticationType)
+        public virtual Task<ClaimsIdentity> CreateIdentityAsync(TUser user, string authenticationType)
         {
             var identity = new ClaimsIdentity(authenticationType, ClaimTypes.Name, ClaimTypes.Role);
             identity.AddClaim(new Claim(ClaimTypes.NameIdentifier, user.Id));
             identity.AddClaim(new Claim(ClaimTypes.Name, user.UserName));
-            foreach (var role in await GetRolesAsync(user.Id))
+            foreach (var role in this.GetRoles(user.Id))
             {
                 identity.AddClaim(new Claim(ClaimTypes.Role, role));
             }
-            return identity;
+            return Task.FromResult(identity);
         }
     }
 
     /// <summary>
-    /// Synchronous forms of UserManager's methods.
+    /// Synchronous operations of UserManager.
     /// </summary>
     public static class UserManagerExtensions
     {
@@ -127,7 +72,12 @@ namespace Microsoft.AspNet.Identity
         /// </summary>
         public static IList<string> GetRoles<TUser>(this UserManager<TUser> manager, string userId) where TUser : IdentityUser
         {
-            return manager.GetRolesAsync(userId).Result;
+            var context = manager.Store.Context;
+            var roles = from userRole in context.Set<IdentityUserRole>()
+                        where userRole.UserId == userId
+                        join role in context.Set<IdentityRole>() on userRole.RoleId equals role.Id
+                        select role.Name;
+            return roles.ToList();
         }
 
         /// <summary>
@@ -135,7 +85,8 @@ namespace Microsoft.AspNet.Identity
         /// </summary>
         public static TUser Find<TUser>(this UserManager<TUser> manager, string userName, string password) where TUser : IdentityUser
         {
-            return manager.FindAsync(userName, password).Result;
+            var user = manager.Users.FirstOrDefault(el => el.UserName == userName);
+            return user != null && user.PasswordHash != null && new PasswordHasher().VerifyHashedPassword(user.PasswordHash, password) ? user : null;
         }
     }
 
@@ -144,31 +95,14 @@ namespace Microsoft.AspNet.Identity
     /// </summary>
     public class IdentityResult
     {
-        /// <summary>
-        /// A failure with its messages.
-        /// </summary>
-        public IdentityResult(params string[] errors)
+        internal IdentityResult(bool succeeded)
         {
-            Errors = errors;
-            Succeeded = errors.Length == 0;
-        }
-
-        /// <summary>
-        /// Success.
-        /// </summary>
-        public static IdentityResult Success
-        {
-            get { return new IdentityResult(); }
+            Succeeded = succeeded;
         }
 
         /// <summary>
         /// Whether it succeeded.
         /// </summary>
         public bool Succeeded { get; private set; }
-
-        /// <summary>
-        /// Why it failed.
-        /// </summary>
-        public IEnumerable<string> Errors { get; private set; }
     }
 }

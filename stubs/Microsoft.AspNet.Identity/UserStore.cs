@@ -16,9 +16,6 @@ namespace Microsoft.AspNet.Identity.EntityFramework
             Context = context;
         }
 
-        /// <summary>
-        /// The context.
-        /// </summary>
-        public DbContext Context { get; private set; }
+        internal DbContext Context { get; private set; }
     }
 }
