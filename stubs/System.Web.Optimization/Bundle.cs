@@ -18,15 +18,12 @@ namespace System.Web.Optimization
             Path = virtualPath;
         }
 
-        /// <summary>
-        /// The key of the bundle.
-        /// </summary>
-        public string Path { get; private set; }
+        internal string Path { get; private set; }
 
         /// <summary>
         /// Adds files; a path may hold "{version}" or "*" in its file name, which match every existing file of that shape.
         /// </summary>
-        public virtual Bundle Include(params string[] virtualPaths)
+        public Bundle Include(params string[] virtualPaths)
         {
             includes.AddRange(virtualPaths);
             return this;

@@ -18,10 +18,7 @@ namespace System.Web.Optimization
             bundles[bundle.Path] = bundle;
         }
 
-        /// <summary>
-        /// The bundle registered under the key, or null.
-        /// </summary>
-        public Bundle GetBundleFor(string bundleVirtualPath)
+        internal Bundle GetBundleFor(string bundleVirtualPath)
         {
             Bundle bundle;
             return bundles.TryGetValue(bundleVirtualPath, out bundle) ? bundle : null;
