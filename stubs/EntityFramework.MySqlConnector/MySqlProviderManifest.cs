@@ -39,15 +39,12 @@ namespace EntityFramework.MySqlConnector
                     return TypeUsage.CreateDecimalTypeUsage(Store("decimal"), (byte)(Facet(edmType, "Precision") ?? (byte)18), (byte)(Facet(edmType, "Scale") ?? (byte)2));
                 case PrimitiveTypeKind.DateTime:
                     return TypeUsage.CreateDateTimeTypeUsage(Store("datetime"), null);
-                case PrimitiveTypeKind.Time:
-                    return TypeUsage.CreateTimeTypeUsage(Store("time"), null);
                 case PrimitiveTypeKind.Boolean: return TypeUsage.CreateDefaultTypeUsage(Store("bool"));
                 case PrimitiveTypeKind.Byte: return TypeUsage.CreateDefaultTypeUsage(Store("tinyint"));
                 case PrimitiveTypeKind.Int16: return TypeUsage.CreateDefaultTypeUsage(Store("smallint"));
                 case PrimitiveTypeKind.Int32: return TypeUsage.CreateDefaultTypeUsage(Store("int"));
                 case PrimitiveTypeKind.Int64: return TypeUsage.CreateDefaultTypeUsage(Store("bigint"));
                 case PrimitiveTypeKind.Double: return TypeUsage.CreateDefaultTypeUsage(Store("double"));
-                case PrimitiveTypeKind.Single: return TypeUsage.CreateDefaultTypeUsage(Store("float"));
                 case PrimitiveTypeKind.Guid: return TypeUsage.CreateDefaultTypeUsage(Store("guid"));
                 default: throw new ProviderIncompatibleException("MariaDB: тип " + kind + " не поддерживается");
             }
@@ -67,7 +64,6 @@ namespace EntityFramework.MySqlConnector
                 case "decimal": return TypeUsage.CreateDecimalTypeUsage(edm, (byte)Facet(storeType, "Precision"), (byte)Facet(storeType, "Scale"));
                 case "datetime":
                 case "date": return TypeUsage.CreateDateTimeTypeUsage(edm, null);
-                case "time": return TypeUsage.CreateTimeTypeUsage(edm, null);
                 default: return TypeUsage.CreateDefaultTypeUsage(edm);
             }
         }

@@ -70,9 +70,7 @@ namespace EntityFramework.MySqlConnector
                 case PrimitiveTypeKind.Int64: return System.Data.DbType.Int64;
                 case PrimitiveTypeKind.Decimal: return System.Data.DbType.Decimal;
                 case PrimitiveTypeKind.Double: return System.Data.DbType.Double;
-                case PrimitiveTypeKind.Single: return System.Data.DbType.Single;
                 case PrimitiveTypeKind.DateTime: return System.Data.DbType.DateTime;
-                case PrimitiveTypeKind.Time: return System.Data.DbType.Time;
                 case PrimitiveTypeKind.Guid: return System.Data.DbType.Guid;
                 case PrimitiveTypeKind.Binary: return System.Data.DbType.Binary;
                 default: return System.Data.DbType.String;

@@ -258,9 +258,7 @@ namespace EntityFramework.MySqlConnector
             }
             foreach (DbFunctionAggregate a in g.Aggregates)
             {
-                var name = a.Function.Name;
-                name = name == "BigCount" ? "COUNT" : name == "StDev" ? "STDDEV_SAMP" : name == "StDevP" ? "STDDEV_POP"
-                    : name == "Var" ? "VAR_SAMP" : name == "VarP" ? "VAR_POP" : name.ToUpperInvariant();
+                var name = a.Function.Name == "BigCount" ? "COUNT" : a.Function.Name.ToUpperInvariant();
                 var sql = name + "(" + (a.Distinct ? "DISTINCT " : "") + string.Join(", ", a.Arguments.Select(Sql)) + ")";
                 fields.Add(Field(names[fields.Count].Name, new Sym { Sql = sql }));
             }
@@ -499,14 +497,6 @@ namespace EntityFramework.MySqlConnector
                     return "(" + Subquery(((DbElementExpression)e).Argument) + ")";
                 case DbExpressionKind.IsEmpty:
                     return "(NOT EXISTS (" + Subquery(((DbIsEmptyExpression)e).Argument) + "))";
-                case DbExpressionKind.Any:
-                case DbExpressionKind.All:
-                    var quantifier = (DbQuantifierExpression)e;
-                    var s = Input(quantifier.Input, x => !x.Distinct && x.Limit == null && x.Offset == null);
-                    var predicate = Sql(quantifier.Predicate);
-                    (s.Grouped ? s.Having : s.Where).Add(e.ExpressionKind == DbExpressionKind.Any ? predicate : "NOT (" + predicate + ")");
-                    Seal(s);
-                    return (e.ExpressionKind == DbExpressionKind.Any ? "(EXISTS (" : "(NOT EXISTS (") + ToSql(s) + "))";
                 default:
                     throw new NotSupportedException("MariaDB: выражение " + e.ExpressionKind + " не поддерживается");
             }
@@ -551,17 +541,9 @@ namespace EntityFramework.MySqlConnector
             {
                 return "'" + ((DateTime)value).ToString("yyyy-MM-dd HH:mm:ss.ffffff", CultureInfo.InvariantCulture) + "'";
             }
-            if (value is TimeSpan)
-            {
-                return "'" + ((TimeSpan)value).ToString("c", CultureInfo.InvariantCulture) + "'";
-            }
             if (value is Guid)
             {
                 return "'" + value + "'";
-            }
-            if (value is byte[])
-            {
-                return "X'" + BitConverter.ToString((byte[])value).Replace("-", "") + "'";
             }
             if (value is double || value is float)
             {
@@ -585,11 +567,9 @@ namespace EntityFramework.MySqlConnector
                     var s = type.Facets.TryGetValue("Scale", false, out scale) && scale.Value != null ? scale.Value : 10;
                     return "CAST(" + arg + " AS DECIMAL(" + p + ", " + s + "))";
                 case PrimitiveTypeKind.Double: return "CAST(" + arg + " AS DOUBLE)";
-                case PrimitiveTypeKind.Single: return "CAST(" + arg + " AS FLOAT)";
                 case PrimitiveTypeKind.String: return "CAST(" + arg + " AS CHAR)";
                 case PrimitiveTypeKind.Guid: return "CAST(" + arg + " AS CHAR(36))";
                 case PrimitiveTypeKind.DateTime: return "CAST(" + arg + " AS DATETIME(6))";
-                case PrimitiveTypeKind.Time: return "CAST(" + arg + " AS TIME(6))";
                 default: return arg;
             }
         }
@@ -600,10 +580,6 @@ namespace EntityFramework.MySqlConnector
             var a = f.Arguments.Select(Sql).ToList();
             var all = string.Join(", ", a);
             var name = f.Function.Name;
-            if (f.Function.NamespaceName != "Edm")
-            {
-                return name + "(" + all + ")";
-            }
             switch (name)
             {
                 case "Concat": return "CONCAT(" + all + ")";
@@ -614,34 +590,9 @@ namespace EntityFramework.MySqlConnector
                 case "Length": return "CHAR_LENGTH(" + all + ")";
                 case "ToLower": return "LOWER(" + all + ")";
                 case "ToUpper": return "UPPER(" + all + ")";
-                case "Millisecond": return "(MICROSECOND(" + all + ") DIV 1000)";
                 case "CurrentDateTime": return "NOW(6)";
-                case "CurrentUtcDateTime": return "UTC_TIMESTAMP(6)";
-                case "TruncateTime": return "CAST(DATE(" + all + ") AS DATETIME)";
-                case "AddYears": return "DATE_ADD(" + a[0] + ", INTERVAL " + a[1] + " YEAR)";
-                case "AddMonths": return "DATE_ADD(" + a[0] + ", INTERVAL " + a[1] + " MONTH)";
-                case "AddDays": return "DATE_ADD(" + a[0] + ", INTERVAL " + a[1] + " DAY)";
-                case "AddHours": return "DATE_ADD(" + a[0] + ", INTERVAL " + a[1] + " HOUR)";
-                case "AddMinutes": return "DATE_ADD(" + a[0] + ", INTERVAL " + a[1] + " MINUTE)";
-                case "AddSeconds": return "DATE_ADD(" + a[0] + ", INTERVAL " + a[1] + " SECOND)";
-                case "DiffDays": return "DATEDIFF(" + a[1] + ", " + a[0] + ")";
-                case "DiffYears":
-                case "DiffMonths":
-                case "DiffHours":
-                case "DiffMinutes":
-                case "DiffSeconds":
-                    return "TIMESTAMPDIFF(" + name.Substring(4, name.Length - 5).ToUpperInvariant() + ", " + a[0] + ", " + a[1] + ")";
-                case "CreateDateTime":
-                    return "TIMESTAMP(MAKEDATE(" + a[0] + ", 1) + INTERVAL (" + a[1] + " - 1) MONTH + INTERVAL (" + a[2] + " - 1) DAY, MAKETIME(" + a[3] + ", " + a[4] + ", " + a[5] + "))";
-                case "Truncate": return "TRUNCATE(" + a[0] + ", " + (a.Count > 1 ? a[1] : "0") + ")";
-                case "BitwiseAnd": return "(" + a[0] + " & " + a[1] + ")";
-                case "BitwiseOr": return "(" + a[0] + " | " + a[1] + ")";
-                case "BitwiseXor": return "(" + a[0] + " ^ " + a[1] + ")";
-                case "BitwiseNot": return "(~" + a[0] + ")";
-                case "NewGuid": return "UUID()";
                 default:
-                    // Year, Month, Day, Hour, Minute, Second, DayOfYear, Substring, Trim, LTrim, RTrim, Left, Right,
-                    // Replace, Reverse, Abs, Ceiling, Floor, Round, Power называются в MariaDB так же.
+                    // Year, Month, Day, DayOfYear, Substring, Trim, LTrim, RTrim, Replace, Abs, Round называются в MariaDB так же.
                     return name.ToUpperInvariant() + "(" + all + ")";
             }
         }
