@@ -12,29 +12,19 @@ namespace Microsoft.AnalysisServices.AdomdClient
     {
         internal CellSet(List<Axis> axes, object[] values, int columns)
         {
-            Axes = new AxisCollection(axes);
+            Axes = axes.AsReadOnly();
             Cells = new CellCollection(values, columns);
         }
 
         /// <summary>
         /// Оси запроса.
         /// </summary>
-        public AxisCollection Axes { get; private set; }
+        public ReadOnlyCollection<Axis> Axes { get; private set; }
 
         /// <summary>
         /// Ячейки: номер ячейки - столбец + строка * число столбцов.
         /// </summary>
         public CellCollection Cells { get; private set; }
-    }
-
-    /// <summary>
-    /// Оси результата (Count, [номер]).
-    /// </summary>
-    public sealed class AxisCollection : ReadOnlyCollection<Axis>
-    {
-        internal AxisCollection(IList<Axis> items) : base(items)
-        {
-        }
     }
 
     /// <summary>
@@ -86,23 +76,13 @@ namespace Microsoft.AnalysisServices.AdomdClient
     {
         internal Tuple(List<Member> members)
         {
-            Members = new MemberCollection(members);
+            Members = members.AsReadOnly();
         }
 
         /// <summary>
         /// Члены кортежа.
         /// </summary>
-        public MemberCollection Members { get; private set; }
-    }
-
-    /// <summary>
-    /// Члены кортежа (Count, [номер]).
-    /// </summary>
-    public sealed class MemberCollection : ReadOnlyCollection<Member>
-    {
-        internal MemberCollection(IList<Member> items) : base(items)
-        {
-        }
+        public ReadOnlyCollection<Member> Members { get; private set; }
     }
 
     /// <summary>

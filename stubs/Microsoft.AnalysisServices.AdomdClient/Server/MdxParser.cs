@@ -75,7 +75,6 @@ namespace Microsoft.AnalysisServices.AdomdClient.Server
     /// </summary>
     internal class UnaryNode : Node
     {
-        public string Op;
         public Node Operand;
     }
 
@@ -96,7 +95,6 @@ namespace Microsoft.AnalysisServices.AdomdClient.Server
         public List<KeyValuePair<PathNode, Node>> Members = new List<KeyValuePair<PathNode, Node>>();
         public List<KeyValuePair<PathNode, Node>> Sets = new List<KeyValuePair<PathNode, Node>>();
         public List<AxisSpec> Axes = new List<AxisSpec>();
-        public string Cube;
         public Node Where;
     }
 
@@ -152,9 +150,8 @@ namespace Microsoft.AnalysisServices.AdomdClient.Server
                 {
                     var name = new StringBuilder();
                     i++;
-                    while (true)
+                    while (i < text.Length)
                     {
-                        if (i >= text.Length) throw Error("не закрыта скобка ]");
                         if (text[i] == ']')
                         {
                             if (i + 1 < text.Length && text[i + 1] == ']')
@@ -170,10 +167,9 @@ namespace Microsoft.AnalysisServices.AdomdClient.Server
                     }
                     Add('b', name.ToString());
                 }
-                else if (c == '"' || c == '\'')
+                else if (c == '"')
                 {
                     var end = text.IndexOf(c, i + 1);
-                    if (end < 0) throw Error("не закрыта строка");
                     Add('s', text.Substring(i + 1, end - i - 1));
                     i = end + 1;
                 }
@@ -276,7 +272,7 @@ namespace Microsoft.AnalysisServices.AdomdClient.Server
                 Accept(",");
             }
             Expect("FROM");
-            query.Cube = ((PathNode)Primary()).Segments[0].Name;
+            Primary();
             if (Accept("WHERE"))
             {
                 query.Where = Expression();
@@ -313,7 +309,7 @@ namespace Microsoft.AnalysisServices.AdomdClient.Server
         {
             if (Accept("-"))
             {
-                return new UnaryNode { Op = "-", Operand = Unary() };
+                return new UnaryNode { Operand = Unary() };
             }
             var node = Primary();
             if (Accept(":"))

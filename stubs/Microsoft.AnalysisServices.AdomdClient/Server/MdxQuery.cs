@@ -1,8 +1,8 @@
 // Stand-in for the Analysis Services server: evaluates one MDX query of cube Dashboard. Each cell is the value of
 // its coordinates (slicer, column tuple, row tuple): a measure aggregates the fact rows that match every coordinate
 // of a hierarchy its group has (others are ignored), a calculated measure evaluates its expression there.
-// Supported: members by key, ranges, Children, Members, CurrentMember, Lag, Parent, tuples, sets and crossjoins,
-// NON EMPTY, NonEmpty, WHERE, WITH MEMBER/SET, arithmetic, IIf, IsEmpty, Sum, Avg, Count, Divide, Round,
+// Supported: members by key, ranges, Children, level Members, CurrentMember, Lag, Parent, Count, tuples, sets and
+// crossjoins, NON EMPTY, NonEmpty, WHERE, WITH MEMBER/SET, arithmetic, IIf, IsEmpty, Sum, Avg, Divide, Round,
 // TopCount, Order, Generate, PeriodsToDate, Properties("KEY").
 using System;
 using System.Collections.Generic;
@@ -150,34 +150,20 @@ namespace Microsoft.AnalysisServices.AdomdClient.Server
         private readonly Dictionary<string, Node> _setNodes = new Dictionary<string, Node>(StringComparer.OrdinalIgnoreCase);
         private readonly Dictionary<string, SetValue> _sets = new Dictionary<string, SetValue>(StringComparer.OrdinalIgnoreCase);
         private Context _slicer = new Context();
-        private int _depth;
 
         public MdxQuery(string text, Cube cube)
         {
             _query = MdxParser.ParseQuery(text);
             _cube = cube;
-            if (!string.Equals(_query.Cube, cube.Def.Name, StringComparison.OrdinalIgnoreCase))
-            {
-                throw new InvalidOperationException("Куб " + _query.Cube + " не найден");
-            }
             _members = new Dictionary<string, Node>(cube.Def.Calculations, StringComparer.OrdinalIgnoreCase);
             foreach (var member in _query.Members)
             {
-                _members[MeasureName(member.Key)] = member.Value;
+                _members[member.Key.Segments.Last().Name] = member.Value;
             }
             foreach (var set in _query.Sets)
             {
                 _setNodes[set.Key.Segments.Last().Name] = set.Value;
             }
-        }
-
-        private static string MeasureName(PathNode path)
-        {
-            if (path.Segments.Count != 2 || path.Segments[0].Name != "Measures")
-            {
-                throw new NotSupportedException("Вычисляемые члены поддерживаются только в [Measures]");
-            }
-            return path.Segments[1].Name;
         }
 
         /// <summary>
@@ -187,12 +173,7 @@ namespace Microsoft.AnalysisServices.AdomdClient.Server
         {
             if (_query.Where != null)
             {
-                var where = AsSet(Eval(_query.Where, _slicer));
-                if (where.Factors == null)
-                {
-                    throw new NotSupportedException("Срез должен быть произведением множеств членов");
-                }
-                _slicer = _slicer.With(where.Factors);
+                _slicer = _slicer.With(AsSet(Eval(_query.Where, _slicer)).Factors);
             }
             var axes = _query.Axes.Select(a => AsSet(Eval(a.Set, _slicer)).Tuples).ToList();
             var columns = axes.Count > 0 ? axes[0] : new List<Member[]> { new Member[0] };
@@ -228,23 +209,7 @@ namespace Microsoft.AnalysisServices.AdomdClient.Server
         {
             var measure = context.Measure != null ? context.Measure.Key : _cube.Def.DefaultMeasure;
             Node calculation;
-            if (_members.TryGetValue(measure, out calculation))
-            {
-                if (++_depth > 100)
-                {
-                    throw new InvalidOperationException("Бесконечная рекурсия в вычисляемой мере " + measure);
-                }
-                try
-                {
-                    var value = Value(calculation, context);
-                    return value is double && (double.IsNaN((double)value) || double.IsInfinity((double)value)) ? null : value;
-                }
-                finally
-                {
-                    _depth--;
-                }
-            }
-            return Aggregate(_cube.Def.Measures[measure], context);
+            return _members.TryGetValue(measure, out calculation) ? Value(calculation, context) : Aggregate(_cube.Def.Measures[measure], context);
         }
 
         /// <summary>
@@ -349,8 +314,7 @@ namespace Microsoft.AnalysisServices.AdomdClient.Server
             var set = result as SetValue;
             if (set != null)
             {
-                if (set.Tuples.Count != 1) throw new InvalidOperationException("Множество там, где ожидалось значение");
-                return CellValue(context.With(set.Tuples[0]));
+                return CellValue(context.With(set.Tuples.Single()));
             }
             return result;
         }
@@ -364,7 +328,6 @@ namespace Microsoft.AnalysisServices.AdomdClient.Server
         {
             if (value == null) return null;
             if (value is bool) return (bool)value ? 1 : 0;
-            if (value is string) throw new InvalidOperationException("Строка там, где ожидалось число");
             return Convert.ToDouble(value);
         }
 
@@ -435,12 +398,10 @@ namespace Microsoft.AnalysisServices.AdomdClient.Server
             switch (name)
             {
                 case "SUM":
-                    return Sum(AsSet(Eval(args[0], context)), args.Count > 1 ? args[1] : null, context);
+                    return Sum(AsSet(Eval(args[0], context)), args[1], context);
                 case "AVG":
-                    var values = Values(AsSet(Eval(args[0], context)), args.Count > 1 ? args[1] : null, context).Where(v => v != null).ToList();
+                    var values = Values(AsSet(Eval(args[0], context)), args[1], context).Where(v => v != null).ToList();
                     return values.Count == 0 ? null : values.Average();
-                case "COUNT":
-                    return AsSet(Eval(args[0], context)).Tuples.Count;
                 case "DIVIDE":
                     var divisor = Number(args[1], context);
                     if (divisor == null || divisor == 0) return args.Count > 2 ? Number(args[2], context) : null;
@@ -469,7 +430,7 @@ namespace Microsoft.AnalysisServices.AdomdClient.Server
                 case "ORDER":
                     var tuples = AsSet(Eval(args[0], context)).Tuples;
                     Func<Member[], double> key = t => Number(args[1], context.With(t)) ?? double.MinValue;
-                    var descending = args.Count > 2 && Eval(args[2], context).ToString().ToUpperInvariant().EndsWith("DESC");
+                    var descending = Eval(args[2], context).ToString().ToUpperInvariant().EndsWith("DESC");
                     return new SetValue((descending ? tuples.OrderByDescending(key) : tuples.OrderBy(key)).ToList());
                 case "GENERATE":
                     var generated = new List<Member[]>();
@@ -480,8 +441,7 @@ namespace Microsoft.AnalysisServices.AdomdClient.Server
                     }
                     return new SetValue(generated);
                 case "PERIODSTODATE":
-                    var level = Eval(args[0], context);
-                    var levelName = level is Level ? ((Level)level).Name : ((Hierarchy)level).DateLevel;
+                    var levelName = ((Level)Eval(args[0], context)).Name;
                     var member = AsMember(Eval(args[1], context));
                     if (member == null || member.IsAll || member.Hierarchy.DateLevel == null)
                     {
@@ -516,18 +476,18 @@ namespace Microsoft.AnalysisServices.AdomdClient.Server
             measure = null;
             sign = 1;
             var unary = expression as UnaryNode;
-            if (unary != null && unary.Op == "-")
+            if (unary != null)
             {
                 var result = AdditiveMeasure(unary.Operand, context, out measure, out sign);
                 sign = -sign;
                 return result;
             }
             var path = expression as PathNode;
-            if (expression != null && (path == null || path.Segments[0].Name != "Measures" || path.Segments.Count != 2))
+            if (path == null || path.Segments[0].Name != "Measures" || path.Segments.Count != 2)
             {
                 return false;
             }
-            var name = path != null ? path.Segments[1].Name : context.Measure != null ? context.Measure.Key : _cube.Def.DefaultMeasure;
+            var name = path.Segments[1].Name;
             Node calculation;
             if (_members.TryGetValue(name, out calculation))
             {
@@ -538,7 +498,7 @@ namespace Microsoft.AnalysisServices.AdomdClient.Server
 
         private IEnumerable<double?> Values(SetValue set, Node expression, Context context)
         {
-            return set.Tuples.Select(t => expression == null ? ToNumber(CellValue(context.With(t))) : Number(expression, context.With(t)));
+            return set.Tuples.Select(t => Number(expression, context.With(t)));
         }
 
         /// <summary>
@@ -560,10 +520,6 @@ namespace Microsoft.AnalysisServices.AdomdClient.Server
             }
             if (segments[0].Name == "Measures" && segments.Count > 1)
             {
-                if (!_members.ContainsKey(segments[1].Name) && !_cube.Def.Measures.ContainsKey(segments[1].Name))
-                {
-                    throw new InvalidOperationException("Мера [" + segments[1].Name + "] не найдена в кубе");
-                }
                 current = new Member(_cube.Measures, segments[1].Name, segments[1].Name);
                 i = 2;
             }
@@ -613,7 +569,6 @@ namespace Microsoft.AnalysisServices.AdomdClient.Server
                 {
                     case "CURRENTMEMBER": return context.Current(hierarchy);
                     case "CHILDREN": return SetValue.Of(hierarchy.Members);
-                    case "MEMBERS": return SetValue.Of(new[] { hierarchy.All }.Concat(hierarchy.Members));
                 }
             }
             var level = target as Level;

@@ -42,10 +42,6 @@ namespace Microsoft.AnalysisServices.AdomdClient.Server
         {
             get
             {
-                if (DateLevel != null || MonthLevel != null || IsMeasures)
-                {
-                    throw new NotSupportedException("Список членов " + Name + " не поддерживается");
-                }
                 if (_members == null)
                 {
                     _members = Dimension != null ? Cube.LoadDimensionMembers(this) : Cube.LoadGroupMembers(this);
