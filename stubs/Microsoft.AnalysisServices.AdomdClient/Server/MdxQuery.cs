@@ -429,9 +429,10 @@ namespace Microsoft.AnalysisServices.AdomdClient.Server
                     return new SetValue(top.Take((int)Number(args[1], context).Value).ToList());
                 case "ORDER":
                     var tuples = AsSet(Eval(args[0], context)).Tuples;
-                    Func<Member[], double> key = t => Number(args[1], context.With(t)) ?? double.MinValue;
+                    Func<Member[], object> key = t => Value(args[1], context.With(t));
+                    var comparer = Comparer<object>.Create(CompareValues);
                     var descending = Eval(args[2], context).ToString().ToUpperInvariant().EndsWith("DESC");
-                    return new SetValue((descending ? tuples.OrderByDescending(key) : tuples.OrderBy(key)).ToList());
+                    return new SetValue((descending ? tuples.OrderByDescending(key, comparer) : tuples.OrderBy(key, comparer)).ToList());
                 case "GENERATE":
                     var generated = new List<Member[]>();
                     var seen = new HashSet<string>();
@@ -451,6 +452,18 @@ namespace Microsoft.AnalysisServices.AdomdClient.Server
                 default:
                     throw new NotSupportedException("Функция " + name + " не поддерживается");
             }
+        }
+
+        /// <summary>
+        /// Порядок значений в Order: пустые первыми, строки (ключи членов) - как ключи, числа - по величине.
+        /// </summary>
+        private static int CompareValues(object a, object b)
+        {
+            if (a == null || b == null)
+            {
+                return (a == null ? 0 : 1) - (b == null ? 0 : 1);
+            }
+            return a is string ? KeyComparer.Compare((string)a, (string)b) : Convert.ToDouble(a).CompareTo(Convert.ToDouble(b));
         }
 
         private object Sum(SetValue set, Node expression, Context context)
