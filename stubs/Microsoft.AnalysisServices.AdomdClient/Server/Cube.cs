@@ -36,7 +36,6 @@ namespace Microsoft.AnalysisServices.AdomdClient.Server
     /// </summary>
     internal class MeasureDef
     {
-        public string Name;
         public string Aggregate;
         public string Expr;
         public GroupDef Group;
@@ -47,7 +46,6 @@ namespace Microsoft.AnalysisServices.AdomdClient.Server
     /// </summary>
     internal class GroupDef
     {
-        public string Name;
         public string From;
         public string Date;
         public List<KeyValuePair<DimensionDef, string>> Links = new List<KeyValuePair<DimensionDef, string>>();
@@ -60,7 +58,6 @@ namespace Microsoft.AnalysisServices.AdomdClient.Server
     /// </summary>
     internal class CubeDef
     {
-        public string Name;
         public string DefaultMeasure;
         public List<DimensionDef> Dimensions = new List<DimensionDef>();
         public List<GroupDef> Groups = new List<GroupDef>();
@@ -95,7 +92,7 @@ namespace Microsoft.AnalysisServices.AdomdClient.Server
                     var word = line.Split(' ')[0];
                     var rest = line.Substring(word.Length).Trim();
                     string name = null;
-                    if (word != "from" && word != "key" && word != "date" && word != "cube")
+                    if (word != "from" && word != "key" && word != "date")
                     {
                         var end = rest.StartsWith("[") ? rest.IndexOf("] ", StringComparison.Ordinal) + 1 : rest.IndexOf(' ');
                         name = end > 0 ? rest.Substring(0, end) : rest;
@@ -107,16 +104,13 @@ namespace Microsoft.AnalysisServices.AdomdClient.Server
                     }
                     switch (word)
                     {
-                        case "cube":
-                            cube.Name = rest;
-                            break;
                         case "dimension":
                             dimension = new DimensionDef { Name = name };
                             group = null;
                             cube.Dimensions.Add(dimension);
                             break;
                         case "group":
-                            group = new GroupDef { Name = name };
+                            group = new GroupDef();
                             dimension = null;
                             cube.Groups.Add(group);
                             break;
@@ -144,7 +138,7 @@ namespace Microsoft.AnalysisServices.AdomdClient.Server
                             break;
                         case "measure":
                             var aggregate = rest.Split(' ')[0];
-                            var measure = new MeasureDef { Name = name, Aggregate = aggregate, Expr = rest.Substring(aggregate.Length).Trim(), Group = group };
+                            var measure = new MeasureDef { Aggregate = aggregate, Expr = rest.Substring(aggregate.Length).Trim(), Group = group };
                             group.Measures.Add(measure);
                             cube.Measures.Add(name, measure);
                             cube.DefaultMeasure = cube.DefaultMeasure ?? name;
