@@ -107,9 +107,8 @@ namespace EntityFramework.MySqlConnector
                     var k = Q(set.ElementType.KeyMembers[0].Name);
                     sets.Add(k + " = " + k);
                 }
-                var where = Sql(update.Predicate);
-                var sql = "UPDATE " + table + " SET " + string.Join(", ", sets) + " WHERE " + where;
-                return update.Returning == null ? sql : sql + ";\nSELECT " + Returning(update.Returning) + " FROM " + table + " WHERE " + where;
+                // Столбцов, вычисляемых сервером при изменении, в моделях нет: UPDATE ничего не возвращает.
+                return "UPDATE " + table + " SET " + string.Join(", ", sets) + " WHERE " + Sql(update.Predicate);
             }
             return "DELETE FROM " + table + " WHERE " + Sql(((DbDeleteCommandTree)tree).Predicate);
         }

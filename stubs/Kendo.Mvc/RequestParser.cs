@@ -1,4 +1,4 @@
-// Stand-in for Kendo.Mvc (not served here): reads the sort, group and filter texts a Kendo grid sends.
+// Stand-in for Kendo.Mvc (not served here): reads the sort and filter texts a Kendo grid sends.
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
