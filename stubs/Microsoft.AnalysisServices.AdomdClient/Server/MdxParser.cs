@@ -61,7 +61,7 @@ namespace Microsoft.AnalysisServices.AdomdClient.Server
     }
 
     /// <summary>
-    /// Двуместная операция: + - * / и : (диапазон).
+    /// Двуместная операция: - * / и : (диапазон).
     /// </summary>
     internal class BinaryNode : Node
     {
@@ -284,11 +284,9 @@ namespace Microsoft.AnalysisServices.AdomdClient.Server
         private Node Expression()
         {
             var left = Multiplicative();
-            while (IsOp("+") || IsOp("-"))
+            while (Accept("-"))
             {
-                var op = Peek().Text;
-                _position++;
-                left = new BinaryNode { Op = op, Left = left, Right = Multiplicative() };
+                left = new BinaryNode { Op = "-", Left = left, Right = Multiplicative() };
             }
             return left;
         }

@@ -386,7 +386,6 @@ namespace Microsoft.AnalysisServices.AdomdClient.Server
             var b = Number(binary.Right, context);
             switch (binary.Op)
             {
-                case "+": return a == null && b == null ? null : (object)((a ?? 0) + (b ?? 0));
                 case "-": return a == null && b == null ? null : (object)((a ?? 0) - (b ?? 0));
                 case "*": return a * b;
                 default: return b == 0 ? null : a / b;
@@ -408,8 +407,7 @@ namespace Microsoft.AnalysisServices.AdomdClient.Server
                     return Number(args[0], context) / divisor;
                 case "ROUND":
                     var value = Number(args[0], context);
-                    var digits = args.Count > 1 ? (int)Number(args[1], context).Value : 0;
-                    return value.HasValue ? Math.Round(value.Value, digits, MidpointRounding.AwayFromZero) : (double?)null;
+                    return value.HasValue ? Math.Round(value.Value, (int)Number(args[1], context).Value, MidpointRounding.AwayFromZero) : (double?)null;
                 case "IIF":
                     return Value(Truth(args[0], context) ? args[1] : args[2], context);
                 case "ISEMPTY":
@@ -602,8 +600,7 @@ namespace Microsoft.AnalysisServices.AdomdClient.Server
                     case "LAG": return member.Lag((int)Number(segment.Args[0], context).Value);
                     case "PARENT": return member.Parent();
                     case "CHILDREN": return SetValue.Of(member.Children());
-                    case "PROPERTIES":
-                        return Eval(segment.Args[0], context).ToString().ToUpperInvariant() == "KEY" ? member.Key : member.Caption;
+                    case "PROPERTIES": return member.Key;
                 }
             }
             throw new NotSupportedException("Метод " + segment.Name + " не поддерживается");
