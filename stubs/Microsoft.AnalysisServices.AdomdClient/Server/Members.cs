@@ -109,15 +109,17 @@ namespace Microsoft.AnalysisServices.AdomdClient.Server
         }
 
         /// <summary>
-        /// Член на count позиций раньше (count &lt; 0 - позже); за краем списка - null.
+        /// Член на count позиций раньше; за краем списка - null.
         /// </summary>
         public Member Lag(int count)
         {
             if (Hierarchy.DateLevel != null && !IsAll)
             {
                 var member = this;
-                for (; count > 0; count--) member = DateLevels.Make(Hierarchy, From.AddDays(-1), User);
-                for (; count < 0; count++) member = DateLevels.Make(Hierarchy, To.AddDays(1), User);
+                for (; count > 0; count--)
+                {
+                    member = DateLevels.Make(Hierarchy, member.From.AddDays(-1), User);
+                }
                 return member;
             }
             var members = Hierarchy.Members;
