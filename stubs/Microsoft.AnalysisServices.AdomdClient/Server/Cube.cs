@@ -115,7 +115,14 @@ namespace Microsoft.AnalysisServices.AdomdClient.Server
                             cube.Groups.Add(group);
                             break;
                         case "from":
-                            if (group != null) group.From = rest; else dimension.From = rest;
+                            if (group != null)
+                            {
+                                group.From = rest;
+                            }
+                            else
+                            {
+                                dimension.From = rest;
+                            }
                             break;
                         case "key":
                             dimension.Key = rest;
@@ -195,7 +202,14 @@ namespace Microsoft.AnalysisServices.AdomdClient.Server
             while (low < high)
             {
                 var middle = (low + high) / 2;
-                if (_byDate[middle].Date.Value < date) low = middle + 1; else high = middle;
+                if (_byDate[middle].Date.Value < date)
+                {
+                    low = middle + 1;
+                }
+                else
+                {
+                    high = middle;
+                }
             }
             return low;
         }

@@ -176,13 +176,19 @@ namespace Microsoft.AnalysisServices.AdomdClient.Server
                 else if (char.IsDigit(c))
                 {
                     var start = i;
-                    while (i < text.Length && (char.IsDigit(text[i]) || text[i] == '.')) i++;
+                    while (i < text.Length && (char.IsDigit(text[i]) || text[i] == '.'))
+                    {
+                        i++;
+                    }
                     Add('n', text.Substring(start, i - start));
                 }
                 else if (char.IsLetter(c) || c == '_')
                 {
                     var start = i;
-                    while (i < text.Length && (char.IsLetterOrDigit(text[i]) || text[i] == '_')) i++;
+                    while (i < text.Length && (char.IsLetterOrDigit(text[i]) || text[i] == '_'))
+                    {
+                        i++;
+                    }
                     Add('i', text.Substring(start, i - start));
                 }
                 else
@@ -363,7 +369,6 @@ namespace Microsoft.AnalysisServices.AdomdClient.Server
             {
                 var key = Accept("&") || Accept(".") && Accept("&");
                 var token = Peek();
-                if (token.Kind != 'i' && token.Kind != 'b') throw Error("ожидалось имя после \".\"");
                 _position++;
                 var segment = new Segment { Name = token.Text, Bracketed = token.Kind == 'b', Key = key };
                 if (!key && token.Kind == 'i' && Accept("("))

@@ -192,8 +192,14 @@ namespace Microsoft.AnalysisServices.AdomdClient.Server
                 values = values.Select(r => keep.Select(c => r[c]).ToArray()).ToList();
             }
             var result = new List<Axis>();
-            if (axes.Count > 0) result.Add(ToAxis(columns));
-            if (axes.Count > 1) result.Add(ToAxis(rows));
+            if (axes.Count > 0)
+            {
+                result.Add(ToAxis(columns));
+            }
+            if (axes.Count > 1)
+            {
+                result.Add(ToAxis(rows));
+            }
             return new CellSet(result, values.SelectMany(r => r).ToArray(), columns.Count);
         }
 
@@ -244,7 +250,10 @@ namespace Microsoft.AnalysisServices.AdomdClient.Server
                 {
                     if (data.Def.Date == null)
                     {
-                        if (strict) return null;
+                        if (strict)
+                        {
+                            return null;
+                        }
                         continue;
                     }
                     checks.Add(r => r.Date.HasValue && members.Any(m => m.From <= r.Date.Value && r.Date.Value <= m.To));
@@ -326,9 +335,11 @@ namespace Microsoft.AnalysisServices.AdomdClient.Server
 
         private static double? ToNumber(object value)
         {
-            if (value == null) return null;
-            if (value is bool) return (bool)value ? 1 : 0;
-            return Convert.ToDouble(value);
+            if (value is bool)
+            {
+                return (bool)value ? 1 : 0;
+            }
+            return value == null ? (double?)null : Convert.ToDouble(value);
         }
 
         private bool Truth(Node node, Context context)
@@ -403,7 +414,10 @@ namespace Microsoft.AnalysisServices.AdomdClient.Server
                     return values.Count == 0 ? null : values.Average();
                 case "DIVIDE":
                     var divisor = Number(args[1], context);
-                    if (divisor == null || divisor == 0) return args.Count > 2 ? Number(args[2], context) : null;
+                    if (divisor == null || divisor == 0)
+                    {
+                        return args.Count > 2 ? Number(args[2], context) : null;
+                    }
                     return Number(args[0], context) / divisor;
                 case "ROUND":
                     var value = Number(args[0], context);
