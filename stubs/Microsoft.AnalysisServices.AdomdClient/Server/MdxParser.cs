@@ -61,7 +61,7 @@ namespace Microsoft.AnalysisServices.AdomdClient.Server
     }
 
     /// <summary>
-    /// Двуместная операция: + - * / и : (диапазон).
+    /// Двуместная операция: - * / и : (диапазон).
     /// </summary>
     internal class BinaryNode : Node
     {
@@ -75,7 +75,6 @@ namespace Microsoft.AnalysisServices.AdomdClient.Server
     /// </summary>
     internal class UnaryNode : Node
     {
-        public string Op;
         public Node Operand;
     }
 
@@ -96,7 +95,6 @@ namespace Microsoft.AnalysisServices.AdomdClient.Server
         public List<KeyValuePair<PathNode, Node>> Members = new List<KeyValuePair<PathNode, Node>>();
         public List<KeyValuePair<PathNode, Node>> Sets = new List<KeyValuePair<PathNode, Node>>();
         public List<AxisSpec> Axes = new List<AxisSpec>();
-        public string Cube;
         public Node Where;
     }
 
@@ -152,9 +150,8 @@ namespace Microsoft.AnalysisServices.AdomdClient.Server
                 {
                     var name = new StringBuilder();
                     i++;
-                    while (true)
+                    while (i < text.Length)
                     {
-                        if (i >= text.Length) throw Error("не закрыта скобка ]");
                         if (text[i] == ']')
                         {
                             if (i + 1 < text.Length && text[i + 1] == ']')
@@ -170,23 +167,28 @@ namespace Microsoft.AnalysisServices.AdomdClient.Server
                     }
                     Add('b', name.ToString());
                 }
-                else if (c == '"' || c == '\'')
+                else if (c == '"')
                 {
                     var end = text.IndexOf(c, i + 1);
-                    if (end < 0) throw Error("не закрыта строка");
                     Add('s', text.Substring(i + 1, end - i - 1));
                     i = end + 1;
                 }
                 else if (char.IsDigit(c))
                 {
                     var start = i;
-                    while (i < text.Length && (char.IsDigit(text[i]) || text[i] == '.')) i++;
+                    while (i < text.Length && (char.IsDigit(text[i]) || text[i] == '.'))
+                    {
+                        i++;
+                    }
                     Add('n', text.Substring(start, i - start));
                 }
                 else if (char.IsLetter(c) || c == '_')
                 {
                     var start = i;
-                    while (i < text.Length && (char.IsLetterOrDigit(text[i]) || text[i] == '_')) i++;
+                    while (i < text.Length && (char.IsLetterOrDigit(text[i]) || text[i] == '_'))
+                    {
+                        i++;
+                    }
                     Add('i', text.Substring(start, i - start));
                 }
                 else
@@ -276,7 +278,7 @@ namespace Microsoft.AnalysisServices.AdomdClient.Server
                 Accept(",");
             }
             Expect("FROM");
-            query.Cube = ((PathNode)Primary()).Segments[0].Name;
+            Primary();
             if (Accept("WHERE"))
             {
                 query.Where = Expression();
@@ -288,11 +290,9 @@ namespace Microsoft.AnalysisServices.AdomdClient.Server
         private Node Expression()
         {
             var left = Multiplicative();
-            while (IsOp("+") || IsOp("-"))
+            while (Accept("-"))
             {
-                var op = Peek().Text;
-                _position++;
-                left = new BinaryNode { Op = op, Left = left, Right = Multiplicative() };
+                left = new BinaryNode { Op = "-", Left = left, Right = Multiplicative() };
             }
             return left;
         }
@@ -313,7 +313,7 @@ namespace Microsoft.AnalysisServices.AdomdClient.Server
         {
             if (Accept("-"))
             {
-                return new UnaryNode { Op = "-", Operand = Unary() };
+                return new UnaryNode { Operand = Unary() };
             }
             var node = Primary();
             if (Accept(":"))
@@ -369,7 +369,6 @@ namespace Microsoft.AnalysisServices.AdomdClient.Server
             {
                 var key = Accept("&") || Accept(".") && Accept("&");
                 var token = Peek();
-                if (token.Kind != 'i' && token.Kind != 'b') throw Error("ожидалось имя после \".\"");
                 _position++;
                 var segment = new Segment { Name = token.Text, Bracketed = token.Kind == 'b', Key = key };
                 if (!key && token.Kind == 'i' && Accept("("))
