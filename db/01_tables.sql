@@ -91,8 +91,7 @@ CREATE TABLE `dsh_Position` (
     `shortName` VARCHAR(150) NULL,
     `parent_id` INT NULL,
     `treeKey` LONGTEXT NULL,
-    PRIMARY KEY (`id`),
-    FOREIGN KEY (`parent_id`) REFERENCES `dsh_Position` (`id`) ON DELETE CASCADE
+    PRIMARY KEY (`id`)
 );
 
 CREATE TABLE `dsh_RelatedUserNames` (
