@@ -35,7 +35,12 @@ namespace DashboardModels.Models.Extensions
         /// </summary>
         public static IQueryable<CommentData> ToCommentsData(this IQueryable<KpiApproveHistory> histories, IQueryable<Employee> employees)
         {
-            return histories.Join(employees, el => el.employee_id, el => el.id, (history, employee) => new CommentData
+            // Последние записи групп (LastOfGroup) уже в памяти: сотрудники присоединяются к ним тоже в памяти.
+            if (histories is EnumerableQuery)
+            {
+                employees = employees.ToArray().AsQueryable();
+            }
+            return histories.Join(employees, el => el.requestEmployee_id, el => (int?)el.id, (history, employee) => new CommentData
                 {
                     date = history.hst_datetime,
                     surname = employee.surname,
