@@ -201,9 +201,9 @@ namespace Dashboard.Controllers
         {
             try
             {
-                var originalBuilder = InjectionHelper.Resolve<IMdxBuilderFactory>().Create();
-                // The security decorator wraps the query builder with the employee's login, so the
-                // facts are limited to what that user may see in the cube.
+                var originalBuilder = new MdxBuilderFactory().Create();
+                // The security decorator wraps the plain query builder with the employee's login, so
+                // the facts are limited to what that employee may see in the cube, whoever asks.
                 var securityBuilder = new MdxSecurityDecorator(GetEmployeeUserName(), originalBuilder);
 
                 IndicatorsFactMdxBuilder.CreateIndicatorFactsQuery(securityBuilder, month, indicatorsByPeriodRpts);
