@@ -11,11 +11,12 @@ namespace LinqExtIn
     {
         /// <summary>
         /// Левое соединение: каждый элемент outer попадает в результат, при отсутствии пары inner передаётся default.
+        /// inner читается сразу: запрос к базе в outer читается позже, когда другого открытого чтения нет.
         /// </summary>
         public static IEnumerable<TResult> LeftJoin<TOuter, TInner, TKey, TResult>(this IEnumerable<TOuter> outer, IEnumerable<TInner> inner,
             Func<TOuter, TKey> outerKeySelector, Func<TInner, TKey> innerKeySelector, Func<TOuter, TInner, TResult> resultSelector)
         {
-            return outer.GroupJoin(inner, outerKeySelector, innerKeySelector, (o, items) => new { o, items })
+            return outer.GroupJoin(inner.ToList(), outerKeySelector, innerKeySelector, (o, items) => new { o, items })
                         .SelectMany(g => g.items.DefaultIfEmpty(), (g, i) => resultSelector(g.o, i));
         }
 
