@@ -68,6 +68,7 @@ namespace Dashboard.BusinessLogic.Managers
             // total amount. The split into finesSum and rewardSum below only stores the two sides
             // separately.
             var currentFinesSum = finesDetails.Sum(el => el.value);
+            currentSalary.finesAndRewardSum = currentFinesSum;
 
             // Fines are the negative entries, so finesSum is zero or negative. An entry of exactly
             // zero is counted in neither finesSum nor rewardSum.
@@ -160,7 +161,7 @@ namespace Dashboard.BusinessLogic.Managers
             var editSalaryParametersIndicatorIds = editSalaryParameters.Select(el => el.indicator_id);
             var salaryParametersIndicatorIds = salaryParameters.Select(el => el.indicator_id);
 
-            foreach (int indicator_id in editSalaryParametersIndicatorIds.Intersect(salaryParametersIndicatorIds))
+            foreach (int indicator_id in editSalaryParametersIndicatorIds.Intersect(salaryParametersIndicatorIds).ToArray())
             {
                 // The intersection only holds indicators that exist in both months, so First
                 // always finds a match in both queries. Indicators that are only in the new month
