@@ -590,8 +590,7 @@ CREATE TABLE `rpt_ByPeriods_Indicators` (
     `kategory_id` INT NOT NULL,
     `goodsType_id` INT NULL,
     `isOnlyReport` BOOLEAN NULL,
-    PRIMARY KEY (`id`),
-    FOREIGN KEY (`kategory_id`) REFERENCES `tst_Kategory` (`id`) ON DELETE CASCADE
+    PRIMARY KEY (`id`)
 );
 
 CREATE TABLE `rpt_Dimension` (

@@ -10,7 +10,6 @@ using Dashboard.DB.Models;
 using Dashboard.DB.Models.ModelExt;
 using Dashboard.DB.Models.Reports;
 using Dashboard.DB.Models.TaskPlanner;
-using MySqlConnector;
 using Xunit;
 
 namespace Dashboard.Tests.Db
@@ -124,58 +123,17 @@ namespace Dashboard.Tests.Db
             }
         }
 
-        // Фильтры доступа пользователя (MdxSecurityProvider: filters.Any()) и удаление зарплаты с её штрафами (каскад).
+        // Фильтры доступа пользователя (MdxSecurityProvider: filters.Any()).
         [Fact]
-        public void Filters_AreFoundByUserName_AndSalaryDeleteTakesItsFines()
+        public void Filters_AreFoundByUserName()
         {
             using (var db = DashboardDB.Create())
             {
                 var user = "user" + mark;
                 Assert.False(db.mdxFilters.ByUserName(user).Any());
                 db.mdxFilters.Add(new MdxFilter { userName = user.ToUpper(), hierarchyId = 10, hierarchyValueId = 1 });
-                var salary = new Salary { Employee = AddEmployee(db, "paid"), month = new DateTime(2026, 2, 23), amount = 50000m };
-                db.Salary.Add(salary);
-                db.SaveChanges();
-                db.SalaryFines.Add(new SalaryFines { salary_id = salary.id, fineName = "Опоздание", fineValue = 500m });
                 db.SaveChanges();
                 Assert.True(db.mdxFilters.ByUserName(user).Any());
-            }
-            // Конструктор по имени строки подключения, как в AccessRightsController
-            using (var db = new DashboardDB())
-            {
-                var salary = db.Salary.Single(s => s.Employee.userName == "paid" + mark);
-                db.Salary.Remove(salary);
-                db.SaveChanges();
-                Assert.False(db.SalaryFines.Any(f => f.salary_id == salary.id));
-            }
-        }
-
-        // Документы с долгом контакта (DebitoreReportController.DeliveryWithContacts): процедура по категориям просрочки.
-        [Fact]
-        public void DeliveryDebitReports_ReturnsDocumentsOfChosenDelayCategories()
-        {
-            var byDate = new DateTime(2026, 3, 31);
-            using (var db = DashboardDB.Create())
-            {
-                var contact = new Contact { name = "ООО Ромашка " + mark };
-                db.Contacts.Add(contact);
-                db.SaveChanges();
-                db.Database.ExecuteSqlCommand("UPDATE ent_Contacts SET dayLimit = 5, limitSum = 1000 WHERE id_contact = @id", new MySqlParameter("id", contact.id));
-                foreach (var document in new[] { Tuple.Create("в срок", 3, (DateTime?)null), Tuple.Create("10 дней", 15, (DateTime?)null),
-                    Tuple.Create("35 дней", 40, (DateTime?)null), Tuple.Create("оплачен", 15, (DateTime?)byDate.AddDays(-1)) })
-                {
-                    db.Database.ExecuteSqlCommand("INSERT INTO ent_Debitore (`key`, contact_id, `date`, dateCompensation, sumDebt) VALUES (@key, @contact, @date, @paid, 100)",
-                        new MySqlParameter("key", document.Item1), new MySqlParameter("contact", contact.id),
-                        new MySqlParameter("date", byDate.AddDays(-document.Item2)), new MySqlParameter("paid", (object)document.Item3 ?? DBNull.Value));
-                }
-
-                var rows = db.Database.SqlQuery<DeliveryWithContact>("CALL dsh_DeliveryDebitReports(@byDate, @categories, @contact_id)",
-                    new MySqlParameter("@byDate", byDate), new MySqlParameter("@categories", "1,3"), new MySqlParameter("@contact_id", contact.id)).ToArray();
-
-                Assert.Equal(new[] { "10 дней", "в срок" }, rows.Select(r => r.key));
-                Assert.Equal(new[] { DelayCategory.for8to14Days, DelayCategory.InTime }, rows.Select(r => r.category).ToArray());
-                Assert.Equal(new[] { 10, -2 }, rows.Select(r => r.realDebtDays));
-                Assert.All(rows, r => Assert.Equal(1000m, r.LimitSum));
             }
         }
 

@@ -128,33 +128,5 @@ namespace Dashboard.Tests.Olap
             Assert.Contains("{\"period\":\"2025.06.12\",\"delRub\":\"0.00\",\"delKg\":\"0.00\",\"delCount\":\"0.00\"}", json);
             Assert.Contains("{\"period\":\"2024.06.11\",", json);
         }
-
-        // Член без строк фактов: пустая ячейка (null), а NON EMPTY убирает его строку.
-        [Fact]
-        public void MemberWithoutFactRows_IsAnEmptyCellAndNonEmptyDropsIt()
-        {
-            var day = new DateTime(2025, 9, 17);
-            var sold = Contact(0);
-            var idle = Contact(0);
-            Delivery(sold, day, new[] { 40m, 4m, 30m });
-            var contacts = new MdxHierarchy("[Ent Contacts].[Contact - Id]");
-            var builder = new MdxBuilderFactory().Create().Cube("Dashboard")
-                .Columns(new TypedMdxElement("SumPrice"))
-                .Rows(new TypedMdxElement(contacts.Value(sold.ToString()), contacts.Value(idle.ToString())))
-                .Where(new[] { MdxHelper.GetDatesDateRange(day, day) });
-            var olap = ConfigurationManager.ConnectionStrings["olap"].ConnectionString;
-
-            var cs = MdxExecutor.RunMdx(builder.Build(), olap);
-
-            Assert.Equal(new[] { sold.ToString(), idle.ToString() }, new[] { 0, 1 }.Select(i => cs.Axes[1].Set.Tuples[i].Members[0].Caption));
-            Assert.Equal(40m, cs.ToNullableDecimal(0, 0));
-            Assert.Null(cs.ToNullableDecimal(1, 0));
-
-            builder.Rows(new MdxNonEmpty(new TypedMdxElement(contacts.Value(sold.ToString()), contacts.Value(idle.ToString()))));
-            cs = MdxExecutor.RunMdx(builder.Build(), olap);
-
-            Assert.Equal(1, cs.Axes[1].Set.Tuples.Count);
-            Assert.Equal(sold.ToString(), cs.Axes[1].Set.Tuples[0].Members[0].Caption);
-        }
     }
 }

@@ -1,12 +1,7 @@
 using System;
-using System.Configuration;
-using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Security.Principal;
-using System.Web;
 using System.Web.Mvc;
-using System.Web.Routing;
 using System.Web.Security;
 using Dashboard.Controllers;
 using Dashboard.DB;
@@ -24,41 +19,6 @@ namespace Dashboard.Tests.Web
     {
         private readonly string mark = Guid.NewGuid().ToString("N").Substring(0, 8);
 
-        // Mono вне веб-сервера: System.Web строит адреса и читает свои настройки от виртуального пути приложения ("/"
-        // здесь), а запустившись, подменяет чтение конфигурации своим, без App.config тестов: прежнее возвращается.
-        static SignInTests()
-        {
-            var configSystem = typeof(ConfigurationManager).GetField("configSystem", BindingFlags.NonPublic | BindingFlags.Static);
-            var own = configSystem.GetValue(null);
-            AppDomain.CurrentDomain.SetData(".appVPath", "/");
-            AppDomain.CurrentDomain.SetData(".appPath", AppDomain.CurrentDomain.BaseDirectory);
-            FormsAuthentication.Initialize();
-            configSystem.SetValue(null, own);
-        }
-
-        public SignInTests()
-        {
-            MvcApplication.RegisterTypes();
-        }
-
-        // Действие в запросе пользователя user. HttpContext.Current (из него менеджер пользователей и права берут
-        // пользователя) задан только на время действия: с ним Mono читает конфигурацию как у веб-приложения.
-        private static ActionResult Act<T>(T controller, IPrincipal user, Func<T, ActionResult> action) where T : Controller
-        {
-            var context = new HttpContext(new HttpRequest("", "http://127.0.0.1/", ""), new HttpResponse(new StringWriter())) { User = user };
-            controller.ControllerContext = new ControllerContext(new HttpContextWrapper(context), new RouteData(), controller);
-            controller.Url = new UrlHelper(controller.ControllerContext.RequestContext);
-            HttpContext.Current = context;
-            try
-            {
-                return action(controller);
-            }
-            finally
-            {
-                HttpContext.Current = null;
-            }
-        }
-
         [Fact]
         public void Login_RightPasswordSetsTicketWithUserId_WrongPasswordShowsMessage()
         {
@@ -67,12 +27,12 @@ namespace Dashboard.Tests.Web
             Assert.True(ApplicationUserManager.Create().CreateAsync(user, "пароль-1").Result.Succeeded);
 
             var refused = new AccountController();
-            Assert.IsType<ViewResult>(Act(refused, anonymous, c => c.Login(new LoginViewModel { UserName = mark, Password = "пароль-2" }, "/Home/About")));
+            Assert.IsType<ViewResult>(WebActions.Act(refused, anonymous, c => c.Login(new LoginViewModel { UserName = mark, Password = "пароль-2" }, "/Home/About")));
             Assert.Equal("Неверное имя пользователя или пароль.", refused.ModelState[""].Errors[0].ErrorMessage);
             Assert.Equal(0, refused.Response.Cookies.Count);
 
             var accepted = new AccountController();
-            var redirect = (RedirectResult)Act(accepted, anonymous, c => c.Login(new LoginViewModel { UserName = mark, Password = "пароль-1" }, "/Home/About"));
+            var redirect = (RedirectResult)WebActions.Act(accepted, anonymous, c => c.Login(new LoginViewModel { UserName = mark, Password = "пароль-1" }, "/Home/About"));
             Assert.Equal("/Home/About", redirect.Url);
             var ticket = FormsAuthentication.Decrypt(accepted.Response.Cookies[FormsAuthentication.FormsCookieName].Value);
             Assert.Equal(mark, ticket.Name);
@@ -98,7 +58,7 @@ namespace Dashboard.Tests.Web
         private static object StartPage(string userName, string role)
         {
             var user = new GenericPrincipal(new GenericIdentity(userName), new[] { role });
-            return ((RedirectToRouteResult)Act(new HomeController(), user, c => c.Index())).RouteValues["controller"];
+            return ((RedirectToRouteResult)WebActions.Act(new HomeController(), user, c => c.Index())).RouteValues["controller"];
         }
     }
 
