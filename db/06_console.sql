@@ -16,6 +16,13 @@ INSERT INTO `rpt_ByPeriods_Indicators` (`id`, `name`, `isTestReport`, `kategory_
     (21, 'Возвраты, руб', 1, 3),
     (40, 'Количество возвратов', 1, 3);
 
+-- Показатели планов КС (KSPlans, импорт из Excel: 2, 6, 25) и план-факта: меры факта и плана КС куба
+-- (Dashboard.cube), isOnlyReport = 0 - для планов.
+INSERT INTO `rpt_ByPeriods_Indicators` (`id`, `name`, `isTestReport`, `kategory_id`) VALUES (25, 'Валовая прибыль, руб', 0, 1);
+UPDATE `rpt_ByPeriods_Indicators` SET `isOnlyReport` = 0, `measureName` = 'SumPrice', `measureNameFromPlans` = 'KSPlanSumPrice' WHERE `id` = 2;
+UPDATE `rpt_ByPeriods_Indicators` SET `isOnlyReport` = 0, `measureName` = 'Weight', `measureNameFromPlans` = 'KSPlanWeight' WHERE `id` = 6;
+UPDATE `rpt_ByPeriods_Indicators` SET `isOnlyReport` = 0, `measureName` = 'grossProfit', `measureNameFromPlans` = 'KSPlanGrossProfit' WHERE `id` = 25;
+
 INSERT INTO `tst_Source` (`id`, `Name`) VALUES
     (1, 'Отчет 1С'),
     (2, 'OLAP');

@@ -227,7 +227,7 @@ namespace Dashboard.Controllers.Reports
         /// Runs the fact query first, then the plan query, each through AttachPlansFacts. Because
         /// of that order, fact-only rows get plan "0".
         /// </summary>
-        public Dictionary<string, Dictionary<string, string>> GetPlanFacts(DateTime endDate, DateTime beginDate, int indicator,
+        public Dictionary<string, Dictionary<string, string>> GetPlanFacts(DateTime beginDate, DateTime endDate, int indicator,
             KendoGroup selectGroup, KendoGroupFilter[] groupIds, PeriodType periodType, string indicatorMeasure, bool byPeriods)
         {
             var planFactDictionary = new Dictionary<string, Dictionary<string, string>>();
