@@ -120,9 +120,7 @@ namespace Dashboard.Controllers.Reports
         {
             try
             {
-                // delayTypes is a string here, so Cast<int> walks its characters and fails at
-                // enumeration; the catch then turns any input into the { success = false } reply.
-                string categories = string.Join(",", delayTypes.Cast<int>());
+                string categories = string.Join(",", delayTypes.Split(',').Select(int.Parse));
                 // The report date is always the current server time, unlike GetDeliveries, which
                 // takes byDate from the caller.
                 var now = DateTime.Now;

@@ -32,8 +32,8 @@ namespace Dashboard.Helpers.Debitore
                 throw new ArgumentException("Не заданы значения для параметров группировки (groupId)");
             }
             // Scans from the last group backwards and returns the nearest Agreement group that has
-            // an id; index 0 is never checked, so a lone group always ends in the exception below.
-            for (int i = groupIds.Length - 1; i > 0; i--)
+            // an id.
+            for (int i = groupIds.Length - 1; i >= 0; i--)
             {
                 var current = groupIds[i];
                 if (current.field.Parse<MdxHierarchies>() == MdxHierarchies.Contact_Agreement)

@@ -46,9 +46,9 @@ namespace Dashboard.Helpers.Debitore
 
         public void PrepeareBuild(int agreementId, Filter filter)
         {
-            // A non-null filter yields e.g. "WHERE Debitore7Days!=0 OR Debitore14Days!=0"; each
+            // A filter with categories yields e.g. "WHERE Debitore7Days!=0 OR Debitore14Days!=0"; each
             // category must have an alias in the dictionary or the lookup throws.
-            string strFilter = filter != null ? "WHERE " + string.Join(" OR ", filter.ExpiriedCategories.Select(dc => _DBExpiredFieldAlias[dc] + "!=0")) : "";
+            string strFilter = filter != null && filter.ExpiriedCategories.Any() ? "WHERE " + string.Join(" OR ", filter.ExpiriedCategories.Select(dc => _DBExpiredFieldAlias[dc] + "!=0")) : "";
             SqlQuery = _sqlQueryByDocument.Replace("<agreementId>", agreementId.ToString()).Replace("<ExpiredConditionalDays>", strFilter);
         }
 
