@@ -16,6 +16,7 @@ INSERT INTO `rpt_ByPeriods_Indicators` (`id`, `name`, `isTestReport`, `kategory_
     (21, 'Возвраты, руб', 1, 3),
     (40, 'Количество возвратов', 1, 3);
 
+-- OLAP - источник 6: график сверки (003 TestDataChart) показывает отклонение источника 1 от источника 6.
 INSERT INTO `tst_Source` (`id`, `Name`) VALUES
     (1, 'Отчет 1С'),
-    (2, 'OLAP');
+    (6, 'OLAP');

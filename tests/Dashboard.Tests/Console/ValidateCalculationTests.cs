@@ -97,7 +97,7 @@ namespace Dashboard.Tests.Console
                 .ToDictionary(r => r[0] + "|" + r[1], r => (decimal)r[2]);
             Assert.Equal(1000.50m, byContacts["1|" + first]);
             Assert.Equal(500m, byContacts["1|" + second]);
-            Assert.Equal(900m, byContacts["2|" + first]);
+            Assert.Equal(900m, byContacts["6|" + first]);
 
             var mail = Directory.GetFiles(MailFolder).Except(mailsBefore).Single();
             var body = Encoding.UTF8.GetString(Convert.FromBase64String(File.ReadAllText(mail).Split(new[] { "\r\n\r\n" }, 2, StringSplitOptions.None)[1]));
