@@ -1,12 +1,7 @@
 using System;
-using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using System.Runtime.CompilerServices;
 using System.Security.Principal;
-using System.Web;
 using System.Web.Mvc;
-using System.Web.Routing;
 using Dashboard.Controllers;
 using Dashboard.DB;
 using Dashboard.DB.Models;
@@ -16,72 +11,45 @@ using Dashboard.OLAP.DAL;
 using Dashboard.OLAP.DAL.Security;
 using DynamicPermissions;
 using Microsoft.AspNet.Identity.EntityFramework;
-using TypedMdxElement = OLAP.Mdx.MdxElements.TypedMdxElement;
 using ServicesExt;
 using SystemExt;
 using Xunit;
+using static Dashboard.Tests.Web.WebActions;
+using TypedMdxElement = OLAP.Mdx.MdxElements.TypedMdxElement;
 
 namespace Dashboard.Tests.Web
 {
     /// <summary>
-    /// Права ролей на модули и фильтры данных пользователей (AccessRights) с MariaDB, со связями старта приложения.
+    /// Права ролей на модули и фильтры данных пользователей (AccessRights) через контроллер с MariaDB.
     /// </summary>
     [Collection("System.Web")]
     public class AccessRightsTests
     {
         private readonly string mark = Guid.NewGuid().ToString("N").Substring(0, 8);
+        private readonly IPrincipal admin = User("admin", "Administrator");
 
-        // System.Web вне веб-сервера настраивается, как в SignInTests.
-        static AccessRightsTests()
+        private AccessRigthsModel ModuleRights(string role, string module)
         {
-            RuntimeHelpers.RunClassConstructor(typeof(SignInTests).TypeHandle);
+            var rights = Answer(Act(new AccessRightsController(), admin, c => c.GetModulesRigths(role)))["rigths"];
+            return rights.ToObject<AccessRigthsModel[]>().Single(el => el.Name == module);
         }
 
-        public AccessRightsTests()
+        private void UpdateRigths(string role, AccessRigthsModel rights)
         {
-            MvcApplication.RegisterTypes();
-        }
-
-        // Вызов в запросе пользователя userName: права и построитель MDX берут его из HttpContext.Current.
-        private static T InRequest<T>(string userName, Func<HttpContextBase, T> call)
-        {
-            HttpContext.Current = new HttpContext(new HttpRequest("", "http://127.0.0.1/", ""), new HttpResponse(new StringWriter()))
-            {
-                User = new GenericPrincipal(new GenericIdentity(userName), new string[0])
-            };
-            try
-            {
-                return call(new HttpContextWrapper(HttpContext.Current));
-            }
-            finally
-            {
-                HttpContext.Current = null;
-            }
-        }
-
-        private static object Field(ActionResult result, string name)
-        {
-            var data = ((JsonResult)result).Data;
-            return data.GetType().GetProperty(name).GetValue(data);
-        }
-
-        private static AccessRigthsModel ModuleRights(string role, string module)
-        {
-            var rights = (IEnumerable<AccessRigthsModel>)Field(new AccessRightsController().GetModulesRigths(role), "rigths");
-            return rights.Single(el => el.Name == module);
+            Assert.True((bool)Answer(Act(new AccessRightsController(), admin, c => c.UpdateRigths(role, rights)))["success"]);
         }
 
         [Fact]
         public void RolesRights_OffersAllRoles_UpdateRigthsSavesTheBitsOfOneModule()
         {
             var role = "r" + mark;
-            var roles = (SelectList)((ViewResult)new AccessRightsController().RolesRights()).ViewData["Roles"];
+            var roles = (SelectList)((ViewResult)Act(new AccessRightsController(), admin, c => c.RolesRights())).ViewData["Roles"];
             Assert.Equal(DashboardRoles.AllRoles, roles.Select(el => el.Text));
 
             var bubble = ModuleRights(role, "Bubble");
             Assert.False(bubble.Read);
             bubble.Read = bubble.Delete = true;
-            Assert.Equal(true, Field(new AccessRightsController().UpdateRigths(role, bubble), "success"));
+            UpdateRigths(role, bubble);
 
             bubble = ModuleRights(role, "Bubble");
             Assert.Equal(new[] { false, false, true, true }, new[] { bubble.Create, bubble.Edit, bubble.Read, bubble.Delete });
@@ -102,26 +70,26 @@ namespace Dashboard.Tests.Web
                 context.SaveChanges();
             }
             var rights = ModuleRights(role.Name, "AccessRights");
-
-            Func<Tuple<ActionResult, bool>> page = () => InRequest("u" + mark, http =>
+            var menuEnabled = false;
+            Func<ActionResult> page = () => Act(new AccessRightsController(), User("u" + mark), c =>
             {
-                var controllerContext = new ControllerContext(http, new RouteData(), new AccessRightsController());
-                var action = new ReflectedControllerDescriptor(typeof(AccessRightsController)).FindAction(controllerContext, "Index");
-                var authorization = new AuthorizationContext(controllerContext, action);
+                var action = new ReflectedControllerDescriptor(c.GetType()).FindAction(c.ControllerContext, "Index");
+                var authorization = new AuthorizationContext(c.ControllerContext, action);
                 new DynamicPermissionAttribute().OnAuthorization(authorization);
-                var menu = new ISecurityMenuItem[] { new SecurityActionMenuItem("Фильтры данных", "Index", "AccessRights") }.SetAccessFromConfig(http.User);
-                return Tuple.Create(authorization.Result, menu.Single().Enabled);
+                menuEnabled = new ISecurityMenuItem[] { new SecurityActionMenuItem("Фильтры данных", "Index", "AccessRights") }
+                    .SetAccessFromConfig(c.User).Single().Enabled;
+                return authorization.Result;
             });
 
             rights.Read = true;
-            new AccessRightsController().UpdateRigths(role.Name, rights);
-            Assert.Equal(Tuple.Create((ActionResult)null, true), page());
+            UpdateRigths(role.Name, rights);
+            Assert.Null(page());
+            Assert.True(menuEnabled);
 
             rights.Read = false;
-            new AccessRightsController().UpdateRigths(role.Name, rights);
-            var refused = page();
-            Assert.Equal("AccessDenyPage", ((RedirectToRouteResult)refused.Item1).RouteValues["action"]);
-            Assert.False(refused.Item2);
+            UpdateRigths(role.Name, rights);
+            Assert.Equal("AccessDenyPage", ((RedirectToRouteResult)page()).RouteValues["action"]);
+            Assert.False(menuEnabled);
         }
 
         private int[] Regions(params string[] names)
@@ -134,25 +102,30 @@ namespace Dashboard.Tests.Web
             }
         }
 
+        private ActionResult AddAccessRight(string userName, int hierarchyValueId, int hierarchyId)
+        {
+            return Act(new AccessRightsController(), admin, c => c.AddAccessRight(userName, hierarchyValueId, hierarchyId));
+        }
+
         [Fact]
         public void AddAccessRight_GetAllAccessRights_DeleteAccessRights_KeepTheFiltersOfTheUser()
         {
             var user = "u" + mark;
             var regions = Regions("Север", "Юг");
-            var controller = new AccessRightsController();
 
-            var items = (MdxHierarchyValueView[])((PartialViewResult)controller.GetItems(10)).Model;
+            var items = (MdxHierarchyValueView[])((PartialViewResult)Act(new AccessRightsController(), admin, c => c.GetItems(10))).Model;
             Assert.Equal(regions, items.Where(el => el.name.EndsWith(mark)).Select(el => el.id).OrderBy(el => el));
             Assert.All(items, el => Assert.Equal(10, el.hierarchyId));
 
             foreach (var region in regions)
             {
-                Assert.Equal(true, Field(controller.AddAccessRight(user, region, 10), "success"));
+                Assert.True((bool)Answer(AddAccessRight(user, region, 10))["success"]);
             }
-            Func<AccessRightsInfo[]> filters = () => ((IEnumerable<AccessRightsInfo>)((JsonResult)new AccessRightsController().GetAllAccessRights(user)).Data).ToArray();
+            Func<AccessRightsInfo[]> filters = () => Answer(Act(new AccessRightsController(), admin, c => c.GetAllAccessRights(user))).ToObject<AccessRightsInfo[]>();
             Assert.Equal(new[] { "Регион: Север " + mark, "Регион: Юг " + mark }, filters().Select(el => el.mdxHierarchy + ": " + el.mdxHierarchyValue).OrderBy(el => el));
 
-            controller.DeleteAccessRights(filters().Single(el => el.mdxHierarchyValue.StartsWith("Юг")).id);
+            var south = filters().Single(el => el.mdxHierarchyValue.StartsWith("Юг")).id;
+            Act(new AccessRightsController(), admin, c => c.DeleteAccessRights(south));
             Assert.Equal(new[] { "Север " + mark }, filters().Select(el => el.mdxHierarchyValue));
         }
 
@@ -170,12 +143,11 @@ namespace Dashboard.Tests.Web
                 first = hierarchies[0].id;
                 second = hierarchies[1].id;
             }
-            var controller = new AccessRightsController();
 
-            Assert.Equal(true, Field(controller.AddAccessRight(user, 1, first), "success"));
-            Assert.Equal("Такой фильтр пользователю уже назначен", Field(controller.AddAccessRight(user, 1, first), "message"));
-            Assert.Equal("Фильтр данной группы пользователю уже назначен", Field(controller.AddAccessRight(user, 2, second), "message"));
-            Assert.Equal(true, Field(controller.AddAccessRight("other" + mark, 2, second), "success"));
+            Assert.True((bool)Answer(AddAccessRight(user, 1, first))["success"]);
+            Assert.Equal("Такой фильтр пользователю уже назначен", Answer(AddAccessRight(user, 1, first))["message"]);
+            Assert.Equal("Фильтр данной группы пользователю уже назначен", Answer(AddAccessRight(user, 2, second))["message"]);
+            Assert.True((bool)Answer(AddAccessRight("other" + mark, 2, second))["success"]);
         }
 
         // MDX пользователя с фильтрами срезан по их значениям; у пользователя без фильтров и без освобождённой роли - отказ.
@@ -183,13 +155,20 @@ namespace Dashboard.Tests.Web
         public void MdxOfTheUser_IsSlicedByItsFilters_AndRefusedWithoutThem()
         {
             var user = "u" + mark;
-            var controller = new AccessRightsController();
             foreach (var region in Regions("Север", "Юг"))
             {
-                controller.AddAccessRight(user, region, 10);
+                AddAccessRight(user, region, 10);
             }
-            Func<string, string> mdx = name => InRequest(name, http =>
-                InjectionHelper.Resolve<IMdxBuilderFactory>().Create().Cube("Dashboard").Columns(new TypedMdxElement("SumPrice")).Build());
+            Func<string, string> mdx = name =>
+            {
+                string text = null;
+                Act(new AccessRightsController(), User(name), c =>
+                {
+                    text = InjectionHelper.Resolve<IMdxBuilderFactory>().Create().Cube("Dashboard").Columns(new TypedMdxElement("SumPrice")).Build();
+                    return null;
+                });
+                return text;
+            };
 
             var sliced = mdx(user);
             Assert.Contains("WHERE ({[Ent Contacts].[Ent Regions - Name].&[", sliced);
