@@ -23,6 +23,7 @@ UPDATE `rpt_ByPeriods_Indicators` SET `isOnlyReport` = 0, `measureName` = 'SumPr
 UPDATE `rpt_ByPeriods_Indicators` SET `isOnlyReport` = 0, `measureName` = 'Weight', `measureNameFromPlans` = 'KSPlanWeight' WHERE `id` = 6;
 UPDATE `rpt_ByPeriods_Indicators` SET `isOnlyReport` = 0, `measureName` = 'grossProfit', `measureNameFromPlans` = 'KSPlanGrossProfit' WHERE `id` = 25;
 
+-- OLAP - источник 6: график сверки (003 TestDataChart) показывает отклонение источника 1 от источника 6.
 INSERT INTO `tst_Source` (`id`, `Name`) VALUES
     (1, 'Отчет 1С'),
-    (2, 'OLAP');
+    (6, 'OLAP');
