@@ -182,7 +182,7 @@ namespace Dashboard.DAL
         {
             var mdxHierarchyView = GetMdxSecuriryValue(db);
             var values =
-                mdxFilters.Join(
+                mdxFilters.ToArray().Join(
                     mdxHierarchyView,
                         el => new { hierarchyValueId = el.hierarchyValueId, hierarchyId = el.hierarchyId },
                         el => new { hierarchyValueId = el.id, hierarchyId = el.hierarchyId },
