@@ -19,3 +19,12 @@ INSERT INTO `rpt_ByPeriods_Indicators` (`id`, `name`, `isTestReport`, `kategory_
 INSERT INTO `tst_Source` (`id`, `Name`) VALUES
     (1, 'Отчет 1С'),
     (2, 'OLAP');
+
+-- Меры куба этих показателей (measureName: отчёты по OLAP, пузырьковая диаграмма) и их названия в отчёте BCG (bkgName).
+UPDATE `rpt_ByPeriods_Indicators` SET `measureName` = 'SumPrice', `bkgName` = 'Отгрузка, руб' WHERE `id` = 2;
+UPDATE `rpt_ByPeriods_Indicators` SET `measureName` = 'Weight', `bkgName` = 'Отгрузка, кг' WHERE `id` = 6;
+UPDATE `rpt_ByPeriods_Indicators` SET `measureName` = 'DeliveryTT' WHERE `id` = 9;
+UPDATE `rpt_ByPeriods_Indicators` SET `measureName` = 'DeliveryCount' WHERE `id` = 11;
+UPDATE `rpt_ByPeriods_Indicators` SET `measureName` = 'Cost' WHERE `id` = 24;
+UPDATE `rpt_ByPeriods_Indicators` SET `measureName` = 'CostPlan' WHERE `id` = 43;
+UPDATE `rpt_ByPeriods_Indicators` SET `measureName` = 'returnSum' WHERE `id` = 21;
