@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Security.Principal;
 using System.Web.Mvc;
-using Newtonsoft.Json;
 using Dashboard.Controllers;
 using Dashboard.Controllers.Reports;
 using Dashboard.DB;
@@ -11,9 +10,11 @@ using Dashboard.DB.Models;
 using Dashboard.DB.Models.ModelExt;
 using Dashboard.Models;
 using MySqlConnector;
+using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using OLAP.Mdx.Common;
 using Xunit;
+using static Dashboard.Tests.Web.WebActions;
 
 namespace Dashboard.Tests.Web
 {
@@ -25,12 +26,11 @@ namespace Dashboard.Tests.Web
     public class BubbleBcgTests
     {
         private readonly string mark = Guid.NewGuid().ToString("N").Substring(0, 8);
-        private readonly IPrincipal admin = new GenericPrincipal(new GenericIdentity("admin"), new[] { "Administrator" });
+        private readonly IPrincipal admin = User("admin", "Administrator");
         private readonly int north, south, alpha, beta;
 
         public BubbleBcgTests()
         {
-            MvcApplication.RegisterTypes();
             using (var db = DashboardDB.Create())
             {
                 var regions = new[] { "Север", "Юг" }.Select(n => db.Regions.Add(new Region { guid = Guid.NewGuid(), name = n + mark, hst_datetime = DateTime.Now })).ToArray();
@@ -65,14 +65,9 @@ namespace Dashboard.Tests.Web
             }
         }
 
-        private static object Field(object answer, string name)
-        {
-            return answer.GetType().GetProperty(name).GetValue(answer);
-        }
-
         private InitialDatasWeb[] Brands(string difPeriodType, int? reportId = null)
         {
-            var answer = (JsonResult)SignInTests.Act(new BCGController(), admin,
+            var answer = (JsonResult)Act(new BCGController(), admin,
                 c => c.GetBrandsWithIndicatorValue("2031-03-01", "2031-03-31", difPeriodType, PeriodType.Month, 2, reportId, null, 1));
             return ((IEnumerable<InitialDatasWeb>)answer.Data).Where(el => el.Brand.EndsWith(mark)).OrderBy(el => el.Brand).ToArray();
         }
@@ -85,7 +80,7 @@ namespace Dashboard.Tests.Web
                 PeriodTypeType = PeriodType.Month, StartTime = "2031-03-05", EndTime = "2031-03-20", IsLastYear = true, WithCompare = true,
                 X = "SumPrice", Y = "SumPrice", Z = "Weight", Label = "Contact"
             };
-            var answer = (ContentResult)SignInTests.Act(new BubbleController(), admin, c => c.GetBubbleRegions(parameters));
+            var answer = (ContentResult)Act(new BubbleController(), admin, c => c.GetBubbleRegions(parameters));
             var points = JArray.Parse(answer.Content).Where(p => ((string)p["label"]).EndsWith(mark)).ToDictionary(p => (string)p["label"]);
 
             // Север: 400 против 160 год назад (+150 %), 40 кг; Юг: 200 против 40 (+400 %), 25 кг.
@@ -110,12 +105,12 @@ namespace Dashboard.Tests.Web
         public void SavedReport_ReadsBackItsValuesAfterUpdate_DeletedOneAnswersNotFound()
         {
             var details = JsonConvert.SerializeObject(Brands("year").Select(el => { el.MarketVolume = 1000; return el; }));
-            var created = (JsonResult)SignInTests.Act(new BCGController(), admin, c => c.Create(new BCGReportInfo
+            var created = Answer(Act(new BCGController(), admin, c => c.Create(new BCGReportInfo
             {
                 beginDate = "2031-03-01", endDate = "2031-03-31", indicatorId = "2", growthForMatrixThreshold = "0,5",
                 initialDataDetails = details, starsComment = mark, classificationId = 1
-            }));
-            Assert.Equal(true, Field(created.Data, "success"));
+            })));
+            Assert.True((bool)created["success"]);
             int id;
             using (var db = DashboardDB.Create())
             {
@@ -123,23 +118,23 @@ namespace Dashboard.Tests.Web
                 Assert.Equal(new object[] { "admin", 0.5m, 0m }, new object[] { report.UserName, report.GrowthForMatrixThreshold, report.PartForMatrixThreshold });
                 id = report.id;
             }
-            var listed = ((IEnumerable<object>)((JsonResult)new BCGController().GetAllBCGReports()).Data).Single(el => (int)Field(el, "id") == id);
-            Assert.Equal("Отгрузка, руб", Field(listed, "name"));
+            var listed = Answer(new BCGController().GetAllBCGReports()).Single(el => (int)el["id"] == id);
+            Assert.Equal("Отгрузка, руб", (string)listed["name"]);
 
             var change = "[{\"classificationType\":" + Brands("year")[0].classificationType + ",\"MarketVolume\":2000,\"PartInSegment\":3,\"MainConcurentMarketPart\":15,\"Checked\":false}]";
-            SignInTests.Act(new BCGController(), admin, c => c.Update(new BCGReportInfo { reportId = id, initialDataDetails = change, dogsComment = "Собаки " + mark }));
+            Act(new BCGController(), admin, c => c.Update(new BCGReportInfo { reportId = id, initialDataDetails = change, dogsComment = "Собаки " + mark }));
 
             // Значение и рост - сохраненные при создании, значения рынка - из изменения, у Беты - прежние.
             var saved = Brands(null, id);
             Assert.Equal(new decimal?[] { 500, 2.13m, 2000, 3, 15, 100, 1.5m, 1000, null, null }, saved.SelectMany(el =>
                 new[] { el.IndicatorValue, el.GrowthTempo, el.MarketVolume, el.PartInSegment, el.MainConcurentMarketPart }));
             Assert.Equal(new[] { false, true }, saved.Select(el => el.Checked));
-            var data = ((JsonResult)SignInTests.Act(new BCGController(), admin, c => c.GetReportData(id))).Data;
-            Assert.Equal(new object[] { 2, 1, null, "Собаки " + mark }, new[] { "indicator_id", "classification_id", "starsComment", "dogsComment" }.Select(f => Field(data, f)));
+            var data = Answer(Act(new BCGController(), admin, c => c.GetReportData(id)));
+            Assert.Equal(new[] { "2", "1", "", "Собаки " + mark }, new[] { "indicator_id", "classification_id", "starsComment", "dogsComment" }.Select(f => (string)data[f] ?? ""));
 
-            Assert.Equal(true, Field(((JsonResult)SignInTests.Act(new BCGController(), admin, c => c.Delete(id))).Data, "success"));
-            var missing = ((JsonResult)SignInTests.Act(new BCGController(), admin, c => c.GetReportData(id))).Data;
-            Assert.Equal(new object[] { false, "Ошибка при первоначальной инициализации исходных данных для БКГ. " }, new[] { "success", "error" }.Select(f => Field(missing, f)));
+            Assert.True((bool)Answer(Act(new BCGController(), admin, c => c.Delete(id)))["success"]);
+            var missing = Answer(Act(new BCGController(), admin, c => c.GetReportData(id)));
+            Assert.Equal("False|Ошибка при первоначальной инициализации исходных данных для БКГ. ", missing["success"] + "|" + missing["error"]);
         }
     }
 }
