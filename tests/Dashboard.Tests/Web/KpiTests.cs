@@ -49,11 +49,6 @@ namespace Dashboard.Tests.Web
             }
         }
 
-        public static IPrincipal User(string name, params string[] roles)
-        {
-            return new GenericPrincipal(new GenericIdentity(name), roles);
-        }
-
         public static string Month(DateTime date)
         {
             return DateMdxHelper.GetProductionMonthYearString(date);
@@ -107,28 +102,23 @@ namespace Dashboard.Tests.Web
     {
         private static readonly DateTime month = new DateTime(2031, 3, 10).BeginProductionMonth();
 
-        public KpiTests()
-        {
-            MvcApplication.RegisterTypes();
-        }
-
         // Месяц без матрицы берет матрицу прошлого месяца; вес 0 удаляет ячейку только этого месяца.
         [Fact]
         public void Matrix_CopiedFromPreviousMonth_ZeroRemovesCell()
         {
             var data = KpiData.Create();
-            var admin = KpiData.User("admin", "Administrator");
+            var admin = WebActions.User("admin", "Administrator");
             var cell = new { indicatorId = data.Indicator.id, variantId = data.Variant.id, value = 40m };
             var prev = KpiData.Month(month.PrevProductionMonth());
 
-            SignInTests.Act(new MatrixOfKeyPerformanceIndicatorsController(), admin, c => c.UpdateKPI(data.Position.id, JsonConvert.SerializeObject(new[] { cell }), prev));
-            var columns = KpiData.Json(SignInTests.Act(new MatrixOfKeyPerformanceIndicatorsController(), admin, c => c.GetVariantsForGridColumns(data.Position.id)));
-            var rows = KpiData.Json(SignInTests.Act(new MatrixOfKeyPerformanceIndicatorsController(), admin, c => c.GetKPI(data.Position.id, KpiData.Month(month), false)));
+            WebActions.Act(new MatrixOfKeyPerformanceIndicatorsController(), admin, c => c.UpdateKPI(data.Position.id, JsonConvert.SerializeObject(new[] { cell }), prev));
+            var columns = KpiData.Json(WebActions.Act(new MatrixOfKeyPerformanceIndicatorsController(), admin, c => c.GetVariantsForGridColumns(data.Position.id)));
+            var rows = KpiData.Json(WebActions.Act(new MatrixOfKeyPerformanceIndicatorsController(), admin, c => c.GetKPI(data.Position.id, KpiData.Month(month), false)));
 
             Assert.Equal(data.Variant.name, (string)columns.Single()["name"]);
             Assert.Equal(40m, (decimal)rows.Single()["variant" + data.Variant.id]);
 
-            var removed = KpiData.Json(SignInTests.Act(new MatrixOfKeyPerformanceIndicatorsController(), admin,
+            var removed = KpiData.Json(WebActions.Act(new MatrixOfKeyPerformanceIndicatorsController(), admin,
                 c => c.UpdateKPI(data.Position.id, JsonConvert.SerializeObject(new[] { new { cell.indicatorId, cell.variantId, value = 0m } }), KpiData.Month(month))));
             Assert.True((bool)removed["d"]);
             using (var db = DashboardDB.Create())
@@ -141,15 +131,15 @@ namespace Dashboard.Tests.Web
         public void KpiVariants_CreatedListedAndDeleted()
         {
             var data = KpiData.Create();
-            var admin = KpiData.User("admin", "Administrator");
+            var admin = WebActions.User("admin", "Administrator");
 
-            SignInTests.Act(new KpiVariantsController(), admin, c => c.Create(new KpiVariant { name = "Новый " + data.Mark, position_id = data.Position.id }));
+            WebActions.Act(new KpiVariantsController(), admin, c => c.Create(new KpiVariant { name = "Новый " + data.Mark, position_id = data.Position.id }));
             int id;
             using (var db = DashboardDB.Create())
             {
                 id = db.KpiVariants.Single(el => el.name == "Новый " + data.Mark).id;
             }
-            var deleted = KpiData.Json(SignInTests.Act(new KpiVariantsController(), admin, c => c.DeleteConfirmed(id)));
+            var deleted = KpiData.Json(WebActions.Act(new KpiVariantsController(), admin, c => c.DeleteConfirmed(id)));
 
             Assert.True((bool)deleted["Success"]);
             using (var db = DashboardDB.Create())
@@ -176,13 +166,13 @@ namespace Dashboard.Tests.Web
                 data.Deliveries(db, employee, month.AddDays(1), 700);
                 data.Deliveries(db, other, month.PrevProductionMonth().AddDays(3), 9000);
             }
-            var user = KpiData.User(manager.userName, "Administrator");
+            var user = WebActions.User(manager.userName, "Administrator");
             var date = KpiData.Month(month);
 
-            SignInTests.Act(new SalesPlansKpiController(), user, c => c.UpdateSalesPlans(employee.id, data.Indicator.id, 5000, date));
-            var current = KpiData.Json(SignInTests.Act(new SalesPlansKpiController(), user, c => c.GetCurrentVariant(employee.id, date)));
-            var plans = KpiData.Json(SignInTests.Act(new SalesPlansKpiController(), user, c => c.GetSalesPlans(employee.id, data.Variant.id, date, false)));
-            var children = KpiData.Json(SignInTests.Act(new SalesPlansKpiController(), user, c => c.GetSalesPlansByIndicator(data.Indicator.id, manager.id, data.Variant.id, date)));
+            WebActions.Act(new SalesPlansKpiController(), user, c => c.UpdateSalesPlans(employee.id, data.Indicator.id, 5000, date));
+            var current = KpiData.Json(WebActions.Act(new SalesPlansKpiController(), user, c => c.GetCurrentVariant(employee.id, date)));
+            var plans = KpiData.Json(WebActions.Act(new SalesPlansKpiController(), user, c => c.GetSalesPlans(employee.id, data.Variant.id, date, false)));
+            var children = KpiData.Json(WebActions.Act(new SalesPlansKpiController(), user, c => c.GetSalesPlansByIndicator(data.Indicator.id, manager.id, data.Variant.id, date)));
 
             Assert.Equal(data.Variant.id, (int)current["currentVariant"]);
             var row = plans["tableData"].Single(el => (int)el["id"] == data.Indicator.id);
@@ -190,7 +180,7 @@ namespace Dashboard.Tests.Web
             Assert.True((bool)plans["approveStatus"]["allowEdit"]);
             Assert.Equal(new[] { 0m, 5000m }, children.OrderBy(el => (string)el["name"]).Select(el => (decimal)el["plan"]));
 
-            SignInTests.Act(new SalesPlansKpiController(), user, c => c.UpdateSalesPlans(employee.id, data.Indicator.id, 0, date));
+            WebActions.Act(new SalesPlansKpiController(), user, c => c.UpdateSalesPlans(employee.id, data.Indicator.id, 0, date));
             using (var db = DashboardDB.Create())
             {
                 Assert.False(db.SalesPlans.Any(el => el.employee_id == employee.id));
@@ -212,16 +202,16 @@ namespace Dashboard.Tests.Web
                 second = data.Employee(db, "Второй", manager, month);
             }
             var date = KpiData.Month(month);
-            Func<Employee, IPrincipal> user = e => KpiData.User(e.userName, "manager");
-            Func<Employee, bool, Employee, JToken> approve = (by, approved, whose) => KpiData.Json(SignInTests.Act(new SalesPlansKpiController(), user(by),
+            Func<Employee, IPrincipal> user = e => WebActions.User(e.userName, "manager");
+            Func<Employee, bool, Employee, JToken> approve = (by, approved, whose) => KpiData.Json(WebActions.Act(new SalesPlansKpiController(), user(by),
                 c => c.ApproveVariant(data.Variant.id, by.surname, date, approved, whose.id)));
 
-            SignInTests.Act(new SalesPlansKpiController(), user(first), c => c.SendVariantToApprove(data.Variant.id, "Прошу", date));
+            WebActions.Act(new SalesPlansKpiController(), user(first), c => c.SendVariantToApprove(data.Variant.id, "Прошу", date));
             Assert.False((bool)approve(second, true, first)["success"]);
             Assert.False((bool)approve(director, true, first)["success"]);
             Assert.True((bool)approve(manager, true, first)["success"]);
 
-            SignInTests.Act(new SalesPlansKpiController(), user(manager), c => c.SendVariantToApprove(data.Variant.id, "План отдела", date));
+            WebActions.Act(new SalesPlansKpiController(), user(manager), c => c.SendVariantToApprove(data.Variant.id, "План отдела", date));
             Assert.True((bool)approve(director, false, manager)["success"]);
 
             using (var db = DashboardDB.Create())
@@ -235,7 +225,7 @@ namespace Dashboard.Tests.Web
                         new object[] { last[subordinate.id].approvalStatus_id, last[subordinate.id].comment, last[subordinate.id].requestEmployee_id });
                 }
             }
-            var comments = KpiData.Json(SignInTests.Act(new SalesPlansKpiController(), user(first), c => c.GetAllComments(data.Variant.id, date, first.id)));
+            var comments = KpiData.Json(WebActions.Act(new SalesPlansKpiController(), user(first), c => c.GetAllComments(data.Variant.id, date, first.id)));
             var text = string.Join("\n", comments["message"].Select(el => (string)el));
             Assert.Contains("Руководитель " + data.Mark + ": Руководитель\n", text);
             Assert.EndsWith("Директор " + data.Mark + ": Доработать", text);

@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Web.Mvc;
 using Dashboard.Controllers;
 using Dashboard.Controllers.Reports;
 using Dashboard.DB;
@@ -25,7 +26,6 @@ namespace Dashboard.Tests.Web
 
         public SalaryTests()
         {
-            MvcApplication.RegisterTypes();
             using (var db = DashboardDB.Create())
             {
                 data = new KpiData(db);
@@ -43,7 +43,7 @@ namespace Dashboard.Tests.Web
 
         private JToken Salary(Func<SalesSalaryController, string> action)
         {
-            return KpiData.Json(SignInTests.Act(new SalesSalaryController(), KpiData.User(accountant), action));
+            return KpiData.Json(WebActions.Act(new SalesSalaryController(), WebActions.User(accountant), c => new ContentResult { Content = action(c) }));
         }
 
         private static Salary AddSalary(DashboardDB db, Employee employee, DateTime month, decimal staticPart, decimal bonusPart)
@@ -71,7 +71,7 @@ namespace Dashboard.Tests.Web
 
             var created = Salary(c => c.GetSalary(employee.id, KpiData.Month(open)));
             var id = (int)created["salary"]["id"];
-            SignInTests.Act(new SalesSalaryController(), KpiData.User(accountant), c => { c.SetPayedMaxPercent(id, data.Indicator.id, 120); return 0; });
+            WebActions.Act(new SalesSalaryController(), WebActions.User(accountant), c => { c.SetPayedMaxPercent(id, data.Indicator.id, 120); return null; });
             var salary = Salary(c => c.GetSalary(employee.id, KpiData.Month(open)))["salary"];
 
             Assert.True((bool)created["isNeedRecalculate"] && (bool)created["canEditSalary"]);
@@ -146,7 +146,7 @@ namespace Dashboard.Tests.Web
                     AddSalary(db, employee, month, 1000 * employee.id, 0);
                 }
             }
-            Func<Employee, string, int[]> rows = (user, role) => KpiData.Json(SignInTests.Act(new GeneralStatementController(), KpiData.User(user.userName, role),
+            Func<Employee, string, int[]> rows = (user, role) => KpiData.Json(WebActions.Act(new GeneralStatementController(), WebActions.User(user.userName, role),
                 c => c.GetGridRows(KpiData.Month(month)))).Select(el => (int)el["id"]).Intersect(new[] { director.id, manager.id, seller.id }).OrderBy(el => el).ToArray();
 
             Assert.Equal(new[] { seller.id }, rows(seller, "manager"));
