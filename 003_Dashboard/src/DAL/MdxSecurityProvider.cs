@@ -176,13 +176,14 @@ namespace Dashboard.DAL
 
         /// <summary>
         /// Turns stored filters into MDX member values: each filter is matched to its value on both
-        /// hierarchy and value id, and then the hierarchy's MDX name is attached.
+        /// hierarchy and value id, and then the hierarchy's MDX name is attached. The filters are read
+        /// first: the join's own query can't run on the connection while their reader is open.
         /// </summary>
         public IEnumerable<MdxValueElement> AdditionalWhere(DashboardDB db, IEnumerable<MdxFilter> mdxFilters)
         {
             var mdxHierarchyView = GetMdxSecuriryValue(db);
             var values =
-                mdxFilters.Join(
+                mdxFilters.ToArray().Join(
                     mdxHierarchyView,
                         el => new { hierarchyValueId = el.hierarchyValueId, hierarchyId = el.hierarchyId },
                         el => new { hierarchyValueId = el.id, hierarchyId = el.hierarchyId },
