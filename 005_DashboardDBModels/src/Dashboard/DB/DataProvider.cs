@@ -24,7 +24,7 @@ namespace Dashboard.DB
         /// <returns>Количество записанных байт.</returns>
         public long StoredToStream(Stream outputStream, string storeName, bool showPreambule, params MySqlParameter[] sqlParams)
         {
-            // Byte count of the UTF-8 text written, without the preamble; stays 0 when the
+            // Byte count of the UTF-8 text written, with the preamble; stays 0 when the
             // procedure returns no row.
             long length = 0;
             // The connection string comes from the "ConnectionString" entry in the application
@@ -78,8 +78,10 @@ namespace Dashboard.DB
 
             if (showPreambule)
             {
-                // The BOM is written before any text and is not added to length.
+                // The BOM is written before any text and counted in length, which becomes the
+                // response's Content-Length.
                 writer.Write(encUtf.GetPreamble());//выводим предамбулу
+                length = encUtf.GetPreamble().Length;
             }
 
             bytesRead = reader.GetBytes(0, startIndex, outbyte, 0, bufferSize);
