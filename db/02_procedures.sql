@@ -92,7 +92,8 @@ HAVING SUM(CASE WHEN r.period >= DATE(beginDate) THEN 1 END) > 0 //
 CREATE PROCEDURE dsh_SalesIndicatorNomenclature(IN beginDate DATETIME, IN endDate DATETIME)
 SELECT s.good_id, s.region_id, s.Weight, s.Weight / s.DeliveryCount AS AvgWeight,
        s.Weight * 100 / NULLIF(t.Weight, 0) AS ShareInTotalWeight, s.`Sum` * 100 / NULLIF(t.`Sum`, 0) AS ShareInTotalSum,
-       0 AS Profit, 0 AS PlanSum, s.`Sum`, NULL AS ProfitSum, s.`Sum` / s.DeliveryCount AS AvgSum, 0 AS MMLSum, s.DeliveryCount
+       0.0 AS Profit, 0.0 AS PlanSum, s.`Sum`, NULL AS ProfitSum, s.`Sum` / s.DeliveryCount AS AvgSum, 0.0 AS MMLSum,
+       CAST(CAST(s.DeliveryCount AS CHAR(9)) AS INT) AS DeliveryCount
 FROM (SELECT dd.good_id, COALESCE(c.region_id, 0) AS region_id, SUM(dd.weight) AS Weight, SUM(dd.sumPrice) AS `Sum`,
              COUNT(DISTINCT d.id) AS DeliveryCount
       FROM ent_Delivery d
