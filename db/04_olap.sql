@@ -41,6 +41,11 @@ INSERT INTO `rpt_Dimension` (`name`, `value`, `isLarge`, `dimensionCategory_id`,
     ('Регион (код)', 'Contact_RegionId', 0, 2, 0, '[Ent Contacts].[Ent Regions - Id]', 0),
     ('Отгрузка', 'Delivery_name', 1, 3, 0, '[Ent Delivery].[Delivery - Name]', 1);
 
+-- Группировки отчетов OLAP (ReportSettingsMngr: groupingField): группы настроек показателей продаж (1), отчета по
+-- периодам (2) и анализа по периодам (9) - все измерения-группы.
+INSERT INTO `rpt_ReportSetting` (`dimension_id`, `userSettingsGroup_id`)
+SELECT d.`id`, g.`id` FROM `rpt_Dimension` d CROSS JOIN `dsh_UserSettingsGroup` g WHERE d.`isGroup` = 1 AND g.`id` IN (1, 2, 9);
+
 -- Иерархии прав доступа к данным (id - из 004 MdxHierarchies и 003 MdxSecurityProvider; mdxName - псевдоним выше).
 INSERT INTO `mdxHierarchy` (`id`, `name`, `mdxName`, `group_id`, `isUniqueInGroup`, `isEmployeeHierarhy`, `position_id`, `isFilter`, `isRegion`) VALUES
     (3, 'Группа НМК', 'Good_GroupNMK', NULL, 0, 0, NULL, 1, 0),

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Data.Entity;
 using System.Web.Mvc;
 using System.Web.Script.Serialization;
@@ -26,6 +27,26 @@ namespace Dashboard.Controllers.Reports
 {
     public class AnalizeByPeriodsOLAPController : BaseReportController
     {
+        /// <summary>
+        /// Страница отчета: настройки пользователя (или ссылки ?guid=) и показатели для выбора.
+        /// </summary>
+        public ActionResult Index()
+        {
+            try
+            {
+                UserSettingsJsonBuilder.Add(UserSettingsEnum.AnalizeByPeriodsDateDefault, UserSettingsEnum.AnalizeByPeriodsPeriodTypeDefault,
+                    UserSettingsEnum.AnalizeByPeriodsIndicatorDefault, UserSettingsEnum.AnalizeByPeriodsGroupersDefault, UserSettingsEnum.DebitoreGridDefault);
+                SaveUserSettingsBuilderToViewBag();
+                ViewBag.Indexes = new IndicatorsGetter().ByCurrentUser(db.IndicatorsByPeriodRpt).OrderBy(i => i.name).ToArray();
+                return View();
+            }
+            catch (Exception ex)
+            {
+                logger.Error("При обращении к Index произошла ошибка: " + ex);
+                return View("Error");
+            }
+        }
+
         public ActionResult GetReportSettings()
         {
             try

@@ -38,6 +38,24 @@ namespace Dashboard.Controllers.Reports
     public class ReportByPeriodsOLAPController : BaseReportController
     {
 
+        /// <summary>
+        /// Страница отчета; date - дата отчета вместо сохраненной, indicator - показатель вместо сохраненного (0 - нет).
+        /// </summary>
+        public ActionResult Index(string date, int indicator = 0)
+        {
+            try
+            {
+                UserSettingsJsonBuilder.Add(UserSettingsEnum.selectedGroup, UserSettingsEnum.reportDate, UserSettingsEnum.SalesIndicatorsReportSettings);
+                InitViewBag(date, indicator);
+                return View();
+            }
+            catch (Exception ex)
+            {
+                logger.Error("При обращении к Index произошла ошибка: " + ex);
+                return View("Error");
+            }
+        }
+
         #region last PeriodIndicators.cshtml
 
         /// <summary>

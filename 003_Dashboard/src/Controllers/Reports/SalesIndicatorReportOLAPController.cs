@@ -31,6 +31,25 @@ namespace Dashboard.Controllers.Reports
     {
         private static Logger _logger = LogManager.GetLogger(typeof(SalesIndicatorReportOLAPController).Name);
 
+        /// <summary>
+        /// Страница отчета: настройки пользователя (или ссылки ?guid=) и показатели, меры которых можно выбрать.
+        /// </summary>
+        public ActionResult Index()
+        {
+            try
+            {
+                UserSettingsJsonBuilder.Add(UserSettingsEnum.selectedGroup, UserSettingsEnum.reportDate, UserSettingsEnum.SalesIndicatorsReportSettings);
+                SaveUserSettingsBuilderToViewBag();
+                ViewBag.Indexes = new IndicatorsGetter().ByCurrentUser(db.IndicatorsByPeriodRpt).WithoutGrowthIndicators().OrderBy(i => i.name).ToArray();
+                return View();
+            }
+            catch (Exception ex)
+            {
+                logger.Error("При обращении к Index произошла ошибка: " + ex);
+                return View("Error");
+            }
+        }
+
         #region Excel
         public ActionResult ExportExcel(SubGroupParameter data)
         {
