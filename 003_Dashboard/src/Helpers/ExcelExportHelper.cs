@@ -303,8 +303,8 @@ namespace Dashboard.Helpers
 
         #region перенесено из queries
         /// <summary>
-        /// Maps dimension values to captions. "Delivery_name" always gets its own caption, added on
-        /// top of the Dimensions lookup.
+        /// Maps dimension values to captions. "Delivery_name" always gets its own caption, over the
+        /// Dimensions one where that has it too.
         /// </summary>
         public static Dictionary<string, string> GetGroups(DashboardDB db, ICollection<string> groups)
         {
@@ -314,9 +314,7 @@ namespace Dashboard.Helpers
 
             if (groups.Contains("Delivery_name"))
             {
-                // Add throws if Dimensions already holds "Delivery_name" among the requested
-                // groups.
-                measureCaptions.Add("Delivery_name", "Отгрузка");
+                measureCaptions["Delivery_name"] = "Отгрузка";
             }
 
             return measureCaptions;
