@@ -245,6 +245,36 @@ namespace Dashboard.Tests.Web
             Assert.False((bool)Data(new AnalizeByPeriodsOLAPController().GetPeriodValues((int)PeriodType.Month, 2026))["success"]);
         }
 
+        // Выгрузка в Excel (W11, W13): без данных и с данными без группировок - сообщения об ошибке.
+        [Fact]
+        public void ExportExcel_AnswersItsErrorOnMissingData()
+        {
+            Assert.Equal("Ошибочные исходные данные для выгрузки в Excel. Обратитесь к администратору.",
+                (string)Data(new SalesIndicatorReportOLAPController().ExportExcel(null))["error"]);
+            Assert.Equal("Ошибочные исходные данные для выгрузки в Excel. Обратитесь к администратору.",
+                (string)Data(new ReportByPeriodsOLAPController().ExportExcel(null))["error"]);
+            Assert.Equal("Не удалось произвести выгрузку в Excel. Попробуйте уменьшить количество данных.",
+                (string)Data(Act(new ReportByPeriodsOLAPController(), c => c.ExportExcel(Parameter(null))))["error"]);
+        }
+
+        // Мои выгрузки Excel (W15): только строки пользователя, фильтры - подписями группировок (и отгрузки).
+        [Fact]
+        public void ExcelDocuments_ListOnlyTheUsersOwnWithFilterCaptions()
+        {
+            using (var db = DashboardDB.Create())
+            {
+                db.ExcelSaveHistories.Add(new ExcelSaveHistory { user_Name = mark, fileName = "мой.xlsx", hst_datetime = DateTime.Now, filters = Filters });
+                db.ExcelSaveHistories.Add(new ExcelSaveHistory { user_Name = mark, fileName = "отгрузка.xlsx", hst_datetime = DateTime.Now, filters = "{\"Delivery_name\":[{\"id\":\"7\"}]}" });
+                db.ExcelSaveHistories.Add(new ExcelSaveHistory { user_Name = "other" + mark, fileName = "чужой.xlsx", hst_datetime = DateTime.Now });
+                db.SaveChanges();
+            }
+
+            var list = (DataSourceResult)((JsonResult)Act(new ExcelDocumentsController(), c => c.AllExcelDocuments(1, new DataSourceRequest { Page = 1, PageSize = 10 }))).Data;
+
+            Assert.Equal(new[] { "мой.xlsx Бренд: Бренд " + mark + "; ", "отгрузка.xlsx Отгрузка: 7; " },
+                list.Data.Cast<ExcelSaveHistoryGrid>().Select(d => d.fileName + " " + d.filters));
+        }
+
         // Настройки (W20): свои - на странице отчета пользователя, ссылка (guid) - на странице и в GetUserSettings тому, кто ее открыл.
         [Fact]
         public void SettingsLink_IsReadBackByGuid()
