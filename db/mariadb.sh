@@ -19,9 +19,10 @@ start)
         mkdir -p "$dir/data"
         mariadb-install-db --user=root --datadir="$dir/data" --auth-root-authentication-method=socket >"$dir/install.log" 2>&1
     fi
+    # max-allowed-packet: файл задачи до MaxTaskFileSize (10 МБ) идёт в запросе экранированным, до двух байт на байт.
     mariadbd --user=root --datadir="$dir/data" --socket="$sock" --pid-file="$dir/mysqld.pid" \
         --bind-address=127.0.0.1 --port="$port" --sql-mode=MSSQL \
-        --character-set-server=utf8mb4 --collation-server=utf8mb4_general_ci \
+        --character-set-server=utf8mb4 --collation-server=utf8mb4_general_ci --max-allowed-packet=64M \
         --log-error="$dir/error.log" --skip-log-bin >/dev/null 2>&1 &
     for _ in $(seq 60); do
         client -e 'select 1' >/dev/null 2>&1 && break
