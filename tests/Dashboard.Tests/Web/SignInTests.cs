@@ -43,7 +43,7 @@ namespace Dashboard.Tests.Web
 
         // Действие в запросе пользователя user. HttpContext.Current (из него менеджер пользователей и права берут
         // пользователя) задан только на время действия: с ним Mono читает конфигурацию как у веб-приложения.
-        private static ActionResult Act<T>(T controller, IPrincipal user, Func<T, ActionResult> action) where T : Controller
+        internal static ActionResult Act<T>(T controller, IPrincipal user, Func<T, ActionResult> action) where T : Controller
         {
             var context = new HttpContext(new HttpRequest("", "http://127.0.0.1/", ""), new HttpResponse(new StringWriter())) { User = user };
             controller.ControllerContext = new ControllerContext(new HttpContextWrapper(context), new RouteData(), controller);
