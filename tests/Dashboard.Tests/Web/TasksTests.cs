@@ -36,7 +36,6 @@ namespace Dashboard.Tests.Web
 
         public TasksTests()
         {
-            MvcApplication.RegisterTypes();
             using (var db = DashboardDB.Create())
             {
                 var position = new Position { name = "Менеджер " + mark };
@@ -50,8 +49,7 @@ namespace Dashboard.Tests.Web
 
         private static T As<T>(Employee employee, Func<TasksController, ActionResult> action, string role = "manager") where T : ActionResult
         {
-            var user = new GenericPrincipal(new GenericIdentity(employee.userName), new[] { role });
-            return (T)SignInTests.Act(new TasksController(), user, action);
+            return (T)WebActions.Act(new TasksController(), WebActions.User(employee.userName, role), action);
         }
 
         // Файл поста: содержимое, имя и тип.
@@ -99,12 +97,12 @@ namespace Dashboard.Tests.Web
         {
             var file = new byte[] { 1, 2, 3, 250 };
             var created = As<JsonResult>(author, c => c.CreateTask(new TaskViewModel { Theme = "Позвонить " + mark, PlannedDate = DateTime.Now.AddDays(2), employeeTo_id = addressee.id }, new PostedFile(file)));
-            var taskId = (int)JObject.FromObject(created.Data)["newTaskId"];
+            var taskId = (int)WebActions.Answer(created)["newTaskId"];
 
             var filters = new TaskFilters { TaskStateFilter = 1 };
             Func<TasksController, ActionResult> list = c => c.GetAllTasksForKendoGrid(new DataSourceRequest { Page = 1, PageSize = 100 }, filters);
-            Assert.Contains(((DataSourceResult)As<JsonResult>(addressee, list).Data).Data.Cast<TaskKendoGrid>(), t => t.id == taskId && t.EmployeeFromName == "Петров Пётр");
-            Assert.DoesNotContain(((DataSourceResult)As<JsonResult>(author, list).Data).Data.Cast<TaskKendoGrid>(), t => t.id == taskId);
+            Assert.Contains(WebActions.Rows(As<JsonResult>(addressee, list)), t => (int)t["id"] == taskId && (string)t["EmployeeFromName"] == "Петров Пётр");
+            Assert.DoesNotContain(WebActions.Rows(As<JsonResult>(author, list)), t => (int)t["id"] == taskId);
 
             Assert.IsType<JsonResult>(Post(addressee, taskId, new PostedFile(new byte[] { 7 })));
             var tape = As<PartialViewResult>(addressee, c => c.GetTaskPosts(taskId));
@@ -164,7 +162,7 @@ namespace Dashboard.Tests.Web
             foreach (var action in new[] { "CloseTask", "DeleteTask" })
             {
                 var controller = new TasksController();
-                SignInTests.Act(controller, new GenericPrincipal(new GenericIdentity(author.userName), new[] { "manager" }), c =>
+                WebActions.Act(controller, WebActions.User(author.userName, "manager"), c =>
                 {
                     c.RouteData.Values["task_id"] = taskId;
                     new ControllerActionInvoker().InvokeAction(c.ControllerContext, action);
@@ -215,6 +213,7 @@ namespace Dashboard.Tests.Web
             AddTask(addressee, now.AddHours(-1), TaskStates.Open, now.AddDays(2));
             AddTask(author, now.AddHours(-1));
 
+            MvcApplication.RegisterTypes();
             var pages = new Pages();
             var previous = GlobalHost.ConnectionManager;
             GlobalHost.DependencyResolver.Register(typeof(IConnectionManager), () => pages);
@@ -258,7 +257,7 @@ namespace Dashboard.Tests.Web
             }
 
             public override string ConnectionId => "connection-" + userName;
-            public override IPrincipal User => new GenericPrincipal(new GenericIdentity(userName), new string[0]);
+            public override IPrincipal User => WebActions.User(userName);
         }
 
         // Клиенты хабов вместо SignalR в GlobalHost: вызов метода страницы пользователя записывается (пользователь, метод,
