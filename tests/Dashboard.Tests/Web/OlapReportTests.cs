@@ -2,12 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Runtime.CompilerServices;
-using System.Security.Principal;
 using System.Text;
-using System.Web;
 using System.Web.Mvc;
-using System.Web.Routing;
 using Dashboard.Controllers;
 using Dashboard.Controllers.Reports;
 using Dashboard.DB;
@@ -35,17 +31,10 @@ namespace Dashboard.Tests.Web
         private readonly string mark = Guid.NewGuid().ToString("N").Substring(0, 8);
         private readonly int sausage, cheese, north, south, simple, growth;
 
-        // System.Web вне веб-сервера - с настройкой SignInTests.
-        static OlapReportTests()
-        {
-            RuntimeHelpers.RunClassConstructor(typeof(SignInTests).TypeHandle);
-        }
-
         // Север: 10.09 колбаса 1000 и сыр 500, 12.10 сыр 700, 16.11 колбаса 1200; Юг: 20.09 колбаса 2000, 15.10 колбаса 1500
         // и сыр 300. Вес - сотая суммы. Администратор отчетов (роль в AspNetUserRoles) видит все данные.
         public OlapReportTests()
         {
-            MvcApplication.RegisterTypes();
             using (var db = DashboardDB.Create())
             {
                 db.Database.Connection.Open();
@@ -87,24 +76,10 @@ namespace Dashboard.Tests.Web
             }
         }
 
-        // Действие в запросе пользователя user (по умолчанию - администратора отчетов) с параметрами query; HttpContext.Current
-        // задан на время действия.
+        // Действие в запросе пользователя user (по умолчанию - администратора отчетов) с параметрами query.
         private ActionResult Act<T>(T controller, Func<T, ActionResult> action, string query = "", string user = null) where T : Controller
         {
-            var context = new HttpContext(new HttpRequest("", "http://127.0.0.1/", query), new HttpResponse(new StringWriter()))
-            {
-                User = new GenericPrincipal(new GenericIdentity(user ?? mark), new[] { "Administrator" })
-            };
-            controller.ControllerContext = new ControllerContext(new HttpContextWrapper(context), new RouteData(), controller);
-            HttpContext.Current = context;
-            try
-            {
-                return action(controller);
-            }
-            finally
-            {
-                HttpContext.Current = null;
-            }
+            return WebActions.Act(controller, WebActions.User(user ?? mark, "Administrator"), action, query);
         }
 
         // Запрос уровня группировки group отчета за сентябрь - ноябрь 2019 по месяцам, строки выше - path.
@@ -127,14 +102,9 @@ namespace Dashboard.Tests.Web
             return new KendoGroupFilter { field = field, value = name + " " + mark };
         }
 
-        private static JArray Rows(ActionResult result)
+        private static JArray Subgroups(ActionResult result)
         {
             return JArray.Parse(((ContentResult)result).Content);
-        }
-
-        private static JToken Data(ActionResult result)
-        {
-            return JToken.FromObject(((JsonResult)result).Data);
         }
 
         // Строки уровня группировки: "подпись=значение столбца column".
@@ -150,10 +120,10 @@ namespace Dashboard.Tests.Web
         {
             var report = new SalesIndicatorReportOLAPController();
 
-            Assert.Equal(new[] { "Север=3400", "Юг=3800", "All=7200" }, Level(Rows(Act(report, c => c.GetSubGroups(Parameter("Contact_name")))), "SumPrice"));
+            Assert.Equal(new[] { "Север=3400", "Юг=3800", "All=7200" }, Level(Subgroups(Act(report, c => c.GetSubGroups(Parameter("Contact_name")))), "SumPrice"));
             var north = Row("Contact_name", "Север");
-            Assert.Equal(new[] { "Колбаса=2200", "Сыр=1200" }, Level(Rows(Act(report, c => c.GetSubGroups(Parameter("Good_name", north)))), "SumPrice"));
-            var deliveries = Rows(Act(report, c => c.GetSubGroups(Parameter("Delivery_name", north, Row("Good_name", "Колбаса")))));
+            Assert.Equal(new[] { "Колбаса=2200", "Сыр=1200" }, Level(Subgroups(Act(report, c => c.GetSubGroups(Parameter("Good_name", north)))), "SumPrice"));
+            var deliveries = Subgroups(Act(report, c => c.GetSubGroups(Parameter("Delivery_name", north, Row("Good_name", "Колбаса")))));
             Assert.Equal(new[] { "2019-09-10=1000", "2019-11-16=1200" }, deliveries.Select(r => ((string)r["Delivery_name"]).Split(' ')[1] + "=" + (decimal)r["SumPrice"]));
 
             using (var db = DashboardDB.Create())
@@ -161,7 +131,7 @@ namespace Dashboard.Tests.Web
                 db.mdxFilters.Add(new MdxFilter { userName = "m" + mark, hierarchyId = 6, hierarchyValueId = sausage });
                 db.SaveChanges();
             }
-            Assert.Equal(new[] { "Север=2200", "Юг=3500", "All=5700" }, Level(Rows(Act(report, c => c.GetSubGroups(Parameter("Contact_name")), user: "m" + mark)), "SumPrice"));
+            Assert.Equal(new[] { "Север=2200", "Юг=3500", "All=5700" }, Level(Subgroups(Act(report, c => c.GetSubGroups(Parameter("Contact_name")), user: "m" + mark)), "SumPrice"));
 
             Assert.True(((ReportSettings[])((JsonResult)report.GetReportSettings()).Data).Single(s => s.field == "Good_brend").groupingField);
             var noDate = Parameter("Contact_name");
@@ -200,13 +170,13 @@ namespace Dashboard.Tests.Web
             var parameter = Parameter("Contact_name");
             parameter.indicator = simple;
 
-            var rows = Rows(Act(report, c => c.GetSubGroups(parameter)));
+            var rows = Subgroups(Act(report, c => c.GetSubGroups(parameter)));
             Assert.Equal(new[] { "Север=700", "Юг=1800", "All=2500" }, Level(rows, "Октябрь 2019"));
             Assert.Equal(new[] { "Север=3400", "Юг=3800", "All=7200" }, Level(rows, "All"));
             Assert.Equal(new DateTime(2019, 11, 30).ToShortDateString(), (string)rows.Last()["dateRange"]["endDate"]);
 
             parameter.indicator = growth;
-            rows = Rows(Act(report, c => c.GetSubGroups(parameter)));
+            rows = Subgroups(Act(report, c => c.GetSubGroups(parameter)));
             Assert.Equal(new[] { "Север=-800", "Юг=-200", "All=-1000" }, Level(rows, "Октябрь 2019"));
             Assert.Equal(new[] { "Север=400", "Юг=0", "All=400" }, Level(rows, "All"));
 
@@ -224,9 +194,9 @@ namespace Dashboard.Tests.Web
                 DateValue = new DateTime(2019, 11, 16), Period = PeriodType.Month, Indicator = simple, selectGroup = new KendoGroup { field = "Contact_name" }, jsonFilters = Filters
             };
 
-            var rows = Rows(Act(report, c => c.GetSubGroups(parameter)));
-            Assert.Equal(new[] { "Север=1200", "Юг=0", "All=1200" }, Level(rows, (string)Data(report.GetPeriodFactName("2019-11-16", 3))["name"]));
-            Assert.Equal(new[] { "Север=700", "Юг=1800", "All=2500" }, Level(rows, (string)Data(report.GetPeriodFactName("2019-10-16", 3))["name"]));
+            var rows = Subgroups(Act(report, c => c.GetSubGroups(parameter)));
+            Assert.Equal(new[] { "Север=1200", "Юг=0", "All=1200" }, Level(rows, (string)WebActions.Answer(report.GetPeriodFactName("2019-11-16", 3))["name"]));
+            Assert.Equal(new[] { "Север=700", "Юг=1800", "All=2500" }, Level(rows, (string)WebActions.Answer(report.GetPeriodFactName("2019-10-16", 3))["name"]));
         }
 
         // Границы периодов: производственный месяц - 28 дней подряд, первый в 2026 году начинается 26.01 (SharedReport/GetPeriods
@@ -238,11 +208,11 @@ namespace Dashboard.Tests.Web
             Assert.Equal(new DateTime(2026, 8, 10).ToShortDateString(), (string)range["beginDate"]);
             Assert.Equal(new DateTime(2026, 12, 27).ToShortDateString(), (string)range["endDate"]);
 
-            var months = Data(new AnalizeByPeriodsOLAPController().GetPeriodValues((int)PeriodType.ProductionMonth, 2026))["data"];
+            var months = WebActions.Answer(new AnalizeByPeriodsOLAPController().GetPeriodValues((int)PeriodType.ProductionMonth, 2026))["data"];
             Assert.Equal(13, months.Count());
             Assert.Equal("26.01.2026", (string)months[0]["Date"]);
             Assert.Equal("13 (49 - 52)", (string)months[12]["Name"]);
-            Assert.False((bool)Data(new AnalizeByPeriodsOLAPController().GetPeriodValues((int)PeriodType.Month, 2026))["success"]);
+            Assert.False((bool)WebActions.Answer(new AnalizeByPeriodsOLAPController().GetPeriodValues((int)PeriodType.Month, 2026))["success"]);
         }
 
         // Выгрузка в Excel (W11, W13): без данных и с данными без группировок - сообщения об ошибке.
@@ -250,11 +220,11 @@ namespace Dashboard.Tests.Web
         public void ExportExcel_AnswersItsErrorOnMissingData()
         {
             Assert.Equal("Ошибочные исходные данные для выгрузки в Excel. Обратитесь к администратору.",
-                (string)Data(new SalesIndicatorReportOLAPController().ExportExcel(null))["error"]);
+                (string)WebActions.Answer(new SalesIndicatorReportOLAPController().ExportExcel(null))["error"]);
             Assert.Equal("Ошибочные исходные данные для выгрузки в Excel. Обратитесь к администратору.",
-                (string)Data(new ReportByPeriodsOLAPController().ExportExcel(null))["error"]);
+                (string)WebActions.Answer(new ReportByPeriodsOLAPController().ExportExcel(null))["error"]);
             Assert.Equal("Не удалось произвести выгрузку в Excel. Попробуйте уменьшить количество данных.",
-                (string)Data(Act(new ReportByPeriodsOLAPController(), c => c.ExportExcel(Parameter(null))))["error"]);
+                (string)WebActions.Answer(Act(new ReportByPeriodsOLAPController(), c => c.ExportExcel(Parameter(null))))["error"]);
         }
 
         // Мои выгрузки Excel (W15): только строки пользователя, фильтры - подписями группировок (и отгрузки).
@@ -281,13 +251,13 @@ namespace Dashboard.Tests.Web
         {
             const string settings = "{{\"reportDate\":\"{0}\"}}";
             Act(new UserSettingController(), c => c.SaveUserSettings(UserSettingGroup.SalesIndicatorsReport, string.Format(settings, "свои")));
-            var link = (string)Data(Act(new UserSettingController(), c => c.CreateUserSettingsLink(UserSettingGroup.SalesIndicatorsReport, string.Format(settings, "ссылка"))))["guid"];
+            var link = (string)WebActions.Answer(Act(new UserSettingController(), c => c.CreateUserSettingsLink(UserSettingGroup.SalesIndicatorsReport, string.Format(settings, "ссылка"))))["guid"];
 
             var own = (ViewResult)Act(new SalesIndicatorReportOLAPController(), c => c.Index());
             Assert.Contains(string.Format(settings, "свои").Trim('{', '}'), (string)own.ViewBag.UserSettings);
             var shared = (ViewResult)Act(new SalesIndicatorReportOLAPController(), c => c.Index(), "guid=" + link, "other" + mark);
             Assert.Contains(string.Format(settings, "ссылка").Trim('{', '}'), (string)shared.ViewBag.UserSettings);
-            var read = Data(Act(new UserSettingController(), c => c.GetUserSettings(UserSettingGroup.SalesIndicatorsReport, "reportDate", Guid.Parse(link)), user: "other" + mark));
+            var read = WebActions.Answer(Act(new UserSettingController(), c => c.GetUserSettings(UserSettingGroup.SalesIndicatorsReport, "reportDate", Guid.Parse(link)), user: "other" + mark));
             Assert.Equal("ссылка", (string)read["settings"]["reportDate"]);
         }
     }
