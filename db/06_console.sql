@@ -36,3 +36,6 @@ UPDATE `rpt_ByPeriods_Indicators` SET `measureName` = 'DeliveryCount' WHERE `id`
 UPDATE `rpt_ByPeriods_Indicators` SET `measureName` = 'Cost' WHERE `id` = 24;
 UPDATE `rpt_ByPeriods_Indicators` SET `measureName` = 'CostPlan' WHERE `id` = 43;
 UPDATE `rpt_ByPeriods_Indicators` SET `measureName` = 'returnSum' WHERE `id` = 21;
+-- Агрегат показателей (отчет и анализ по периодам): итог диапазона - сумма периодов, у числа точек - среднее.
+UPDATE `rpt_ByPeriods_Indicators` SET `aggregateType` = 'simple' WHERE `id` IN (2, 6, 11, 21, 24, 25, 43);
+UPDATE `rpt_ByPeriods_Indicators` SET `aggregateType` = 'average' WHERE `id` = 9;
