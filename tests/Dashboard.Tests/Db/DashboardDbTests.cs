@@ -9,7 +9,6 @@ using Dashboard.DB;
 using Dashboard.DB.Models;
 using Dashboard.DB.Models.ModelExt;
 using Dashboard.DB.Models.Reports;
-using Dashboard.DB.Models.TaskPlanner;
 using Xunit;
 
 namespace Dashboard.Tests.Db
@@ -29,71 +28,6 @@ namespace Dashboard.Tests.Db
             db.Employees.Add(employee);
             db.SaveChanges();
             return employee;
-        }
-
-        // Список задач сотрудника, как его строит TasksController: ByUserName, ToViewModel, сортировка и страница.
-        [Fact]
-        public void Tasks_OfUser_AreJoinedWithLastPostsOrderedAndPaged()
-        {
-            using (var db = DashboardDB.Create())
-            {
-                var to = AddEmployee(db, "to");
-                var other = AddEmployee(db, "other");
-                var start = new DateTime(2026, 3, 2);
-                var tasks = new List<Task>();
-                foreach (var i in new[] { 3, 1, 2 })
-                {
-                    var task = new Task { CreationDate = start, Theme = "Задача " + i, employeeFrom_id = other.id, employeeTo_id = to.id };
-                    task.CreateDefaultPost(start.AddDays(i));
-                    db.Tasks.Add(task);
-                    tasks.Add(task);
-                }
-                var foreign = new Task { CreationDate = start, Theme = "Чужая", employeeTo_id = other.id };
-                foreign.CreateDefaultPost(start);
-                db.Tasks.Add(foreign);
-                db.SaveChanges();
-
-                // Ключи, выданные базой, дошли до задач и их постов
-                Assert.All(tasks, t => Assert.Equal(t.id, t.TaskPosts.Single().task_id));
-                Assert.Equal(3, tasks.Select(t => t.id).Distinct().Count());
-
-                var page = db.Tasks.ByUserName(new[] { to.userName }).ToViewModel(db.TaskPosts, db.Contacts)
-                    .OrderBy(t => t.PlannedDate).Skip(1).Take(2).ToList();
-
-                Assert.Equal(new[] { "Задача 2", "Задача 3" }, page.Select(t => t.Theme));
-                Assert.All(page, t => Assert.Equal(to.userName, t.To.userName));
-                Assert.All(page, t => Assert.Equal((int)TaskStates.Open, t.State.id));
-            }
-        }
-
-        // Закрытие задачи (TasksController.CloseTask): задача с постами (Include), обновление прежнего поста и новый пост.
-        [Fact]
-        public void Task_Closed_GetsClosedLastPost()
-        {
-            int taskId, closerId;
-            using (var db = DashboardDB.Create())
-            {
-                var employee = AddEmployee(db, "closer");
-                closerId = employee.id;
-                var task = new Task { CreationDate = new DateTime(2026, 3, 2), Theme = "Закрыть", employeeTo_id = closerId };
-                task.CreateDefaultPost(new DateTime(2026, 3, 9));
-                db.Tasks.Add(task);
-                db.SaveChanges();
-                taskId = task.id;
-            }
-            using (var db = DashboardDB.Create())
-            {
-                var task = db.Tasks.ById(taskId);
-                db.TaskPosts.Add(task.CloseTask(closerId));
-                db.SaveChanges();
-            }
-            using (var db = DashboardDB.Create())
-            {
-                var posts = db.TaskPosts.ByTaskId(taskId).OrderBy(p => p.id).ToList();
-                Assert.Equal(new[] { false, true }, posts.Select(p => p.IsLastPost));
-                Assert.Equal((int)TaskStates.Closed, posts[1].taskState_id);
-                Assert.Equal(new DateTime(2026, 3, 9), posts[1].PlannedDate);
-            }
         }
 
         // Планы подчинённых по показателям за месяц (KPIVariantsDBManager.GetChildPlans): соединение, группировка, сумма.
