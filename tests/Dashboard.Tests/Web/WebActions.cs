@@ -53,13 +53,13 @@ namespace Dashboard.Tests.Web
         }
 
         /// <summary>
-        /// Действие в запросе пользователя user. HttpContext.Current (из него менеджер пользователей и права берут
-        /// пользователя) задан только на время действия: с ним Mono читает конфигурацию как у веб-приложения.
+        /// Действие в запросе пользователя user (с параметрами query). HttpContext.Current (из него менеджер пользователей
+        /// и права берут пользователя) задан только на время действия: с ним Mono читает конфигурацию как у веб-приложения.
         /// </summary>
-        public static ActionResult Act<T>(T controller, IPrincipal user, Func<T, ActionResult> action) where T : Controller
+        public static ActionResult Act<T>(T controller, IPrincipal user, Func<T, ActionResult> action, string query = "") where T : Controller
         {
             MvcApplication.RegisterTypes();
-            var context = new HttpContext(new HttpRequest("", "http://127.0.0.1/", ""), new HttpResponse(new StringWriter())) { User = user };
+            var context = new HttpContext(new HttpRequest("", "http://127.0.0.1/", query), new HttpResponse(new StringWriter())) { User = user };
             controller.ControllerContext = new ControllerContext(new HttpContextWrapper(context), new RouteData(), controller);
             controller.Url = new UrlHelper(controller.ControllerContext.RequestContext);
             HttpContext.Current = context;
