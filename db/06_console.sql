@@ -22,9 +22,8 @@ INSERT INTO `rpt_ByPeriods_Indicators` (`id`, `name`, `isTestReport`, `kategory_
 UPDATE `rpt_ByPeriods_Indicators` SET `isOnlyReport` = 0, `measureNameFromPlans` = 'KSPlanSumPrice' WHERE `id` = 2;
 UPDATE `rpt_ByPeriods_Indicators` SET `isOnlyReport` = 0, `measureNameFromPlans` = 'KSPlanWeight' WHERE `id` = 6;
 UPDATE `rpt_ByPeriods_Indicators` SET `isOnlyReport` = 0, `measureName` = 'grossProfit', `measureNameFromPlans` = 'KSPlanGrossProfit' WHERE `id` = 25;
--- Они же - показатели KPI и мотивации (планы сотрудников): факт куба по всем видам товара (goodsType_id = 0), вид
--- агрегата задан (показатель без него WithoutGrowthIndicators не пропускает).
-UPDATE `rpt_ByPeriods_Indicators` SET `goodsType_id` = 0, `aggregateType` = 'sum' WHERE `id` IN (2, 6, 25);
+-- Они же - показатели KPI и мотивации (планы сотрудников): их факт в кубе - по всем видам товара (goodsType_id = 0).
+UPDATE `rpt_ByPeriods_Indicators` SET `goodsType_id` = 0 WHERE `id` IN (2, 6, 25);
 
 -- OLAP - источник 6: график сверки (003 TestDataChart) показывает отклонение источника 1 от источника 6.
 INSERT INTO `tst_Source` (`id`, `Name`) VALUES
