@@ -48,6 +48,7 @@ namespace Dashboard.OLAP.DAL
             _filters = MdxBuilderExt.CreateMdxFilterBuilders(filters);
             getJsonMethods = new Func<string>[]
             {
+                GetPlansJson
             };
             _logger.Info($"FaceData: использование календарного месяца: {monthAccounting.IsCalendar}");
             _DataPart = dataPart;
@@ -55,29 +56,24 @@ namespace Dashboard.OLAP.DAL
         }
 
         /// <summary>
-        /// Only these queries run in GetFaceData; each entry's JSON is concatenated into the single
-        /// object.
+        /// The queries GetFaceData runs; each entry's JSON, then the plans, become properties of the
+        /// single object.
         /// </summary>
         private Func<Query>[] QueryMethods()
         {
-            return new Func<Query>[] { GetSaleIndicators };
+            return new Func<Query>[] { GetSaleIndicators, GetDebitore, GetReturnsByMonth, GetSalesDynamicData, GetGrossProfitDynamicData, GetSalesByWeek, GetReasonOfReturnsTotal };
         }
 
         public string GetFaceData()
         {
-            // Query results are concatenated with no separator, so each result is expected to
-            // carry its own commas.
-            return ToResutlJson(QueryMethods().Select(getQuery => getQuery().GetResult(_olapConnection)));
+            return ToResutlJson(QueryMethods().Select(getQuery => getQuery().GetResult(_olapConnection)).Concat(getJsonMethods.Select(getJson => getJson())));
         }
 
         private static string ToResutlJson(IEnumerable<string> resultJsons)
         {
             var builder = new StringBuilder();
             builder.Append("[{");
-            foreach (var item in resultJsons)
-            {
-                builder.Append(item);
-            }
+            builder.Append(string.Join(",", resultJsons));
             // AppendFormat treats "}}" as an escaped brace, so this appends "}]".
             builder.AppendFormat("}}]");
             return builder.ToString();
