@@ -45,8 +45,8 @@ namespace Dashboard.OLAP.DAL.FaceInRoleData
         private void FindStartEndProductionMonthsRange(DateTime date, out DateTime firstDayOfMonthRange, out DateTime lastDayOfMonthRange)
         {
             // Starting at the first production month of the year, each step spans two production
-            // months past the start. The loop stops at the first range that strictly contains the
-            // date, so a date exactly on a range boundary does not match it. If no range matches
+            // months past the start. The loop stops at the first range that contains the date,
+            // its first and last days included. If no range matches
             // within cntMonths steps, the last computed range stays.
             int cntMonths = date.Year.CountOfProductionMonthsInYear(); // количество производственных месяцев в текущем году
             DateTime dFirstDayOfMonthRange = date.BeginYear(); // начало года
@@ -61,7 +61,7 @@ namespace Dashboard.OLAP.DAL.FaceInRoleData
             {
                 lastDayOfMonthRange = firstDayOfMonthRange.NextProductionMonth().NextProductionMonth();
                 lastDayOfMonthRange = lastDayOfMonthRange.EndProductionMonth();
-                if (date < lastDayOfMonthRange && date > firstDayOfMonthRange)
+                if (date <= lastDayOfMonthRange && date >= firstDayOfMonthRange)
                 {
                     break;
                 }
