@@ -181,8 +181,9 @@ namespace Dashboard.DAL
         public IEnumerable<MdxValueElement> AdditionalWhere(DashboardDB db, IEnumerable<MdxFilter> mdxFilters)
         {
             var mdxHierarchyView = GetMdxSecuriryValue(db);
+            // The filters are read first: one connection runs one query at a time (no MARS in MariaDB).
             var values =
-                mdxFilters.Join(
+                mdxFilters.ToArray().Join(
                     mdxHierarchyView,
                         el => new { hierarchyValueId = el.hierarchyValueId, hierarchyId = el.hierarchyId },
                         el => new { hierarchyValueId = el.id, hierarchyId = el.hierarchyId },
