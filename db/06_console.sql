@@ -16,6 +16,23 @@ INSERT INTO `rpt_ByPeriods_Indicators` (`id`, `name`, `isTestReport`, `kategory_
     (21, 'Возвраты, руб', 1, 3),
     (40, 'Количество возвратов', 1, 3);
 
+-- Показатели планов КС (KSPlans, импорт из Excel: 2, 6, 25) и план-факта: меры планов КС куба (Dashboard.cube),
+-- у 25 и мера факта; isOnlyReport = 0 - для планов.
+INSERT INTO `rpt_ByPeriods_Indicators` (`id`, `name`, `isTestReport`, `kategory_id`) VALUES (25, 'Валовая прибыль, руб', 0, 1);
+UPDATE `rpt_ByPeriods_Indicators` SET `isOnlyReport` = 0, `measureNameFromPlans` = 'KSPlanSumPrice' WHERE `id` = 2;
+UPDATE `rpt_ByPeriods_Indicators` SET `isOnlyReport` = 0, `measureNameFromPlans` = 'KSPlanWeight' WHERE `id` = 6;
+UPDATE `rpt_ByPeriods_Indicators` SET `isOnlyReport` = 0, `measureName` = 'grossProfit', `measureNameFromPlans` = 'KSPlanGrossProfit' WHERE `id` = 25;
+
+-- OLAP - источник 6: график сверки (003 TestDataChart) показывает отклонение источника 1 от источника 6.
 INSERT INTO `tst_Source` (`id`, `Name`) VALUES
     (1, 'Отчет 1С'),
-    (2, 'OLAP');
+    (6, 'OLAP');
+
+-- Меры куба этих показателей (measureName: отчёты по OLAP, пузырьковая диаграмма) и их названия в отчёте BCG (bkgName).
+UPDATE `rpt_ByPeriods_Indicators` SET `measureName` = 'SumPrice', `bkgName` = 'Отгрузка, руб' WHERE `id` = 2;
+UPDATE `rpt_ByPeriods_Indicators` SET `measureName` = 'Weight', `bkgName` = 'Отгрузка, кг' WHERE `id` = 6;
+UPDATE `rpt_ByPeriods_Indicators` SET `measureName` = 'DeliveryTT' WHERE `id` = 9;
+UPDATE `rpt_ByPeriods_Indicators` SET `measureName` = 'DeliveryCount' WHERE `id` = 11;
+UPDATE `rpt_ByPeriods_Indicators` SET `measureName` = 'Cost' WHERE `id` = 24;
+UPDATE `rpt_ByPeriods_Indicators` SET `measureName` = 'CostPlan' WHERE `id` = 43;
+UPDATE `rpt_ByPeriods_Indicators` SET `measureName` = 'returnSum' WHERE `id` = 21;
