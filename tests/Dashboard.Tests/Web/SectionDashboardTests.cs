@@ -1,13 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Configuration;
-using System.IO;
 using System.Linq;
-using System.Runtime.CompilerServices;
 using System.Security.Principal;
-using System.Web;
 using System.Web.Mvc;
-using System.Web.Routing;
 using Dashboard.Controllers;
 using Dashboard.DAL;
 using Dashboard.OLAP.DAL.FaceInRoleData;
@@ -28,33 +24,6 @@ namespace Dashboard.Tests.Web
     {
         private readonly string mark = Guid.NewGuid().ToString("N").Substring(0, 8);
 
-        public SectionDashboardTests()
-        {
-            // System.Web вне веб-сервера - как его готовит SignInTests.
-            RuntimeHelpers.RunClassConstructor(typeof(SignInTests).TypeHandle);
-            MvcApplication.RegisterTypes();
-        }
-
-        private static T Act<T>(Controller controller, IPrincipal user, Func<T> action)
-        {
-            var context = new HttpContext(new HttpRequest("", "http://127.0.0.1/", ""), new HttpResponse(new StringWriter())) { User = user };
-            controller.ControllerContext = new ControllerContext(new HttpContextWrapper(context), new RouteData(), controller);
-            HttpContext.Current = context;
-            try
-            {
-                return action();
-            }
-            finally
-            {
-                HttpContext.Current = null;
-            }
-        }
-
-        private static IPrincipal User(string name, params string[] roles)
-        {
-            return new GenericPrincipal(new GenericIdentity(name), roles);
-        }
-
         private static int Insert(string sql, params object[] values)
         {
             using (var command = new MySqlCommand(sql, new MySqlConnection(ConfigurationManager.ConnectionStrings["ConnectionString"].ConnectionString)))
@@ -73,9 +42,7 @@ namespace Dashboard.Tests.Web
         private static JObject Face(string date, string good, params string[] names)
         {
             var filter = new Dictionary<string, object[]> { { "Good_name", new object[] { new { name = good } } }, { "Contact_name", Array.ConvertAll(names, n => (object)new { name = n }) } };
-            var controller = new DataController();
-            var result = Act(controller, User("admin", "Administrator"), () => (JsonResult)controller.Face(date, JsonConvert.SerializeObject(filter), null));
-            var answer = JObject.FromObject(result.Data);
+            var answer = WebActions.Answer(WebActions.Act(new DataController(), WebActions.User("admin", "Administrator"), c => c.Face(date, JsonConvert.SerializeObject(filter), null)));
             Assert.True((bool)answer["success"]);
             return (JObject)JArray.Parse((string)answer["data"])[0];
         }
@@ -148,8 +115,7 @@ namespace Dashboard.Tests.Web
             var month = new DateTime(2022, 10, 5).BeginProductionMonth();
             Insert("INSERT INTO ent_SalesPlans (indicator_id, employee_id, `month`, `plan`) VALUES (2, @p0, @p1, 9000), (6, @p0, @p1, 90)", employee, month);
 
-            var controller = new DataController();
-            var answer = JObject.FromObject(Act(controller, User("manager" + mark, "manager"), () => (JsonResult)controller.Face("2022-10-06", null, null)).Data);
+            var answer = WebActions.Answer(WebActions.Act(new DataController(), WebActions.User("manager" + mark, "manager"), c => c.Face("2022-10-06", null, null)));
             var face = (JObject)JArray.Parse((string)answer["data"])[0];
 
             Assert.StartsWith("{\"period\":\"2022.10.05\",\"delRub\":\"700.00\",", Row(face, "reportDaysDataProduction", "2022.10.05"));
@@ -162,14 +128,19 @@ namespace Dashboard.Tests.Web
         public void MonthAccounting_IsChosenByRole()
         {
             var date = new DateTime(2025, 4, 15);
-            Func<IPrincipal, MonthAccounting> accounting = user => Act(new DataController(), user, () => new MonthAccountingFactoryWeb().GetFaceInRoleData(date));
+            Func<IPrincipal, MonthAccounting> accounting = user =>
+            {
+                MonthAccounting chosen = null;
+                WebActions.Act(new DataController(), user, c => { chosen = new MonthAccountingFactoryWeb().GetFaceInRoleData(date); return null; });
+                return chosen;
+            };
 
-            var calendar = accounting(User("director" + mark, "Director"));
+            var calendar = accounting(WebActions.User("director" + mark, "Director"));
             Assert.IsType<CalendarMonthAccounting>(calendar);
             Assert.Equal(new DateTime(2025, 1, 1), calendar.FirstDayOfMonthRange);
             Assert.Equal(new DateTime(2025, 6, 30), calendar.LastDayOfMonthRange);
-            Assert.IsType<FirstHierarchyLevelMonthAccounting>(accounting(User("region" + mark, "FirstHierarchyLevel", "Administrator")));
-            var production = accounting(User("manager" + mark, "manager"));
+            Assert.IsType<FirstHierarchyLevelMonthAccounting>(accounting(WebActions.User("region" + mark, "FirstHierarchyLevel", "Administrator")));
+            var production = accounting(WebActions.User("manager" + mark, "manager"));
             Assert.IsType<ProdutionMonthAccounting>(production);
             Assert.False(production.IsCalendar);
             // Производственный: три месяца, в которых дата, и первый день диапазона тоже (5.10.2026).
@@ -184,26 +155,24 @@ namespace Dashboard.Tests.Web
         [Fact]
         public void NeighborProductionMonth_StepsOneProductionMonth_BadDateAnswersError()
         {
-            var controller = new DateController();
-            var user = User("admin", "Administrator");
-            var next = JObject.FromObject(Act(controller, user, () => controller.GetNeighborProductionMonth("1.2025", true)).Data);
+            var user = WebActions.User("admin", "Administrator");
+            var next = WebActions.Answer(WebActions.Act(new DateController(), user, c => c.GetNeighborProductionMonth("1.2025", true)));
             Assert.Equal(2, (int)next["month"]);
             Assert.Equal(2025, (int)next["year"]);
             var begin = DateTime.ParseExact((string)next["beginDateBegin"], "dd.MM.yyyy", null);
             Assert.Equal(begin.AddDays(27).ToString("dd.MM.yyyy"), (string)next["endDateEnd"]);
-            var prev = JObject.FromObject(Act(controller, user, () => controller.GetNeighborProductionMonth((string)next["beginDateBegin"], false)).Data);
+            var prev = WebActions.Answer(WebActions.Act(new DateController(), user, c => c.GetNeighborProductionMonth((string)next["beginDateBegin"], false)));
             Assert.Equal(1, (int)prev["month"]);
             Assert.Equal(begin.AddDays(-28).ToString("dd.MM.yyyy"), (string)prev["beginDateBegin"]);
 
-            Assert.False((bool)JObject.FromObject(Act(controller, user, () => controller.GetNeighborProductionMonth("не дата", true)).Data)["success"]);
+            Assert.False((bool)WebActions.Answer(WebActions.Act(new DateController(), user, c => c.GetNeighborProductionMonth("не дата", true)))["success"]);
         }
 
         // Страница виджета: тип и дата - во ViewBag представления.
         [Fact]
         public void ReportTest_HandsTypeAndDateToItsView()
         {
-            var controller = new SectionController();
-            var view = Act(controller, User("admin", "Administrator"), () => (ViewResult)controller.ReportTest("sales", "2025-05-20"));
+            var view = (ViewResult)WebActions.Act(new SectionController(), WebActions.User("admin", "Administrator"), c => c.ReportTest("sales", "2025-05-20"));
             Assert.Equal("sales", view.ViewBag.reportType);
             Assert.Equal("2025-05-20", view.ViewBag.date);
         }
