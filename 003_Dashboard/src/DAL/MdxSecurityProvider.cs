@@ -176,7 +176,8 @@ namespace Dashboard.DAL
 
         /// <summary>
         /// Turns stored filters into MDX member values: each filter is matched to its value on both
-        /// hierarchy and value id, and then the hierarchy's MDX name is attached.
+        /// hierarchy and value id, and then the hierarchy's MDX name is attached. The filters are read
+        /// first: the join's own query can't run on the connection while their reader is open.
         /// </summary>
         public IEnumerable<MdxValueElement> AdditionalWhere(DashboardDB db, IEnumerable<MdxFilter> mdxFilters)
         {
