@@ -182,7 +182,6 @@ namespace Dashboard.DAL
         public IEnumerable<MdxValueElement> AdditionalWhere(DashboardDB db, IEnumerable<MdxFilter> mdxFilters)
         {
             var mdxHierarchyView = GetMdxSecuriryValue(db);
-            // The filters are read first: one connection runs one query at a time (no MARS in MariaDB).
             var values =
                 mdxFilters.ToArray().Join(
                     mdxHierarchyView,
