@@ -80,7 +80,7 @@ namespace Dashboard.OLAP.DAL
         }
 
         /// <summary>
-        /// Spans from the start of the previous-year range to the first day of the current range's
+        /// The calendar months from the previous-year range's start month to the current range's
         /// end month.
         /// </summary>
         private MdxRangeElement FullDateRange()

@@ -1,11 +1,13 @@
 using System;
+using System.Globalization;
+using OLAP.Mdx.Common;
 using OLAP.Mdx.MdxElements;
 using SystemExt;
 
 namespace OLAP.Mdx
 {
     /// <summary>
-    /// Диапазоны дней иерархии [Dates].[Date] (ключи "yyyy-MM-ddT00:00:00").
+    /// Диапазоны дней иерархии [Dates].[Date] (ключи "yyyy-MM-ddT00:00:00") и месяцев [Dates].[Cal Month].
     /// </summary>
     public static class MdxHelper
     {
@@ -16,16 +18,18 @@ namespace OLAP.Mdx
         /// </summary>
         public static MdxRangeElement GetDatesDateRange(DateTime from, DateTime to)
         {
-            return GetDatesFaceDateRange(from.DateToString(), to.DateToString());
+            var dates = new MdxHierarchy(DatesDate);
+            return new MdxRangeElement(dates.Value(from.DateToString() + "T00:00:00"), dates.Value(to.DateToString() + "T00:00:00"));
         }
 
         /// <summary>
-        /// Дни с from по to, даты - строки "yyyy-MM-dd" (DateToString).
+        /// Календарные месяцы дат с from по to, даты - строки "yyyy-MM-dd" (DateToString).
         /// </summary>
         public static MdxRangeElement GetDatesFaceDateRange(string from, string to)
         {
-            var dates = new MdxHierarchy(DatesDate);
-            return new MdxRangeElement(dates.Value(from + "T00:00:00"), dates.Value(to + "T00:00:00"));
+            var months = new MdxHierarchy("[Dates].[Cal Month]");
+            Func<string, string[]> key = date => DateMdxHelper.GetMdxDateValue[PeriodType.Month](DateTime.Parse(date, CultureInfo.InvariantCulture));
+            return new MdxRangeElement(months.Value(key(from)), months.Value(key(to)));
         }
 
         /// <summary>

@@ -16,8 +16,8 @@ namespace Dashboard.OLAP.DAL.FaceInRoleData
     {
         public string GetMdxQuery(DateTime beginDate, DateTime endDate, IEnumerable<TypedMdxElement> mdxFilters)
         {
-            // Both ends snap to month starts, so 15 Jan–30 Jun becomes 1 Jan–1 Jun, and the
-            // previous-year range becomes 1 Jan–1 Jun of the year before.
+            // The rows are the calendar months of both ends, so 15 Jan–30 Jun gives January–June,
+            // and the previous-year range January–June of the year before.
             var bDate = beginDate.BeginOfMonth();
             var eDate = endDate.BeginOfMonth();
             var bPrevDate = beginDate.AddYears(-1).BeginOfMonth();

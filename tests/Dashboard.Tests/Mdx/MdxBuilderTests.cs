@@ -33,8 +33,8 @@ namespace Dashboard.Tests.Mdx
 
             Assert.Equal(string.Join(Environment.NewLine,
                 "SELECT {[Measures].[Ks Day Plan Sum Price], [Measures].[Ks Day Plan Weight]} ON COLUMNS, NON EMPTY "
-                + "{[Dates].[Date].&[2024-02-01T00:00:00]:[Dates].[Date].&[2024-06-01T00:00:00], "
-                + "[Dates].[Date].&[2023-02-01T00:00:00]:[Dates].[Date].&[2023-06-01T00:00:00]} ON ROWS",
+                + "{[Dates].[Cal Month].&[2024]&[2]:[Dates].[Cal Month].&[2024]&[6], "
+                + "[Dates].[Cal Month].&[2023]&[2]:[Dates].[Cal Month].&[2023]&[6]} ON ROWS",
                 "FROM [Dashboard]",
                 "WHERE ({[Ent Contacts].[Ent Regions - Name].&[Север], [Ent Contacts].[Ent Regions - Name].&[Юг]} "
                 + "* {[Ent Goods].[Ent Brends - Name].&[Бренд ]]1[]})"), mdx);

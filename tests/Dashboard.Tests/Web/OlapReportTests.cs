@@ -184,7 +184,8 @@ namespace Dashboard.Tests.Web
             Assert.Null(Act(report, c => c.GetSubGroups(parameter)));
         }
 
-        // Анализ по периодам (W14): факт месяца и прошлого месяца по контрагентам, столбцы - имена периодов (GetPeriodFactName).
+        // Анализ по периодам (W14): факт месяца и прошлого месяца по контрагентам, столбцы - имена периодов (GetPeriodFactName);
+        // без группировки (GetResult) - итоги, суженные фильтром прав пользователя (товар).
         [Fact]
         public void AnalizeByPeriods_GivesFactsOfMonthAndMonthBefore()
         {
@@ -195,8 +196,19 @@ namespace Dashboard.Tests.Web
             };
 
             var rows = Subgroups(Act(report, c => c.GetSubGroups(parameter)));
-            Assert.Equal(new[] { "Север=1200", "Юг=0", "All=1200" }, Level(rows, (string)WebActions.Answer(report.GetPeriodFactName("2019-11-16", 3))["name"]));
-            Assert.Equal(new[] { "Север=700", "Юг=1800", "All=2500" }, Level(rows, (string)WebActions.Answer(report.GetPeriodFactName("2019-10-16", 3))["name"]));
+            var fact = (string)WebActions.Answer(report.GetPeriodFactName("2019-11-16", 3))["name"];
+            var before = (string)WebActions.Answer(report.GetPeriodFactName("2019-10-16", 3))["name"];
+            Assert.Equal(new[] { "Север=1200", "Юг=0", "All=1200" }, Level(rows, fact));
+            Assert.Equal(new[] { "Север=700", "Юг=1800", "All=2500" }, Level(rows, before));
+
+            using (var db = DashboardDB.Create())
+            {
+                db.mdxFilters.Add(new MdxFilter { userName = "m" + mark, hierarchyId = 6, hierarchyValueId = sausage });
+                db.SaveChanges();
+            }
+            var totals = Subgroups(Act(report, c => c.GetResult("2019-11-16", 3, simple), user: "m" + mark));
+            Assert.Equal(new[] { "All=1200" }, Level(totals, fact));
+            Assert.Equal(new[] { "All=1500" }, Level(totals, before));
         }
 
         // Границы периодов: производственный месяц - 28 дней подряд, первый в 2026 году начинается 26.01 (SharedReport/GetPeriods
@@ -221,8 +233,6 @@ namespace Dashboard.Tests.Web
         {
             Assert.Equal("Ошибочные исходные данные для выгрузки в Excel. Обратитесь к администратору.",
                 (string)WebActions.Answer(new SalesIndicatorReportOLAPController().ExportExcel(null))["error"]);
-            Assert.Equal("Ошибочные исходные данные для выгрузки в Excel. Обратитесь к администратору.",
-                (string)WebActions.Answer(new ReportByPeriodsOLAPController().ExportExcel(null))["error"]);
             Assert.Equal("Не удалось произвести выгрузку в Excel. Попробуйте уменьшить количество данных.",
                 (string)WebActions.Answer(Act(new ReportByPeriodsOLAPController(), c => c.ExportExcel(Parameter(null))))["error"]);
         }

@@ -53,8 +53,9 @@ namespace Dashboard.Tests.Web
             return row == null ? null : row.ToString(Formatting.None);
         }
 
-        // Срез администратора за май 2023 по строкам двух контрагентов: продажи, валовая прибыль, долг на день, возвраты,
-        // продажи по неделям и планы КС; фильтр по одному контрагенту оставляет его цифры; неверная дата - ошибка Face.
+        // Срез администратора за июнь 2023 (последний месяц диапазона, отгрузка после 1-го) по строкам двух контрагентов:
+        // продажи, валовая прибыль, долг на день, возвраты, продажи по неделям и планы КС (динамика и планы - по месяцам,
+        // план - за весь июнь); фильтр по одному контрагенту оставляет его цифры; неверная дата - ошибка Face.
         [Fact]
         public void Face_ShowsEachPartFromTheRows_AndTheFilterNarrowsIt()
         {
@@ -66,30 +67,31 @@ namespace Dashboard.Tests.Web
             for (var i = 0; i < 2; i++)
             {
                 var delivery = Insert("INSERT INTO ent_Delivery (dateOpen, dateClose, contact_id, `key`, isDeleted, `date`) VALUES (@p0, @p0, @p1, @p2, 0, @p0)",
-                    new DateTime(2023, 5, 3), contacts[i], "ОТ-" + mark);
+                    new DateTime(2023, 6, 3), contacts[i], "ОТ-" + mark);
                 Insert("INSERT INTO ent_DeliveryDetails (good_id, delivery_id, sumBeforeDiscount, sumAfterDiscount, sumPrice, weight, cost) VALUES (@p0, @p1, @p2, @p2, @p2, @p3, @p4)",
                     good, delivery, 1000m * (i + 1), 100m * (i + 1), 600m * (i + 1));
-                Insert("INSERT INTO ent_ReturnGoods (contact_id, `date`, sumAll, causeReturn_id) VALUES (@p0, @p1, @p2, @p3)", contacts[i], new DateTime(2023, 5, 4), 50m * (i + 1), cause);
-                Insert("INSERT INTO ent_Debitore (`key`, contact_id, `date`, sumDebt) VALUES (@p0, @p1, @p2, @p3)", "ОТ-" + mark, contacts[i], new DateTime(2023, 5, 3), 400m * (i + 1));
+                Insert("INSERT INTO ent_ReturnGoods (contact_id, `date`, sumAll, causeReturn_id) VALUES (@p0, @p1, @p2, @p3)", contacts[i], new DateTime(2023, 6, 4), 50m * (i + 1), cause);
+                Insert("INSERT INTO ent_Debitore (`key`, contact_id, `date`, sumDebt) VALUES (@p0, @p1, @p2, @p3)", "ОТ-" + mark, contacts[i], new DateTime(2023, 6, 3), 400m * (i + 1));
             }
-            Insert("INSERT INTO pln_KSPlans (indicator_id, good_id, region_id, `month`, hst_datetime, `plan`) VALUES (2, @p0, 0, @p1, NOW(), 3100)", good, new DateTime(2023, 5, 1));
+            Insert("INSERT INTO pln_KSPlans (indicator_id, good_id, region_id, `month`, hst_datetime, `plan`) VALUES (2, @p0, 0, @p1, NOW(), 3000)", good, new DateTime(2023, 6, 1));
 
-            var one = Face("2023-05-20", goodName, names[0]);
-            var both = Face("2023-05-20", goodName, names);
+            var one = Face("2023-06-20", goodName, names[0]);
+            var both = Face("2023-06-20", goodName, names);
 
-            Assert.StartsWith("{\"period\":\"2023.05.03\",\"delRub\":\"1000.00\",\"delKg\":\"1000.00\",\"delCount\":\"1.00\",", Row(one, "reportDaysDataProduction", "2023.05.03"));
-            Assert.Contains("\"delRub\":\"3000.00\"", Row(both, "reportDaysDataProduction", "2023.05.03"));
-            Assert.Contains("\"summaGross\":\"0.40\"", Row(one, "grossProfitDynamicDataProduction", "2023.05.03"));
-            Assert.Contains("\"summaGross\":\"1.20\"", Row(both, "grossProfitDynamicDataProduction", "2023.05.03"));
-            Assert.Contains("\"Full Debitore\":\"400.00\"", Row(one, "debitoreByDays", "2023.05.13"));
-            Assert.Contains("\"Owed Debitore\":\"400.00\"", Row(one, "debitoreByDays", "2023.05.13"));
-            Assert.Contains("\"Owed Debitore\":\"0.00\"", Row(one, "debitoreByDays", "2023.05.12"));
-            Assert.Contains("\"Full Debitore\":\"1200.00\"", Row(both, "debitoreByDays", "2023.05.13"));
-            Assert.Contains("\"back\":\"0.05\"", Row(one, "returnsByMonthProduction", "2023.05.04"));
-            Assert.Contains("\"back\":\"0.15\"", Row(both, "returnsByMonthProduction", "2023.05.04"));
+            Assert.StartsWith("{\"period\":\"2023.06.03\",\"delRub\":\"1000.00\",\"delKg\":\"1000.00\",\"delCount\":\"1.00\",", Row(one, "reportDaysDataProduction", "2023.06.03"));
+            Assert.Contains("\"delRub\":\"3000.00\"", Row(both, "reportDaysDataProduction", "2023.06.03"));
+            Assert.Contains("\"summaGross\":\"0.40\"", Row(one, "grossProfitDynamicDataProduction", "Июнь 2023"));
+            Assert.Contains("\"summaGross\":\"1.20\"", Row(both, "grossProfitDynamicDataProduction", "Июнь 2023"));
+            Assert.Contains("\"summaKRub\":\"3.00\"", Row(both, "salesDynamicDataProduction", "Июнь 2023"));
+            Assert.Contains("\"Full Debitore\":\"400.00\"", Row(one, "debitoreByDays", "2023.06.13"));
+            Assert.Contains("\"Owed Debitore\":\"400.00\"", Row(one, "debitoreByDays", "2023.06.13"));
+            Assert.Contains("\"Owed Debitore\":\"0.00\"", Row(one, "debitoreByDays", "2023.06.12"));
+            Assert.Contains("\"Full Debitore\":\"1200.00\"", Row(both, "debitoreByDays", "2023.06.13"));
+            Assert.Contains("\"back\":\"0.05\"", Row(one, "returnsByMonthProduction", "Июнь 2023"));
+            Assert.Contains("\"back\":\"0.15\"", Row(both, "returnsByMonthProduction", "Июнь 2023"));
             Assert.Contains("\"summaKRub\":\"3.00\"", both["salesByWeek"].ToString(Formatting.None));
-            Assert.Contains("\"Брак " + mark + "\":{\"sum\":\"150.00\"", Row(both, "reasonOfReturnsProduction", "2023.05.04"));
-            Assert.Contains("\"sum\":\"100\"", Row(both, "salesPlansProduction", "2023.05.20"));
+            Assert.Contains("\"Брак " + mark + "\":{\"sum\":\"150.00\"", Row(both, "reasonOfReturnsProduction", "2023.06.04"));
+            Assert.Contains("\"sum\":\"3000\"", Row(both, "salesPlansProduction", "Июнь 2023"));
 
             Assert.Throws<Exception>(() => Face("не дата", goodName, names[0]));
         }

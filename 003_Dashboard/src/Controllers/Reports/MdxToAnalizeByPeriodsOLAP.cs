@@ -269,10 +269,13 @@ namespace Dashboard.Controllers.Reports
             IHierarchiesMap hierarhyMap = InjectionHelper.Resolve<IHierarchiesMap>();
             
             //Добавление строк
-            if (whithRows)
+            if (whithRows && SelectGroup == null)
             {
-                // whithRows needs selectGroup to be set. Otherwise this line throws a
-                // NullReferenceException before the map lookup.
+                // Without a group the rows are an empty set: the answer is the totals row alone.
+                builder.Rows(new TypedMdxElement(new IMdxElement[0]));
+            }
+            else if (whithRows)
+            {
                 var groupField = _parameters.selectGroup.field;
                 var hierarhy = hierarhyMap.Map(groupField);
                 // Rows are the children of the mapped hierarchy. NON EMPTY drops the members that
