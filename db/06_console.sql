@@ -41,3 +41,8 @@ UPDATE `rpt_ByPeriods_Indicators` SET `measureName` = 'returnSum' WHERE `id` = 2
 -- Агрегат показателей (отчет и анализ по периодам): итог диапазона - сумма периодов, у числа точек - среднее.
 UPDATE `rpt_ByPeriods_Indicators` SET `aggregateType` = 'simple' WHERE `id` IN (2, 6, 11, 21, 24, 25, 43);
 UPDATE `rpt_ByPeriods_Indicators` SET `aggregateType` = 'average' WHERE `id` = 9;
+-- Показатели ролей (RoleIndicator, IndicatorsGetter.ByCurrentUser): каждой роли, кроме администратора, - те, что видит
+-- он (с мерой куба).
+INSERT INTO `RoleIndicator` (`indicator_id`, `roleGuid`)
+SELECT i.`id`, r.`Id` FROM `AspNetRoles` r CROSS JOIN `rpt_ByPeriods_Indicators` i
+WHERE r.`Name` <> 'Administrator' AND i.`measureName` IS NOT NULL;

@@ -24,6 +24,7 @@ namespace Dashboard.Controllers
        public ActionResult Index() {
             try
             {
+                ViewBag.Hierarchies = db.MdxHierarchy.OrderBy(el => el.name).ToArray();
                 return View();
             }
             catch (Exception e)

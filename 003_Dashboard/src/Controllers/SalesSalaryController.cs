@@ -48,6 +48,7 @@ namespace Dashboard.Controllers
                 if(!string.IsNullOrEmpty(employee_id))
                 {
                     var employeeIdInt = Int32.Parse(employee_id);
+                    ViewBag.employeeId = employeeIdInt;
 
                     ViewBag.employeeName = listEmployees.Where(empl=> empl.id == employeeIdInt).Select(empl => empl.name).ToList().Single();
                 }

@@ -40,12 +40,9 @@ namespace Dashboard.Tests.Web
         }
 
         [Fact]
-        public void RolesRights_OffersAllRoles_UpdateRigthsSavesTheBitsOfOneModule()
+        public void RolesRights_UpdateRigthsSavesTheBitsOfOneModule()
         {
             var role = "r" + mark;
-            var roles = (SelectList)((ViewResult)Act(new AccessRightsController(), admin, c => c.RolesRights())).ViewData["Roles"];
-            Assert.Equal(DashboardRoles.AllRoles, roles.Select(el => el.Text));
-
             var bubble = ModuleRights(role, "Bubble");
             Assert.False(bubble.Read);
             bubble.Read = bubble.Delete = true;

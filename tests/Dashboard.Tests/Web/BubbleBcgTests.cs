@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Security.Claims;
 using System.Security.Principal;
 using System.Web.Mvc;
 using Dashboard.Controllers;
@@ -70,6 +71,25 @@ namespace Dashboard.Tests.Web
             var answer = (JsonResult)Act(new BCGController(), admin,
                 c => c.GetBrandsWithIndicatorValue("2031-03-01", "2031-03-31", difPeriodType, PeriodType.Month, 2, reportId, null, 1));
             return ((IEnumerable<InitialDatasWeb>)answer.Data).Where(el => el.Brand.EndsWith(mark)).OrderBy(el => el.Brand).ToArray();
+        }
+
+        // Роль, кроме администратора, видит показатели своей роли (RoleIndicator, базовые строки db/).
+        [Fact]
+        public void Manager_SeesTheIndicatorsOfItsRoleOnBubbleAndBcg()
+        {
+            using (var db = DashboardDB.Create())
+            {
+                db.Database.ExecuteSqlCommand("INSERT INTO AspNetUsers (Id, EmailConfirmed, PhoneNumberConfirmed, TwoFactorEnabled, LockoutEnabled, AccessFailedCount, UserName) VALUES (@p0, 0, 0, 0, 0, 0, @p0);"
+                    + " INSERT INTO AspNetUserRoles (UserId, RoleId) SELECT @p0, Id FROM AspNetRoles WHERE Name = 'manager'", "m" + mark);
+            }
+            var identity = new GenericIdentity("m" + mark);
+            identity.AddClaim(new Claim(ClaimTypes.NameIdentifier, "m" + mark));
+            var manager = new GenericPrincipal(identity, new[] { "manager" });
+
+            var bubble = (ViewResult)Act(new BubbleController(), manager, c => c.Index());
+            Assert.Contains("Отгрузка факт, кг", ((IEnumerable<IndicatorsByPeriodRpt>)bubble.ViewBag.Indicators).Select(el => el.name));
+            var bcg = (ViewResult)Act(new BCGController(), manager, c => c.BCGInitialDataView(null, null, null));
+            Assert.Equal(new[] { "Отгрузка факт, кг", "Отгрузка факт, руб" }, ((IEnumerable<IndicatorsByPeriodRpt>)bcg.ViewBag.indicators).Select(el => el.name));
         }
 
         [Fact]

@@ -139,6 +139,8 @@ namespace Dashboard.Tests.Web
             {
                 id = db.KpiVariants.Single(el => el.name == "Новый " + data.Mark).id;
             }
+            var listed = WebActions.Rows(WebActions.Act(new KpiVariantsController(), admin, c => c.AllKpiVariants(1, null)));
+            Assert.Equal(data.Position.name, (string)listed.Single(el => (int)el["id"] == id)["position"]);
             var deleted = KpiData.Json(WebActions.Act(new KpiVariantsController(), admin, c => c.DeleteConfirmed(id)));
 
             Assert.True((bool)deleted["Success"]);

@@ -80,25 +80,30 @@ namespace Dashboard.Tests.Web
         }
 
         // План сотрудника - из его планов по производственным месяцам (2800 за месяц со 2 ноября - 28 дней по 100),
-        // факт - отгрузки контрагентов его ТП; вариант отображения решает, что из них в ответе.
+        // факт - сумма отгрузок контрагентов его ТП (по строке на фильтр); вид данных (факт, план, оба) решает, что в ответе.
         [Fact]
-        public void PlanFactReport_EachDisplayVariantOnOneEmployeesPlanAndFact()
+        public void PlanFactReport_EachDataTypeOnOneEmployeesPlanAndFact()
         {
             var position = Add(new Position { name = "Менеджер " + mark }).id;
             var director = Add(new Employee { surname = "Директор" + mark, name = "Иван", position_id = position, isVisible = true, treeKey = mark });
             var manager = Add(new Employee { surname = "Петров" + mark, name = "Петр", userName = "tp" + mark, position_id = position, parent_id = director.id, isVisible = true, treeKey = mark + ".2" });
-            var tp = Add(new Ent_Employee { name = "ТП " + mark }).id;
-            Add(new MdxFilter { userName = manager.userName, hierarchyId = 9, hierarchyValueId = tp });
-            Delivery(tp, Region(), Good().id_good, 1000);
+            foreach (var fact in new[] { 600, 400 })
+            {
+                var tp = Add(new Ent_Employee { name = "ТП " + mark + fact }).id;
+                Add(new MdxFilter { userName = manager.userName, hierarchyId = 9, hierarchyValueId = tp });
+                Delivery(tp, Region(), Good().id_good, fact);
+            }
             Add(new SalesPlans { indicator_id = 2, employee_id = manager.id, month = new DateTime(2026, 11, 2), plan = 2800 });
 
-            for (var variant = 1; variant <= 6; variant++)
+            for (var variant = 1; variant <= 3; variant++)
             {
                 var row = Aggregates(Act(new PlanFactReportController(), admin, c => c.GetSubGroups(November, November.AddMonths(1).AddDays(-1), 2, variant,
                     PeriodType.CalendarMonth, new KendoGroup { field = "employee" }, null, manager.id, true)), manager.id);
                 Assert.Equal(variant == 1 ? (decimal?)null : 2800, Sum(row, "plan0"));
                 Assert.Equal(variant == 2 ? (decimal?)null : 1000, Sum(row, "fact0"));
             }
+            Assert.Equal(1000, Sum(Aggregates(Act(new PlanFactReportController(), admin, c => c.GetSubGroups(November, November.AddMonths(1).AddDays(-1), 2, 1,
+                PeriodType.CalendarMonth, new KendoGroup { field = "employee" }, null, manager.id, false)), manager.id), "fact"));
 
             var columns = JArray.FromObject(((JsonResult)Act(new PlanFactReportController(), admin, c => c.GetValueColumns(November, new DateTime(2026, 12, 31), PeriodType.CalendarMonth))).Data);
             Assert.Equal(new[] { "01_11_2026", "01_12_2026" }, columns.Select(el => (string)el["columnName"]));

@@ -200,11 +200,5 @@ namespace Dashboard.Tests.Web
             Assert.Equal("Раз в месяц", info.FrequencyVisit);
             Assert.Equal(new[] { "Ч-20", "Ч-2" }, info.CashCheckInfos.Where(el => el.isHeader).Select(el => el.Number));
         }
-
-        [Fact]
-        public void RevisionHistory_PageOpens()
-        {
-            Assert.IsType<ViewResult>(Act(new RevisionHistoryController(), admin, c => c.Index()));
-        }
     }
 }

@@ -238,7 +238,8 @@ namespace Dashboard.Controllers.PlanFactReport
             {
                 var empData = planFactDictionary[el.id];
                 var key = "fact" + (byPeriods ? el.dateIndex : "");
-                empData[key] = el.value.ToString(CultureInfo.InvariantCulture);
+                // An employee's facts may come in several rows (one per data filter); they add up.
+                empData[key] = (decimal.Parse(empData[key], CultureInfo.InvariantCulture) + el.value).ToString(CultureInfo.InvariantCulture);
             });
         }
 

@@ -39,7 +39,7 @@ namespace Dashboard.Controllers.Reports
     {
 
         /// <summary>
-        /// Страница отчета; date - дата отчета вместо сохраненной, indicator - показатель вместо сохраненного (0 - нет).
+        /// The report page; date replaces the saved report date, indicator replaces the saved indicator (0 - none).
         /// </summary>
         public ActionResult Index(string date, int indicator = 0)
         {

@@ -32,7 +32,7 @@ namespace Dashboard.Controllers.Reports
         private static Logger _logger = LogManager.GetLogger(typeof(SalesIndicatorReportOLAPController).Name);
 
         /// <summary>
-        /// Страница отчета: настройки пользователя (или ссылки ?guid=) и показатели, меры которых можно выбрать.
+        /// The report page: the user's settings (or those of a ?guid= link) and the indicators whose measures can be chosen.
         /// </summary>
         public ActionResult Index()
         {
