@@ -10,6 +10,7 @@ using OLAP.Mdx;
 using OLAP.Mdx.MdxElements;
 using ServicesExt;
 using Xunit;
+using static Dashboard.Tests.Web.WebActions;
 
 namespace Dashboard.Tests.Olap
 {
@@ -25,20 +26,6 @@ namespace Dashboard.Tests.Olap
         {
             InjectionHelper.RegisterType<IMdxBuilderFactory, MdxBuilderFactory>();
             InjectionHelper.RegisterType<IHierarchiesMap, HierrarhiesMapGetter>();
-        }
-
-        private static int Insert(string sql, params object[] values)
-        {
-            using (var connection = new MySqlConnection(ConfigurationManager.ConnectionStrings["ConnectionString"].ConnectionString))
-            {
-                connection.Open();
-                var command = new MySqlCommand(sql + "; SELECT LAST_INSERT_ID()", connection);
-                for (var i = 0; i < values.Length; i++)
-                {
-                    command.Parameters.AddWithValue("@p" + i, values[i]);
-                }
-                return Convert.ToInt32(command.ExecuteScalar());
-            }
         }
 
         private int Contact(int employee)

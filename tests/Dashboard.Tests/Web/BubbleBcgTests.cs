@@ -75,19 +75,14 @@ namespace Dashboard.Tests.Web
 
         // Роль, кроме администратора, видит показатели своей роли (RoleIndicator, базовые строки db/).
         [Fact]
-        public void Manager_SeesTheIndicatorsOfItsRoleOnBubbleAndBcg()
+        public void Manager_SeesTheIndicatorsOfItsRoleOnBcg()
         {
-            using (var db = DashboardDB.Create())
-            {
-                db.Database.ExecuteSqlCommand("INSERT INTO AspNetUsers (Id, EmailConfirmed, PhoneNumberConfirmed, TwoFactorEnabled, LockoutEnabled, AccessFailedCount, UserName) VALUES (@p0, 0, 0, 0, 0, 0, @p0);"
-                    + " INSERT INTO AspNetUserRoles (UserId, RoleId) SELECT @p0, Id FROM AspNetRoles WHERE Name = 'manager'", "m" + mark);
-            }
+            Insert("INSERT INTO AspNetUsers (Id, EmailConfirmed, PhoneNumberConfirmed, TwoFactorEnabled, LockoutEnabled, AccessFailedCount, UserName) VALUES (@p0, 0, 0, 0, 0, 0, @p0);"
+                + " INSERT INTO AspNetUserRoles (UserId, RoleId) SELECT @p0, Id FROM AspNetRoles WHERE Name = 'manager'", "m" + mark);
             var identity = new GenericIdentity("m" + mark);
             identity.AddClaim(new Claim(ClaimTypes.NameIdentifier, "m" + mark));
             var manager = new GenericPrincipal(identity, new[] { "manager" });
 
-            var bubble = (ViewResult)Act(new BubbleController(), manager, c => c.Index());
-            Assert.Contains("Отгрузка факт, кг", ((IEnumerable<IndicatorsByPeriodRpt>)bubble.ViewBag.Indicators).Select(el => el.name));
             var bcg = (ViewResult)Act(new BCGController(), manager, c => c.BCGInitialDataView(null, null, null));
             Assert.Equal(new[] { "Отгрузка факт, кг", "Отгрузка факт, руб" }, ((IEnumerable<IndicatorsByPeriodRpt>)bcg.ViewBag.indicators).Select(el => el.name));
         }

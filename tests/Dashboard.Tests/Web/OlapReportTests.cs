@@ -13,10 +13,10 @@ using Dashboard.DB.Models.Reports;
 using Dashboard.Helpers;
 using Dashboard.Models.Kendo;
 using Kendo.Mvc.UI;
-using MySqlConnector;
 using Newtonsoft.Json.Linq;
 using OLAP.Mdx.Common;
 using Xunit;
+using static Dashboard.Tests.Web.WebActions;
 
 namespace Dashboard.Tests.Web
 {
@@ -35,43 +35,31 @@ namespace Dashboard.Tests.Web
         // и сыр 300. Вес - сотая суммы. Администратор отчетов (роль в AspNetUserRoles) видит все данные.
         public OlapReportTests()
         {
-            using (var db = DashboardDB.Create())
-            {
-                db.Database.Connection.Open();
-                var brand = Insert(db, "INSERT INTO ent_Brends (guid, name, hst_datetime) VALUES (UUID(), @p0, NOW())", "Бренд " + mark);
-                sausage = Insert(db, "INSERT INTO ent_Goods (name, hst_datetime, isGroup, Price, brend_id) VALUES (@p0, NOW(), 0, 0, @p1)", "Колбаса " + mark, brand);
-                cheese = Insert(db, "INSERT INTO ent_Goods (name, hst_datetime, isGroup, Price, brend_id) VALUES (@p0, NOW(), 0, 0, @p1)", "Сыр " + mark, brand);
-                north = Insert(db, "INSERT INTO ent_Contacts (name) VALUES (@p0)", "Север " + mark);
-                south = Insert(db, "INSERT INTO ent_Contacts (name) VALUES (@p0)", "Юг " + mark);
-                Delivery(db, north, new DateTime(2019, 9, 10), sausage, 1000, cheese, 500);
-                Delivery(db, north, new DateTime(2019, 10, 12), cheese, 700);
-                Delivery(db, north, new DateTime(2019, 11, 16), sausage, 1200);
-                Delivery(db, south, new DateTime(2019, 9, 20), sausage, 2000);
-                Delivery(db, south, new DateTime(2019, 10, 15), sausage, 1500, cheese, 300);
-                simple = Insert(db, "INSERT INTO rpt_ByPeriods_Indicators (name, aggregateType, measureName, isTestReport, kategory_id) VALUES (@p0, 'simple', 'SumPrice', 0, 1)", "Отгрузка " + mark);
-                growth = Insert(db, "INSERT INTO rpt_ByPeriods_Indicators (name, aggregateType, measureName, isTestReport, kategory_id) VALUES (@p0, 'growth', 'SumPrice', 0, 1)", "Прирост " + mark);
-                Insert(db, "INSERT INTO AspNetUsers (Id, EmailConfirmed, PhoneNumberConfirmed, TwoFactorEnabled, LockoutEnabled, AccessFailedCount, UserName) VALUES (@p0, 0, 0, 0, 0, 0, @p0)", mark);
-                Insert(db, "INSERT INTO AspNetUserRoles (UserId, RoleId) SELECT @p0, Id FROM AspNetRoles WHERE Name = 'Administrator'", mark);
-            }
-        }
-
-        // Строка таблицы по INSERT с параметрами @p0...: id новой строки.
-        private static int Insert(DashboardDB db, string sql, params object[] values)
-        {
-            var command = new MySqlCommand(sql + "; SELECT LAST_INSERT_ID()", (MySqlConnection)db.Database.Connection);
-            command.Parameters.AddRange(values.Select((v, i) => new MySqlParameter("@p" + i, v)).ToArray());
-            return Convert.ToInt32(command.ExecuteScalar());
+            var brand = Insert("INSERT INTO ent_Brends (guid, name, hst_datetime) VALUES (UUID(), @p0, NOW())", "Бренд " + mark);
+            sausage = Insert("INSERT INTO ent_Goods (name, hst_datetime, isGroup, Price, brend_id) VALUES (@p0, NOW(), 0, 0, @p1)", "Колбаса " + mark, brand);
+            cheese = Insert("INSERT INTO ent_Goods (name, hst_datetime, isGroup, Price, brend_id) VALUES (@p0, NOW(), 0, 0, @p1)", "Сыр " + mark, brand);
+            north = Insert("INSERT INTO ent_Contacts (name) VALUES (@p0)", "Север " + mark);
+            south = Insert("INSERT INTO ent_Contacts (name) VALUES (@p0)", "Юг " + mark);
+            Delivery(north, new DateTime(2019, 9, 10), sausage, 1000, cheese, 500);
+            Delivery(north, new DateTime(2019, 10, 12), cheese, 700);
+            Delivery(north, new DateTime(2019, 11, 16), sausage, 1200);
+            Delivery(south, new DateTime(2019, 9, 20), sausage, 2000);
+            Delivery(south, new DateTime(2019, 10, 15), sausage, 1500, cheese, 300);
+            simple = Insert("INSERT INTO rpt_ByPeriods_Indicators (name, aggregateType, measureName, isTestReport, kategory_id) VALUES (@p0, 'simple', 'SumPrice', 0, 1)", "Отгрузка " + mark);
+            growth = Insert("INSERT INTO rpt_ByPeriods_Indicators (name, aggregateType, measureName, isTestReport, kategory_id) VALUES (@p0, 'growth', 'SumPrice', 0, 1)", "Прирост " + mark);
+            Insert("INSERT INTO AspNetUsers (Id, EmailConfirmed, PhoneNumberConfirmed, TwoFactorEnabled, LockoutEnabled, AccessFailedCount, UserName) VALUES (@p0, 0, 0, 0, 0, 0, @p0)", mark);
+            Insert("INSERT INTO AspNetUserRoles (UserId, RoleId) SELECT @p0, Id FROM AspNetRoles WHERE Name = 'Administrator'", mark);
         }
 
         // Документ отгрузки: пары товар - сумма.
-        private void Delivery(DashboardDB db, int contact, DateTime date, params int[] goodsAndSums)
+        private void Delivery(int contact, DateTime date, params int[] goodsAndSums)
         {
             var sum = goodsAndSums.Where((v, i) => i % 2 == 1).Sum();
-            var delivery = Insert(db, "INSERT INTO ent_Delivery (dateOpen, dateClose, contact_id, `key`, `date`, sumAll, grossWeight) VALUES (@p0, @p0, @p1, @p2, @p0, @p3, @p3 / 100)",
+            var delivery = Insert("INSERT INTO ent_Delivery (dateOpen, dateClose, contact_id, `key`, `date`, sumAll, grossWeight) VALUES (@p0, @p0, @p1, @p2, @p0, @p3, @p3 / 100)",
                 date, contact, "Д" + mark, sum);
             for (var i = 0; i < goodsAndSums.Length; i += 2)
             {
-                Insert(db, "INSERT INTO ent_DeliveryDetails (good_id, delivery_id, sumBeforeDiscount, sumAfterDiscount, sumPrice, weight) VALUES (@p0, @p1, @p2, @p2, @p2, @p2 / 100)",
+                Insert("INSERT INTO ent_DeliveryDetails (good_id, delivery_id, sumBeforeDiscount, sumAfterDiscount, sumPrice, weight) VALUES (@p0, @p1, @p2, @p2, @p2, @p2 / 100)",
                     goodsAndSums[i], delivery, goodsAndSums[i + 1]);
             }
         }

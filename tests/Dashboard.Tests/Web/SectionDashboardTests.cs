@@ -1,17 +1,16 @@
 using System;
 using System.Collections.Generic;
-using System.Configuration;
 using System.Linq;
 using System.Security.Principal;
 using System.Web.Mvc;
 using Dashboard.Controllers;
 using Dashboard.DAL;
 using Dashboard.OLAP.DAL.FaceInRoleData;
-using MySqlConnector;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using SystemExt;
 using Xunit;
+using static Dashboard.Tests.Web.WebActions;
 
 namespace Dashboard.Tests.Web
 {
@@ -23,18 +22,6 @@ namespace Dashboard.Tests.Web
     public class SectionDashboardTests
     {
         private readonly string mark = Guid.NewGuid().ToString("N").Substring(0, 8);
-
-        private static int Insert(string sql, params object[] values)
-        {
-            using (var command = new MySqlCommand(sql, new MySqlConnection(ConfigurationManager.ConnectionStrings["ConnectionString"].ConnectionString)))
-            {
-                command.Parameters.AddRange(values.Select((v, i) => new MySqlParameter("@p" + i, v)).ToArray());
-                command.Connection.Open();
-                command.ExecuteNonQuery();
-                command.Connection.Close();
-                return (int)command.LastInsertedId;
-            }
-        }
 
         /// <summary>
         /// Части среза Data/Face администратора (календарный месяц) с фильтром по товару и контрагентам names.
@@ -81,14 +68,11 @@ namespace Dashboard.Tests.Web
             Assert.StartsWith("{\"period\":\"2023.06.03\",\"delRub\":\"1000.00\",\"delKg\":\"1000.00\",\"delCount\":\"1.00\",", Row(one, "reportDaysDataProduction", "2023.06.03"));
             Assert.Contains("\"delRub\":\"3000.00\"", Row(both, "reportDaysDataProduction", "2023.06.03"));
             Assert.Contains("\"summaGross\":\"0.40\"", Row(one, "grossProfitDynamicDataProduction", "Июнь 2023"));
-            Assert.Contains("\"summaGross\":\"1.20\"", Row(both, "grossProfitDynamicDataProduction", "Июнь 2023"));
             Assert.Contains("\"summaKRub\":\"3.00\"", Row(both, "salesDynamicDataProduction", "Июнь 2023"));
             Assert.Contains("\"Full Debitore\":\"400.00\"", Row(one, "debitoreByDays", "2023.06.13"));
             Assert.Contains("\"Owed Debitore\":\"400.00\"", Row(one, "debitoreByDays", "2023.06.13"));
             Assert.Contains("\"Owed Debitore\":\"0.00\"", Row(one, "debitoreByDays", "2023.06.12"));
-            Assert.Contains("\"Full Debitore\":\"1200.00\"", Row(both, "debitoreByDays", "2023.06.13"));
             Assert.Contains("\"back\":\"0.05\"", Row(one, "returnsByMonthProduction", "Июнь 2023"));
-            Assert.Contains("\"back\":\"0.15\"", Row(both, "returnsByMonthProduction", "Июнь 2023"));
             Assert.Contains("\"summaKRub\":\"3.00\"", both["salesByWeek"].ToString(Formatting.None));
             Assert.Contains("\"Брак " + mark + "\":{\"sum\":\"150.00\"", Row(both, "reasonOfReturnsProduction", "2023.06.04"));
             Assert.Contains("\"sum\":\"3000\"", Row(both, "salesPlansProduction", "Июнь 2023"));

@@ -1,12 +1,14 @@
 using System;
 using System.Configuration;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Security.Principal;
 using System.Web;
 using System.Web.Mvc;
 using System.Web.Routing;
 using System.Web.Security;
+using MySqlConnector;
 using Newtonsoft.Json.Linq;
 
 namespace Dashboard.Tests.Web
@@ -34,6 +36,21 @@ namespace Dashboard.Tests.Web
         public static IPrincipal User(string name, params string[] roles)
         {
             return new GenericPrincipal(new GenericIdentity(name), roles);
+        }
+
+        /// <summary>
+        /// Строка таблицы по INSERT с параметрами @p0...: id новой строки.
+        /// </summary>
+        public static int Insert(string sql, params object[] values)
+        {
+            using (var command = new MySqlCommand(sql, new MySqlConnection(ConfigurationManager.ConnectionStrings["ConnectionString"].ConnectionString)))
+            {
+                command.Parameters.AddRange(values.Select((v, i) => new MySqlParameter("@p" + i, v)).ToArray());
+                command.Connection.Open();
+                command.ExecuteNonQuery();
+                command.Connection.Close();
+                return (int)command.LastInsertedId;
+            }
         }
 
         /// <summary>

@@ -28,7 +28,7 @@ namespace Dashboard.Controllers.Reports
     public class AnalizeByPeriodsOLAPController : BaseReportController
     {
         /// <summary>
-        /// Страница отчета: настройки пользователя (или ссылки ?guid=) и показатели для выбора.
+        /// The report page: the user's settings (or those of a ?guid= link) and the indicators to choose from.
         /// </summary>
         public ActionResult Index()
         {
