@@ -11,15 +11,12 @@ namespace OLAP.Mdx
     /// </summary>
     public static class MdxHelper
     {
-        private const string DatesDate = "[Dates].[Date]";
-
         /// <summary>
         /// Дни с from по to.
         /// </summary>
         public static MdxRangeElement GetDatesDateRange(DateTime from, DateTime to)
         {
-            var dates = new MdxHierarchy(DatesDate);
-            return new MdxRangeElement(dates.Value(from.DateToString() + "T00:00:00"), dates.Value(to.DateToString() + "T00:00:00"));
+            return GetMdxDateRange("Date", new Range<DateTime>(from, to));
         }
 
         /// <summary>
@@ -35,7 +32,7 @@ namespace OLAP.Mdx
         /// <summary>
         /// Дни диапазона на иерархии [Dates].[level].
         /// </summary>
-        public static IMdxElement GetMdxDateRange(string level, Range<DateTime> range)
+        public static MdxRangeElement GetMdxDateRange(string level, Range<DateTime> range)
         {
             var dates = new MdxHierarchy("[Dates]." + MdxElement.Bracket(level));
             return new MdxRangeElement(dates.Value(range.StartValue.DateToString() + "T00:00:00"), dates.Value(range.EndValue.DateToString() + "T00:00:00"));
