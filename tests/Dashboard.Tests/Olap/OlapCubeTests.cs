@@ -16,8 +16,10 @@ namespace Dashboard.Tests.Olap
 {
     /// <summary>
     /// MDX отчётов через MdxExecutor.RunMdx и заменитель Analysis Services над строками фактов в MariaDB
-    /// (db/mariadb.sh start и load). Каждый тест заводит своих контрагентов с уникальной меткой.
+    /// (db/mariadb.sh start и load). Каждый тест заводит своих контрагентов с уникальной меткой (WebActions.Insert; его
+    /// статический конструктор меняет чтение конфигурации, поэтому - в коллекции System.Web).
     /// </summary>
+    [Collection("System.Web")]
     public class OlapCubeTests
     {
         private readonly string mark = Guid.NewGuid().ToString("N").Substring(0, 8);
