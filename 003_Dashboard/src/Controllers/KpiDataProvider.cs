@@ -146,9 +146,9 @@ namespace Dashboard.Controllers
         public bool IsCanBeSendToApproveVariant(KpiEmployeeVariantsByMonth variantByMonth)
         {
             var lastApproval = variantByMonth.ApproveHistories.LastOrDefault();
-            // A variant with no history at all cannot be sent, and neither can one whose last
-            // status is UnderReview or Declined.
-            return lastApproval != null && (lastApproval.approvalStatus_id != (int)ApprovalStatusEnum.UnderReview && lastApproval.approvalStatus_id != (int)ApprovalStatusEnum.Declined);
+            // A variant with no history yet can be sent; one whose last status is UnderReview or
+            // Declined cannot.
+            return lastApproval == null || (lastApproval.approvalStatus_id != (int)ApprovalStatusEnum.UnderReview && lastApproval.approvalStatus_id != (int)ApprovalStatusEnum.Declined);
         }
 
         private IQueryable<Employee> GetChildEmployees()

@@ -8,6 +8,7 @@ using DashboardModels.Models.HierarchyMenu;
 using DashboardModels.Models.KPI;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Web.Mvc;
 using System.Web.Script.Serialization;
@@ -160,6 +161,13 @@ namespace Dashboard.Controllers
 
                var matrixValues = new JavaScriptSerializer().Deserialize<IEnumerable<MatrixValue>>(values);
 
+               // Менять веса можно только у должностей, которые пользователь видит в меню
+               var positions = GetPositionMenuItems();
+               if (positions == null || positions.All(el => el.id != position_id))
+               {
+                   return Json(new J<bool>(false));
+               }
+
                try
                {
                    var matrixValuesFromDb = new KpiMatrixDbManager(db, parsedDate, position_id).GetKpiMatrix()
@@ -250,7 +258,7 @@ namespace Dashboard.Controllers
                {
                    foreach (var pair in dict[indicatorByPeriodRpt.id])
                    {
-                       sb.AppendFormat(", \"variant{0}\": {1}", pair.Key, pair.Value);
+                       sb.AppendFormat(CultureInfo.InvariantCulture, ", \"variant{0}\": {1}", pair.Key, pair.Value);
                    }
                }
 

@@ -142,7 +142,10 @@ namespace Dashboard.Controllers
                 {
                     throw new HttpException(404, "Элемент не найден");
                 }
-                mngr.SetPayedMaxPercentByPrevMonth(salary_id, prevMonthSalary.id);
+                if (CanEditSalary() && mngr.IsNeedRecalculate(salary.month))
+                {
+                    mngr.SetPayedMaxPercentByPrevMonth(salary_id, prevMonthSalary.id);
+                }
 
                 return SetNewSalaryParam(salary, prevMonthSalary.staticPart, prevMonthSalary.bonusPart);
 
@@ -232,6 +235,23 @@ namespace Dashboard.Controllers
         }
 
 
+        /// <summary>
+        /// Изменить штрафы и премии зарплаты и пересчитать ее: только с правом редактирования и в месяце, открытом для пересчета
+        /// </summary>
+        private string ChangeSalaryFines(Salary salary, Action change)
+        {
+            var isNeedRecalculate = new SalaryDataManager(db).IsNeedRecalculate(salary.month);
+            var canEditSalary = CanEditSalary();
+
+            if (canEditSalary && isNeedRecalculate)
+            {
+                change();
+            }
+
+            return GetSalaryInfo(salary, isNeedRecalculate, canEditSalary);
+        }
+
+
         #region Штрафы
 
         /// <summary>
@@ -243,14 +263,13 @@ namespace Dashboard.Controllers
             try
             {
                 var mngr = new SalaryDataManager(db);
-                mngr.AddFine(salary_id, name, value);
                 var salary = mngr.GetSalaryByID(salary_id);
                 if (salary == null)
                 {
                     throw new HttpException(404, "Редактируемый элемент не найден");
                 }
 
-                return GetSalaryInfo(salary, true, true);
+                return ChangeSalaryFines(salary, () => mngr.AddFine(salary_id, name, value));
             }
             catch (Exception ex)
             {
@@ -270,9 +289,8 @@ namespace Dashboard.Controllers
             {
                 var mngr = new SalaryDataManager(db);
                 var salaryFine = mngr.GetSalaryFineFromDb(id);
-                mngr.EditFine(salaryFine, name, value);
 
-                return GetSalaryInfo(salaryFine.Salary, true, true);
+                return ChangeSalaryFines(salaryFine.Salary, () => mngr.EditFine(salaryFine, name, value));
             }
             catch (Exception ex)
             {
@@ -292,9 +310,8 @@ namespace Dashboard.Controllers
                 var mngr = new SalaryDataManager(db);
                 var salaryFine = mngr.GetSalaryFineFromDb(id);
                 var salary = salaryFine.Salary;
-                mngr.DeleteFine(salaryFine);
 
-                return GetSalaryInfo(salary, true, true);
+                return ChangeSalaryFines(salary, () => mngr.DeleteFine(salaryFine));
             }
             catch (Exception ex)
             {
@@ -314,7 +331,11 @@ namespace Dashboard.Controllers
         {
             try
             {
-                new SalaryDataManager(db).SetPayedMaxPercent(salary_id, indicator_id, value);
+                var mngr = new SalaryDataManager(db);
+                if (CanEditSalary() && mngr.IsNeedRecalculate(mngr.GetSalaryByID(salary_id).month))
+                {
+                    mngr.SetPayedMaxPercent(salary_id, indicator_id, value);
+                }
             }
             catch (Exception ex)
             {
@@ -378,7 +399,11 @@ namespace Dashboard.Controllers
         {
             try
             {
-                new SalaryDataManager(db).SetToLower(indicator_id, salary_id, toLower);
+                var mngr = new SalaryDataManager(db);
+                if (CanEditSalary() && mngr.IsNeedRecalculate(mngr.GetSalaryByID(salary_id).month))
+                {
+                    mngr.SetToLower(indicator_id, salary_id, toLower);
+                }
             }
             catch (Exception ex)
             {

@@ -85,6 +85,21 @@ namespace Dashboard.Tests.Web
             Assert.Equal(100.50m, (decimal)point["Отгрузка факт, руб"]);
         }
 
+        // Показатель без строки 1С сверяется с нулем; строка показателя не из отчета сверки на графике пропускается.
+        [Fact]
+        public void IndicatorWithout1CRow_AndOtherIndicatorRow_LeaveTheDayShown()
+        {
+            Execute("INSERT INTO tst_CalculateData (checkDate, period, indicator_id, source_id, value) VALUES " +
+                    "(NOW(), @period, 6, 6, 70), (NOW(), @period, 25, 1, 5)", new MySqlParameter("@period", date));
+
+            var indicator = ((IEnumerable<IndicatorInfo>)((JsonResult)new TestDataReportController().GetTestData(date)).Data).Single(el => el.id == 6);
+            var points = JArray.Parse(new TestDataChartController().GetData(date.ToString("yyyy-MM-dd")))[0]["testDataChart"];
+
+            Assert.Equal(new Dictionary<string, decimal> { { "OLAP", 70m }, { "ОтклонениеOLAP", -70m } }, indicator.values);
+            var point = (JObject)points.Single(el => (string)el["periodType"] == date.ToString("yyyy-MM-dd"));
+            Assert.Equal(new[] { "periodType", "Отгрузка факт, кг" }, point.Properties().Select(el => el.Name));
+        }
+
         // Период включает весь последний день и начинается с начала первого.
         [Fact]
         public void AllCorrectData_ListsRowsDetectedWithinThePeriodDays()

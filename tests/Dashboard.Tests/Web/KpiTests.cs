@@ -1,6 +1,8 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using System.Security.Principal;
+using System.Threading;
 using System.Web.Mvc;
 using Dashboard.Controllers;
 using Dashboard.DB;
@@ -125,6 +127,71 @@ namespace Dashboard.Tests.Web
             {
                 Assert.Equal(new[] { month.PrevProductionMonth() }, db.KpiMatrix.Where(el => el.variant_id == data.Variant.id).Select(el => el.month).ToArray());
             }
+        }
+
+        // Вес с дробной частью - число JSON и там, где десятичный разделитель - запятая.
+        [Fact]
+        public void Matrix_FractionalWeight_IsJsonNumberUnderCommaCulture()
+        {
+            var data = KpiData.Create();
+            using (var db = DashboardDB.Create())
+            {
+                db.KpiMatrix.Add(new KpiMatrix { indicator_id = data.Indicator.id, variant_id = data.Variant.id, month = month, value = 40.5m });
+                db.SaveChanges();
+            }
+            var culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("ru-RU");
+            try
+            {
+                var rows = KpiData.Json(WebActions.Act(new MatrixOfKeyPerformanceIndicatorsController(), WebActions.User("admin", "Administrator"),
+                    c => c.GetKPI(data.Position.id, KpiData.Month(month), false)));
+                Assert.Equal(40.5m, (decimal)rows.Single()["variant" + data.Variant.id]);
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+            }
+        }
+
+        // Не администратор не меняет веса должности вне своего поддерева.
+        [Fact]
+        public void Matrix_UpdateOfPositionOutsideUsersSubtree_IsRefused()
+        {
+            KpiData data;
+            Employee employee;
+            KpiVariant other;
+            using (var db = DashboardDB.Create())
+            {
+                data = new KpiData(db);
+                employee = data.Employee(db, "Продавец", null, month);
+                other = db.KpiVariants.Add(new KpiVariant { name = "Чужой " + data.Mark, Position = new Position { name = "Чужая " + data.Mark } });
+                db.SaveChanges();
+                data.Position.treeKey = "." + data.Position.id;
+                other.Position.treeKey = "." + other.Position.id;
+                db.SaveChanges();
+            }
+            var cell = JsonConvert.SerializeObject(new[] { new { indicatorId = data.Indicator.id, variantId = other.id, value = 30m } });
+
+            var refused = KpiData.Json(WebActions.Act(new MatrixOfKeyPerformanceIndicatorsController(), WebActions.User(employee.userName, "manager"),
+                c => c.UpdateKPI(other.position_id, cell, KpiData.Month(month))));
+
+            Assert.False((bool)refused["d"]);
+            using (var db = DashboardDB.Create())
+            {
+                Assert.False(db.KpiMatrix.Any(el => el.variant_id == other.id));
+            }
+        }
+
+        // Вариант без истории согласования можно отправить впервые, отправленный - нет.
+        [Fact]
+        public void Variant_WithoutApprovalHistory_CanBeSent()
+        {
+            var provider = new KpiDataProvider(null, 0, month);
+            var variant = new KpiEmployeeVariantsByMonth();
+
+            Assert.True(provider.IsCanBeSendToApproveVariant(variant));
+            variant.ApproveHistories.Add(new KpiApproveHistory { approvalStatus_id = (int)ApprovalStatusEnum.ForApproval });
+            Assert.False(provider.IsCanBeSendToApproveVariant(variant));
         }
 
         [Fact]

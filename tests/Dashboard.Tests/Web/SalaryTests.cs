@@ -130,6 +130,51 @@ namespace Dashboard.Tests.Web
             Assert.Equal(29300m, (decimal)deleted["amount"]);
         }
 
+        // Без права РасчетМотивации штрафы, максимумы и флаги показателей не меняются, части не копируются; штраф в
+        // закрытом месяце не добавляется и с правом.
+        [Fact]
+        public void Changes_WithoutEditRightOrOutsideWindow_AreRefused()
+        {
+            var closed = open.PrevProductionMonth().PrevProductionMonth();
+            Employee employee;
+            Salary salary, old;
+            SalaryFines fine;
+            using (var db = DashboardDB.Create())
+            {
+                employee = data.Employee(db, "Продавец", null, open);
+                data.Deliveries(db, employee, open);
+                var prev = AddSalary(db, employee, open.PrevProductionMonth(), 100, 0);
+                salary = AddSalary(db, employee, open, 100, 0);
+                old = AddSalary(db, employee, closed, 100, 0);
+                fine = db.SalaryFines.Add(new SalaryFines { salary_id = salary.id, fineName = "Опоздание", fineValue = -500 });
+                db.SalaryIndicatorParametrs.Add(new SalaryIndicatorParametrs { salary_id = prev.id, indicator_id = data.Indicator.id, payedMax = 150 });
+                db.SalaryIndicatorParametrs.Add(new SalaryIndicatorParametrs { salary_id = salary.id, indicator_id = data.Indicator.id, payedMax = 100 });
+                db.SaveChanges();
+            }
+            var indicator = data.Indicator.id;
+
+            WebActions.Act(new SalesSalaryController(), WebActions.User(employee.userName, "manager"), c =>
+            {
+                c.AddSalaryFine(salary.id, "Премия", 1000);
+                c.EditSalaryFine(fine.id, "Опоздание", -1);
+                c.CopySalaryPartsByPrevMonths(salary.id);
+                c.SetPayedMaxPercent(salary.id, indicator, 5);
+                c.SetToLower(indicator, salary.id, true);
+                c.DeleteSalaryFine(fine.id);
+                return null;
+            });
+            Salary(c => c.AddSalaryFine(old.id, "Премия", 1000));
+
+            using (var db = DashboardDB.Create())
+            {
+                Assert.Equal(new[] { -500m }, db.SalaryFines.Where(el => el.salary_id == salary.id || el.salary_id == old.id).Select(el => el.fineValue).ToArray());
+                var parameter = db.SalaryIndicatorParametrs.Single(el => el.salary_id == salary.id);
+                Assert.Equal(100m, parameter.payedMax);
+                Assert.False(parameter.toLower);
+                Assert.Equal(100m, db.Salary.Single(el => el.id == salary.id).amount);
+            }
+        }
+
         // Ведомость месяца: руководитель видит свое поддерево, подчиненный - себя, директор - всех.
         [Fact]
         public void GeneralStatement_LimitedToUsersSubtree()

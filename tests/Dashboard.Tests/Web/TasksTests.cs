@@ -117,6 +117,25 @@ namespace Dashboard.Tests.Web
             Assert.Equal(new byte[] { 7 }, As<FileContentResult>(author, c => c.GetAttachedFile(posts[1].id)).FileContents);
         }
 
+        // Задача, не поставленная пользователю и не им: ни ленты, ни файла, ни нового поста.
+        [Fact]
+        public void OthersTask_PostsFileAndNewPost_AreRefused()
+        {
+            var created = As<JsonResult>(author, c => c.CreateTask(new TaskViewModel { Theme = "Чужая " + mark, PlannedDate = DateTime.Now.AddDays(2), employeeTo_id = addressee.id }, new PostedFile(new byte[] { 1 })));
+            var taskId = (int)WebActions.Answer(created)["newTaskId"];
+            var stranger = new Employee { surname = "Сидоров", name = "Сидор", userName = "c" + mark, position_id = author.position_id, isVisible = true };
+            using (var db = DashboardDB.Create())
+            {
+                db.Employees.Add(stranger);
+                db.SaveChanges();
+            }
+
+            Assert.Equal("Error", As<PartialViewResult>(stranger, c => c.GetTaskPosts(taskId)).ViewName);
+            Assert.Null(As<ActionResult>(stranger, c => c.GetAttachedFile(Posts(taskId)[0].id)));
+            Assert.IsType<PartialViewResult>(Post(stranger, taskId, null));
+            Assert.Single(Posts(taskId));
+        }
+
         [Fact]
         public void Post_WithFileOverConfiguredSize_IsRefusedWithItsMessage()
         {

@@ -75,7 +75,8 @@ namespace Dashboard.Controllers.Reports
                         Period = v.Key,
                         IndicatorValues = new Dictionary<string, decimal>()
                     };
-                    foreach (var iValues in v.Value)
+                    // Only test-report indicators are charted; rows of other indicators are skipped.
+                    foreach (var iValues in v.Value.Where(el => indicatorNames.ContainsKey(el.Key)))
                     {
       
                         decimal value = 0;
@@ -91,9 +92,7 @@ namespace Dashboard.Controllers.Reports
                         }catch{
                             
                         }
-                        // Throws if the indicator id is not among the test-report indicators, and
-                        // that aborts the whole request. Two ids mapping to the same name on one
-                        // day also throw on Add.
+                        // Two ids mapping to the same name on one day throw on Add.
                         periodIndicatorData.IndicatorValues.Add(indicatorNames[iValues.Key], value);
                     }
                     periodIndicators.Add(periodIndicatorData);

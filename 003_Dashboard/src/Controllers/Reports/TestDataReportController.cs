@@ -51,7 +51,6 @@ namespace Dashboard.Controllers.Reports
       return resultDict;
     }
 
-    [AllowAnonymous]
     [HttpPost]
     [WebMethod]
     public ActionResult GetTestData(DateTime period)
@@ -73,7 +72,9 @@ namespace Dashboard.Controllers.Reports
         foreach (var indicator in indicatorsIterator)
         {
           var valuesByIndicator = valuesDict[indicator.id];
-          decimal srcValue = valuesByIndicator[Source1CName];
+          // Без строки источника 1С его значение - 0, как в отчете по контрагентам
+          decimal srcValue;
+          valuesByIndicator.TryGetValue(Source1CName, out srcValue);
           foreach (var item in valuesByIndicator.Where(el => el.Key != Source1CName).ToArray())
           {
             valuesByIndicator.Add(string.Format("Отклонение{0}", item.Key), srcValue - item.Value);
@@ -87,7 +88,7 @@ namespace Dashboard.Controllers.Reports
       {
         logger.Error("При получении данных произошла ошибка: " + ex);
         logger.Error(string.Format("Входящие параметры periodType = {0}", period));
-        return null;
+        throw;
       }
     }
 
@@ -125,7 +126,6 @@ namespace Dashboard.Controllers.Reports
       }
 
     }
-    [AllowAnonymous]
     [HttpPost]
     [WebMethod]
     public ActionResult GetDetailReport(DateTime period, string indicator, bool onlyDifference)
@@ -162,7 +162,6 @@ namespace Dashboard.Controllers.Reports
       }
     }
 
-    [AllowAnonymous]
     [HttpPost]
     [WebMethod]
     public ActionResult GetColumnNames(DateTime period)

@@ -108,6 +108,7 @@ namespace Reactive.Controllers
         }
 
         [HttpPost]
+        [ValidateAntiForgeryToken]
         public ActionResult CreateTask([Bind(Include = "PlannedDate,Theme,employeeTo_id")] TaskViewModel taskViewModel, HttpPostedFileBase attachedFile)
         {
             ValidateTask(taskViewModel, attachedFile);
@@ -157,7 +158,7 @@ namespace Reactive.Controllers
                         taskPost.AttachedFiles.Add(CreateAttachedTaskFile(attachedFile));
                     }
 
-                    db.Tasks.ById(taskPost.task_id).AddNewPost(taskPost);
+                    GetTasksWithCurrentEmployee().ById(taskPost.task_id).AddNewPost(taskPost);
 
                     db.TaskPosts.Add(taskPost);
                     db.SaveChanges();
@@ -241,7 +242,8 @@ namespace Reactive.Controllers
         {
             try
             {
-                TaskFile file = db.TaskFiles.FirstOrDefault(el => el.taskPost_id == taskPost_id);
+                var tasks = GetTasksWithCurrentEmployee();
+                TaskFile file = db.TaskFiles.FirstOrDefault(el => el.taskPost_id == taskPost_id && tasks.Any(t => t.id == el.TaskPost.task_id));
 
                 return file != null ? File(file.FileContent, file.Type, file.Name) : null;
             }
@@ -262,7 +264,7 @@ namespace Reactive.Controllers
                 db.TaskPosts.IncludeExt(el => el.State).IncludeExt(el => el.From).ByTaskId(task_id).ReplaceUrl(HttpRuntime.AppDomainAppVirtualPath).ToArray();
                 TaskPost[] taskPosts = db.TaskPosts.IncludeExt(el => el.State).IncludeExt(el => el.From).ByTaskId(task_id).ReplaceUrl(HttpRuntime.AppDomainAppVirtualPath).ConvertSqlMultilineToHtmlMultiline().ToArray();
 
-                ViewBag.task = db.Tasks.IncludeExt(el => el.From)
+                ViewBag.task = GetTasksWithCurrentEmployee().IncludeExt(el => el.From)
                     .ToViewModel(db.TaskPosts, db.Contacts)
                     .ById(task_id);
 
@@ -328,6 +330,20 @@ namespace Reactive.Controllers
         private IQueryable<Dashboard.DB.Models.TaskPlanner.Task> GetTaskByCurrentEmployee()
         {
             return User.IsInRole("Administrator") ? db.Tasks : db.Tasks.ByEmployeeTo(GetEmployeeIdCurrentUser());
+        }
+
+        /// <summary>
+        /// Задачи, с которыми работает пользователь: поставленные ему и им самим (ленту поставленной задачи страница
+        /// открывает сразу после создания); администратору - все
+        /// </summary>
+        private IQueryable<Dashboard.DB.Models.TaskPlanner.Task> GetTasksWithCurrentEmployee()
+        {
+            if (User.IsInRole("Administrator"))
+            {
+                return db.Tasks;
+            }
+            var employee_id = GetEmployeeIdCurrentUser();
+            return db.Tasks.Where(el => el.employeeTo_id == employee_id || el.employeeFrom_id == employee_id);
         }
         
         private int GetPageNumber(DataSourceRequest request, Dashboard.DB.Models.TaskPlanner.TaskKendoGrid[] tasks, int? id)
