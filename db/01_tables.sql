@@ -401,7 +401,7 @@ CREATE TABLE `ent_ImportLog` (
     `importGuid` CHAR(36) NULL,
     `guid` CHAR(36) NULL,
     `message` LONGTEXT NULL,
-    `hst_datetime` INT NOT NULL,
+    `hst_datetime` DATETIME(3) NOT NULL,
     PRIMARY KEY (`id`)
 );
 

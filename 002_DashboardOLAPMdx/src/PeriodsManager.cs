@@ -135,11 +135,11 @@ namespace Dashboard.OLAP.Mdx
                     },
                     {
                         PeriodType.ProductionWeek,
-                        "DateValueMonthCalendarPickerContainer"
+                        "DateProductionWeekPickerContainer"
                     },
                     {
                         PeriodType.Month,
-                        "DateProductionWeekPickerContainer"
+                        "DateValueMonthCalendarPickerContainer"
                     },
                     {
                         PeriodType.ProductionMonth,

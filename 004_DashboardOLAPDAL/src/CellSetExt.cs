@@ -26,8 +26,8 @@ namespace Dashboard.OLAP.DAL
         }
 
         /// <summary>
-        /// Int32 and Int16 are converted directly; any other type is unboxed as double, which
-        /// throws for other boxed types and is caught, logged and returned as 0.
+        /// Int32 and Int16 are converted directly; any other numeric type goes through
+        /// Convert.ToDecimal. A value that can't be converted is logged and returned as 0.
         /// </summary>
         private static decimal GetDecimalFromNumber(object objValue)
         {
@@ -40,7 +40,7 @@ namespace Dashboard.OLAP.DAL
                 {
                     case "Int32": retVal = (decimal)(Int32)objValue; break;
                     case "Int16": retVal = (decimal)(Int16)objValue; break;
-                    default: retVal = (decimal)(double)objValue; break;
+                    default: retVal = Convert.ToDecimal(objValue); break;
                 }
             }
             catch (Exception ex)

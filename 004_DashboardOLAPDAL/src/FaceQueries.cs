@@ -87,7 +87,7 @@ namespace Dashboard.OLAP.DAL
                                                                      new MdxHierarchy("[Ent Cause Return].[Name].[Name]").Members(),
                                                                      new MdxHierarchy("[Ent Cause Return].[Id].[id]").Members()))),
                                                  Mesuares.Sum()),
-                                             4, Mesuares.Sum()))))
+                                             5, Mesuares.Sum()))))
 
                 .Columns(new TypedMdxElement((MdxMeasureElement)"sum"));
         }

@@ -41,10 +41,6 @@ namespace Dashboard.OLAP.DAL
             return this;
         }
 
-        /// <summary>
-        /// Only this overload records row hierarchies; rows passed as IEnumerable are not excluded
-        /// from the security filters.
-        /// </summary>
         public IMdxBuilder Rows(params IMdxElement[] rows)
         {
             SetHierarchyNamesInRows(rows);
@@ -54,8 +50,7 @@ namespace Dashboard.OLAP.DAL
 
         public IMdxBuilder Rows(IEnumerable<IMdxElement> rows)
         {
-            Builder.Rows(rows);
-            return this;
+            return Rows(rows.ToArray());
         }
 
         /// <summary>
@@ -169,6 +164,9 @@ namespace Dashboard.OLAP.DAL
         public void RemoveLastRow()
         {
             Builder.RemoveLastRow();
+            // The removed level's hierarchies get their security filters back.
+            _hierarchyNamesInRows.Clear();
+            SetHierarchyNamesInRows(Builder.RowsGet.GetChildren());
         }
     }
 }

@@ -19,7 +19,7 @@ public class ImportLog
 
     public string message { get; set; }
 
-    public int hst_datetime { get; set; }
+    public DateTime hst_datetime { get; set; }
 }
 
 }

@@ -26,8 +26,7 @@ namespace Dashboard.OLAP.DAL.QueryHierarchy
         }
 
         /// <summary>
-        /// When the cell set does not have exactly two axes, only the opening "\"Title\":[" is
-        /// returned, with no closing bracket.
+        /// When the cell set does not have exactly two axes, the array is empty: "\"Title\":[]".
         /// </summary>
         public override string GetResult(string olapConnection)
         {
@@ -38,7 +37,7 @@ namespace Dashboard.OLAP.DAL.QueryHierarchy
                 CellSet cs = MdxExecutor.RunMdx(QueryBody, olapConnection);
                 if (cs.Axes.Count != 2)
                 {
-                    return stringBuilder.ToString();
+                    return stringBuilder.Append("]").ToString();
                 }
                 // Axis 1 holds the row tuples, and the first member of each tuple is the period
                 // caption.
@@ -144,8 +143,8 @@ namespace Dashboard.OLAP.DAL.QueryHierarchy
                 }
                 // Member 1 is the column key and member 2 is its id. Tuples with fewer than three
                 // members fail here.
-                string columnValue = tuplesOnRows[row].Members[1].Caption;
-                string idValue = tuplesOnRows[row].Members[2].Caption;
+                string columnValue = tuplesOnRows[row].Members[1].Caption.Replace("\"", "'");
+                string idValue = tuplesOnRows[row].Members[2].Caption.Replace("\"", "'");
                 string value = cs.ToStringNumber(0, row);
                 stringBuilder.AppendFormat(",\"{0}\":{{\"sum\": \"{1}\",\"id\": \"{2}\"}}", columnValue, value, idValue);
                 // The last row closes the final object. With zero rows, the result is an empty

@@ -39,14 +39,16 @@ namespace Dashboard.DB.Models.ModelExt
         public static IQueryable<IndicatorsByPeriodRpt> GetCurrentRoleIndicators(
             this IQueryable<IndicatorsByPeriodRpt> indicators, string currentRoleId)
         {
-            // A separate context is opened here and never disposed. The role ids are loaded first
-            // so the final query only uses a local array.
-            var db = DashboardDB.Create();
-            var roleIndicatorIds = db.RoleIndicators
-                .Where(ri => ri.roleGuid == currentRoleId)
-                .Select(ri => ri.indicator_id)
-                .ToArray();
-            return indicators.Where(i => roleIndicatorIds.Contains(i.id));
+            // A separate context is opened here. The role ids are loaded first so the final query
+            // only uses a local array.
+            using (var db = DashboardDB.Create())
+            {
+                var roleIndicatorIds = db.RoleIndicators
+                    .Where(ri => ri.roleGuid == currentRoleId)
+                    .Select(ri => ri.indicator_id)
+                    .ToArray();
+                return indicators.Where(i => roleIndicatorIds.Contains(i.id));
+            }
         }
 
         public static bool CheckIndicatorForAverage(

@@ -30,7 +30,7 @@ namespace Dashboard.DB.Models.ModelExt
         public static TaskPost GetById(this IQueryable<TaskPost> taskPosts, int taskPost_id)
         {
             var taskPost = taskPosts.FirstOrDefault(el => el.id == taskPost_id);
-            if (taskPosts == null)
+            if (taskPost == null)
             {
                 throw new Exception($"Не удалось найти TaskPost c id: {taskPost_id}");
             }

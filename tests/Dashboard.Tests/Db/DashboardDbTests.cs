@@ -87,5 +87,27 @@ namespace Dashboard.Tests.Db
             Assert.Equal(stream.Length, length);
             Assert.Contains("\"name\": \"Пекарня " + mark + "\"", text);
         }
+
+        // Процедура с аргументами: значения параметров доходят до неё в их порядке.
+        [Fact]
+        public void StoredToStream_PassesTheParametersToTheProcedure()
+        {
+            using (var db = DashboardDB.Create())
+            {
+                db.Database.ExecuteSqlCommand("CREATE OR REPLACE PROCEDURE tst_Concat(IN a VARCHAR(50), IN b VARCHAR(50)) SELECT CAST(CONCAT(a, b) AS BINARY)");
+            }
+            var stream = new MemoryStream();
+            new DataProvider().StoredToStream(stream, "tst_Concat", false,
+                new MySqlConnector.MySqlParameter("@a", mark), new MySqlConnector.MySqlParameter("b", "-b"));
+
+            Assert.Equal(mark + "-b", Encoding.UTF8.GetString(stream.ToArray()));
+        }
+
+        // Пост задачи по id: нет такого - исключение, а не null.
+        [Fact]
+        public void TaskPostById_ThrowsWhenNoPostHasTheId()
+        {
+            Assert.Throws<Exception>(() => new Dashboard.DB.Models.TaskPlanner.TaskPost[0].AsQueryable().GetById(1));
+        }
     }
 }

@@ -6,6 +6,7 @@ using MdxFilter = Dashboard.DB.Models.MdxFilter;
 using Dashboard.OLAP.DAL;
 using Dashboard.OLAP.DAL.FaceInRoleData;
 using Dashboard.OLAP.DAL.Security;
+using OLAP.Mdx;
 using OLAP.Mdx.MdxElements;
 using ServicesExt;
 using Xunit;
@@ -58,6 +59,21 @@ namespace Dashboard.Tests.Mdx
                 "FROM [Dashboard]",
                 "WHERE ({[Ent Contacts].[Ent Regions - Name].&[Север], [Ent Contacts].[Ent Regions - Name].&[Юг]})"),
                 builder.Build());
+        }
+
+        // Строки списком учитываются так же, как массивом; убранный уровень строк снова под фильтром доступа.
+        [Fact]
+        public void SecurityDecorator_ListRowsAreExcluded_RemovedRowsAreFilteredAgain()
+        {
+            InjectionHelper.RegisterType<IMdxSecurityProvider, TwoHierarchiesSecurity>();
+            var listRows = new MdxSecurityDecorator("user", new MdxBuilderFactory().Create()).Cube("Dashboard")
+                .Rows(new List<IMdxElement> { new MdxNonEmpty(new TypedMdxElement(Region("Север"))) });
+            Assert.EndsWith("WHERE ({[Ent Contacts].[Full Name].&[Иванов]})", listRows.Build());
+
+            var removed = new MdxSecurityDecorator("user", new MdxBuilderFactory().Create()).Cube("Dashboard")
+                .Rows(new MdxNonEmpty(new TypedMdxElement(Region("Север")), new TypedMdxElement(new MdxHierarchy("[Ent Contacts].[Full Name]").Value("Иванов"))));
+            removed.RemoveLastRow();
+            Assert.EndsWith("WHERE ({[Ent Contacts].[Full Name].&[Иванов]})", removed.Build());
         }
 
         [Fact]

@@ -100,22 +100,50 @@ namespace Dashboard.Tests.Olap
             Delivery(contact, day, new[] { 100m, 10m, 80m }, new[] { 50m, 5m, 30m });
             Delivery(contact, day, new[] { 30m, 3m, 20m });
             Delivery(other, day, new[] { 1000m, 100m, 800m });
-            string name;
-            using (var connection = new MySqlConnection(ConfigurationManager.ConnectionStrings["ConnectionString"].ConnectionString))
-            {
-                connection.Open();
-                var command = new MySqlCommand("SELECT name FROM ent_Contacts WHERE id_contact = @id", connection);
-                command.Parameters.AddWithValue("@id", contact);
-                name = (string)command.ExecuteScalar();
-            }
-            var filters = new System.Collections.Generic.Dictionary<string, System.Collections.Generic.IEnumerable<string>> { { "Contact_name", new[] { name } } };
 
-            var json = new FaceData(new ProdutionMonthAccounting(null, day), filters, 1).GetFaceData();
+            var json = new FaceData(new ProdutionMonthAccounting(null, day), ContactFilter(contact), 1).GetFaceData();
 
             Assert.StartsWith("[{\"reportDaysDataProduction\":[", json);
             Assert.Contains("{\"period\":\"2025.06.11\",\"delRub\":\"180.00\",\"delKg\":\"90.00\",\"delCount\":\"2.00\"}", json);
             Assert.Contains("{\"period\":\"2025.06.12\",\"delRub\":\"0.00\",\"delKg\":\"0.00\",\"delCount\":\"0.00\"}", json);
             Assert.Contains("{\"period\":\"2024.06.11\",", json);
+        }
+
+        // Причины возвратов на главной (004 TotalQuery): кавычки в названии причины не ломают JSON.
+        [Fact]
+        public void FaceReasonsOfReturns_StayJsonWhenACauseHasQuotes()
+        {
+            var day = new DateTime(2025, 6, 11);
+            var contact = Contact(0);
+            var cause = Insert("INSERT INTO ent_CauseReturn (name) VALUES (@p0)", "Брак \"" + mark + "\"");
+            Insert("INSERT INTO ent_ReturnGoods (contact_id, `date`, sumAll, causeReturn_id) VALUES (@p0, @p1, 15, @p2)", contact, day, cause);
+
+            var json = new FaceData(new ProdutionMonthAccounting(null, day), ContactFilter(contact), 1).GetFaceData();
+
+            var reasons = Newtonsoft.Json.Linq.JArray.Parse(json)[0]["reasonOfReturnsProduction"];
+            Assert.Equal("15.00", (string)reasons.Single(r => (string)r["period"] == "2025.06.11")["Брак '" + mark + "'"]["sum"]);
+        }
+
+        // Ячейка куба с decimal или long (не double) читается своим значением, а не нулём.
+        [Fact]
+        public void CellValue_OfDecimalOrLong_IsReadAsItIs()
+        {
+            var cs = (Microsoft.AnalysisServices.AdomdClient.CellSet)Activator.CreateInstance(typeof(Microsoft.AnalysisServices.AdomdClient.CellSet),
+                System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance, null,
+                new object[] { new System.Collections.Generic.List<Microsoft.AnalysisServices.AdomdClient.Axis>(), new object[] { 12.5m, 7L }, 2 }, null);
+            Assert.Equal(12.5m, cs.ToDecimal(0));
+            Assert.Equal(7m, cs.ToDecimal(1));
+        }
+
+        private static System.Collections.Generic.Dictionary<string, System.Collections.Generic.IEnumerable<string>> ContactFilter(int contact)
+        {
+            using (var connection = new MySqlConnection(ConfigurationManager.ConnectionStrings["ConnectionString"].ConnectionString))
+            {
+                connection.Open();
+                var command = new MySqlCommand("SELECT name FROM ent_Contacts WHERE id_contact = @id", connection);
+                command.Parameters.AddWithValue("@id", contact);
+                return new System.Collections.Generic.Dictionary<string, System.Collections.Generic.IEnumerable<string>> { { "Contact_name", new[] { (string)command.ExecuteScalar() } } };
+            }
         }
     }
 }

@@ -293,12 +293,12 @@ namespace Dashboard.DB
             modelBuilder.Entity<Position>().HasMany(e => e.KpiVariants).WithRequired(e => e.Position).HasForeignKey(e => e.position_id).WillCascadeOnDelete(false);
 
             // Positions form a tree through parent_id. A null parent_id marks a top-level
-            // position, and cascade is requested from a parent to its child positions.
-            modelBuilder.Entity<Position>().HasMany(el => el.ChildrenPositions).WithOptional(el => el.Parent).HasForeignKey(el => el.parent_id).WillCascadeOnDelete(true);
+            // position. The self-reference does not cascade (it would form a cycle).
+            modelBuilder.Entity<Position>().HasMany(el => el.ChildrenPositions).WithOptional(el => el.Parent).HasForeignKey(el => el.parent_id).WillCascadeOnDelete(false);
 
             // Employees form the staff hierarchy the same way. A null parent_id is a head of the
-            // tree, and deleting a parent is configured to cascade to subordinates.
-            modelBuilder.Entity<Employee>().HasMany(el => el.ChildrenEmployees).WithOptional(el => el.Parent).HasForeignKey(el => el.parent_id).WillCascadeOnDelete(true);
+            // tree. The self-reference does not cascade either.
+            modelBuilder.Entity<Employee>().HasMany(el => el.ChildrenEmployees).WithOptional(el => el.Parent).HasForeignKey(el => el.parent_id).WillCascadeOnDelete(false);
             // Sales plans, salaries and monthly KPI variants each require an employee_id. Under
             // the cascade convention they go with the employee.
             modelBuilder.Entity<Employee>().HasMany(e => e.SalesPlans).WithRequired(e => e.Employee).HasForeignKey(e => e.employee_id);
@@ -308,8 +308,9 @@ namespace Dashboard.DB
             modelBuilder.Entity<KpiEmployeeVariantsByMonth>().HasMany(e => e.ApproveHistories).WithRequired(e => e.EmployeeVariantsByMonth).HasForeignKey(e => e.employeeVariantsByMonth_id);
 
             // An approval history row also requires the employee who made the step and a status.
-            // Both keys must be set before SaveChanges.
-            modelBuilder.Entity<Employee>().HasMany(e => e.ApprovalHistories).WithRequired(e => e.Employee).HasForeignKey(e => e.employee_id);
+            // Both keys must be set before SaveChanges. This key does not cascade, so an approval
+            // row has one cascade path, through its monthly KPI variant.
+            modelBuilder.Entity<Employee>().HasMany(e => e.ApprovalHistories).WithRequired(e => e.Employee).HasForeignKey(e => e.employee_id).WillCascadeOnDelete(false);
             modelBuilder.Entity<KpiEmployeeVariantsByMonth>().HasMany(e => e.ApproveHistories).WithRequired(e => e.EmployeeVariantsByMonth).HasForeignKey(e => e.employeeVariantsByMonth_id);
             modelBuilder.Entity<KpiApprovalStatus>().HasMany(e => e.ApprovalHistories).WithRequired(e => e.ApprovalStatus).HasForeignKey(e => e.approvalStatus_id);
 

@@ -6,6 +6,7 @@ namespace Dashboard.DB
     using System.Data;
     using MySqlConnector;
     using System.IO;
+    using System.Linq;
     using System.Text;
 
     /// <summary>
@@ -32,8 +33,8 @@ namespace Dashboard.DB
             using (MySqlConnection conn = new MySqlConnection(ConfigurationManager.ConnectionStrings["ConnectionString"].ConnectionString))
             {
                 // The procedure name is put straight into the command text, so it must be a plain
-                // procedure name. Values go only through sqlParams.
-                MySqlCommand cmdBlob = new MySqlCommand(string.Format("CALL {0}", storeName), conn);
+                // procedure name. Values go only through sqlParams, named in the CALL in their order.
+                MySqlCommand cmdBlob = new MySqlCommand(string.Format("CALL {0}({1})", storeName, string.Join(", ", sqlParams.Select(p => "@" + p.ParameterName.TrimStart('@')))), conn);
                 cmdBlob.Parameters.AddRange(sqlParams);
                 // The connection is opened only after the command is built, so it stays open just
                 // for the read.
