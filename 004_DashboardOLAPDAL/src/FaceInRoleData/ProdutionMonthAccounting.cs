@@ -44,14 +44,15 @@ namespace Dashboard.OLAP.DAL.FaceInRoleData
         //пока не перескочим за искомую дату.
         private void FindStartEndProductionMonthsRange(DateTime date, out DateTime firstDayOfMonthRange, out DateTime lastDayOfMonthRange)
         {
-            // Starting at the first production month of the year, each step spans two production
-            // months past the start. The loop stops at the first range that contains the date,
+            // Starting at the first production month of the date's production year (early January
+            // days still belong to the previous one), each step spans two production months past
+            // the start. The loop stops at the first range that contains the day of the date,
             // its first and last days included. If no range matches
             // within cntMonths steps, the last computed range stays.
-            int cntMonths = date.Year.CountOfProductionMonthsInYear(); // количество производственных месяцев в текущем году
-            DateTime dFirstDayOfMonthRange = date.BeginYear(); // начало года
+            int cntMonths = date.ProductionYear().CountOfProductionMonthsInYear(); // количество производственных месяцев в текущем году
+            DateTime dFirstDayOfMonthRange = date.BeginProductionMonth().BeginYear(); // начало года
             firstDayOfMonthRange = dFirstDayOfMonthRange.BeginProductionMonth(); // начало первогомесяца
-            if (firstDayOfMonthRange.Year != date.Year)
+            if (firstDayOfMonthRange.Year != dFirstDayOfMonthRange.Year)
             {
                 firstDayOfMonthRange = firstDayOfMonthRange.NextProductionMonth(); // если начало прошлого года, то сместимся на январь
             }
@@ -61,7 +62,7 @@ namespace Dashboard.OLAP.DAL.FaceInRoleData
             {
                 lastDayOfMonthRange = firstDayOfMonthRange.NextProductionMonth().NextProductionMonth();
                 lastDayOfMonthRange = lastDayOfMonthRange.EndProductionMonth();
-                if (date <= lastDayOfMonthRange && date >= firstDayOfMonthRange)
+                if (date.Date <= lastDayOfMonthRange && date.Date >= firstDayOfMonthRange)
                 {
                     break;
                 }

@@ -124,6 +124,16 @@ namespace Dashboard.Tests.Olap
             Assert.Equal("15.00", (string)reasons.Single(r => (string)r["period"] == "2025.06.11")["Брак '" + mark + "'"]["sum"]);
         }
 
+        // Диапазон производственного учёта (главная): день января в последнем месяце прошлого производственного
+        // года и день со временем в последний день диапазона - в своём диапазоне, а не в чужом.
+        [Fact]
+        public void ProductionRange_ContainsJanuaryDaysOfLastProductionYearAndTimesOfItsLastDay()
+        {
+            var january = new ProdutionMonthAccounting(null, new DateTime(2025, 1, 10));
+            Assert.InRange(new DateTime(2025, 1, 10), january.FirstDayOfMonthRange, january.LastDayOfMonthRange);
+            Assert.Equal(new DateTime(2024, 3, 24), new ProdutionMonthAccounting(null, new DateTime(2024, 3, 24, 15, 0, 0)).LastDayOfMonthRange);
+        }
+
         // Ячейка куба с decimal или long (не double) читается своим значением, а не нулём.
         [Fact]
         public void CellValue_OfDecimalOrLong_IsReadAsItIs()
