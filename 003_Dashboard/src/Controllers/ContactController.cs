@@ -85,11 +85,11 @@ namespace Dashboard.Controllers
             });
             // Average item value is the sum before discount over the number of detail rows, not
             // units: rows of 3 x 100 and 1 x 50 with sums 300 and 50 give 175. No detail rows
-            // means division by zero.
-            contactInfo.AverageGood = joinResult.Sum(el => el.sumBeforeDiscount) / joinResult.Count();
+            // give 0.
+            contactInfo.AverageGood = joinResult.Any() ? joinResult.Sum(el => el.sumBeforeDiscount) / joinResult.Count() : 0;
             // Average receipt is the same total over the receipt count; receipts without detail
-            // rows still count, so 350 over 2 receipts gives 175.
-            contactInfo.AverageCashCheck = joinResult.Sum(el => el.sumBeforeDiscount) / contactInfo.CountCashCheck;
+            // rows still count, so 350 over 2 receipts gives 175. Detail rows imply a receipt.
+            contactInfo.AverageCashCheck = joinResult.Any() ? joinResult.Sum(el => el.sumBeforeDiscount) / contactInfo.CountCashCheck : 0;
             contactInfo.FrequencyVisit = GetFrequencyVisit(contact.id);
             contactInfo.CashCheckInfos = CashCheckInfos(contact.id).ToArray();
 
@@ -124,11 +124,11 @@ namespace Dashboard.Controllers
             // Integer division drops the remainder, so 20 days over 3 visits gives 6.
             var avcVisit = dateDiff.Days / count;
 
-            // The bounds are exclusive: exactly 7 or 30 days falls to the last return, "not
-            // visiting", and so does 365 or more.
-            if (30 < avcVisit && avcVisit < 365)
+            // A gap of exactly 30 days is once a month, exactly 7 days is not more than once a
+            // week, and a year or more is once a year.
+            if (30 < avcVisit)
                 return "Раз в год";
-            if (7 < avcVisit && avcVisit < 30)
+            if (7 <= avcVisit && avcVisit <= 30)
                 return "Раз в месяц";
             if (avcVisit < 7)
                 return "Больше раза в неделю";

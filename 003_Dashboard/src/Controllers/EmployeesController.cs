@@ -306,9 +306,9 @@ namespace Dashboard.Controllers
             string positionKey = position.treeKey;
             string parentPositionKey = parent.Position.treeKey;
             // The employee's position must lie strictly below the superior's position, anywhere in
-            // that subtree, not only one level down. A string prefix without a separator can also
-            // match a sibling key that shares leading digits.
-            return positionKey.StartsWith(parentPositionKey) && positionKey != parentPositionKey;
+            // that subtree, not only one level down. The prefix ends with the separator, so a
+            // sibling key that shares leading digits does not match.
+            return positionKey.StartsWith(parentPositionKey + ".");
         }
 
         /// <summary>
@@ -422,9 +422,10 @@ namespace Dashboard.Controllers
         }
 
         /// <summary>
-        /// This action has no anti-forgery token check, unlike DeleteConfirmed.
+        /// Восстанавливает уволенного сотрудника.
         /// </summary>
         [HttpPost]
+        [ValidateAntiForgeryToken]
         public ActionResult Restore(int id)
         {
             try

@@ -101,6 +101,13 @@ namespace Dashboard.Controllers
                                     messageCounterAll--;
                                     continue;
                                 }
+                                // A row with amounts but no month is a problem row; its date
+                                // message is already added.
+                                if (valueToRow.dateMonth == DateTime.MinValue)
+                                {
+                                    messageProblems++;
+                                    continue;
+                                }
                             }
                             catch
                             {
@@ -108,10 +115,10 @@ namespace Dashboard.Controllers
                                 messageProblems++;
                                 continue;
                             }
-                            // Names are compared trimmed and lower-cased; a null goodName or
-                            // regionName throws here, and the outer catch aborts the whole import.
-                            Good good = allGoods.FirstOrDefault(el => el.name.ToLower().Trim() == valueToRow.goodName.ToLower().Trim());
-                            Region region = allRegions.FirstOrDefault(el => el.name.ToLower().Trim() == valueToRow.regionName.ToLower().Trim());
+                            // Names are compared trimmed and lower-cased; an empty good or region
+                            // cell matches nothing, and the row is reported below.
+                            Good good = allGoods.FirstOrDefault(el => el.name.ToLower().Trim() == valueToRow.goodName?.ToLower().Trim());
+                            Region region = allRegions.FirstOrDefault(el => el.name.ToLower().Trim() == valueToRow.regionName?.ToLower().Trim());
                             if (good == null || region == null)
                             {
                                 messages.Add(string.Format("Не найден товар или регион в {0} строке", rowCounter));
@@ -223,7 +230,8 @@ namespace Dashboard.Controllers
 
         private ValueToRow ParseDateTime(DataRow row, ValueToRow valueToRow)
         {
-            // Month must be a real date cell; otherwise dateMonth stays MinValue.
+            // Month must be a real date cell; otherwise dateMonth stays MinValue and the row is a
+            // problem row.
             valueToRow.dateMonth = row.Field<DateTime>("Месяц");
             return valueToRow;
         }

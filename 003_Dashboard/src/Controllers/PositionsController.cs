@@ -104,18 +104,18 @@ namespace Dashboard.Controllers
                 {
                     try
                     {
+                        // The blank "no parent" choice arrives as -1 and is turned into null
+                        // before the first save.
+                        position.parent_id = position.parent_id == -1 ? null : position.parent_id;
                         // The first save is needed because the database-assigned id only exists
                         // after it, and the id forms the last segment of treeKey.
                         db.Positions.Add(position);
                         db.SaveChanges();
-                        // The blank "no parent" choice arrives as -1 and is turned into null
-                        // before the key is derived.
-                        position.parent_id = position.parent_id == -1 ? null : position.parent_id;
                         // For example, a parent key ".3" and a new id 7 give ".3.7". A root
                         // position with id 7 gets ".7", because ParentTreeKey returns an empty
                         // string for it.
                         position.treeKey = ParentTreeKey(position) + "." + position.id;
-                        // The second save stores the normalized parent and the computed tree key.
+                        // The second save stores the computed tree key.
                         db.SaveChanges();
 
                         return RedirectToAction("Index");
@@ -218,7 +218,16 @@ namespace Dashboard.Controllers
                             // posted object gets the normalized parent before the new key is
                             // built.
                             position.parent_id = newParentId;
-                            var newKey = ParentTreeKey(position) + "." + position.id;
+                            var parentKey = ParentTreeKey(position);
+                            // The position itself or one of its descendants cannot become its
+                            // parent: the tree would close into a loop.
+                            if (parentKey == oldKey || parentKey.StartsWith(oldKey + "."))
+                            {
+                                ModelState.AddModelError("parent_id", "Должность не может подчиняться самой себе или своей подчиненной должности");
+                                InitLists(position);
+                                return View(position);
+                            }
+                            var newKey = parentKey + "." + position.id;
                             // Every row whose key begins with the old key is loaded, and only the
                             // part matching oldKey plus a trailing dot is rewritten, so
                             // descendants move along with this position. For example, moving key

@@ -152,12 +152,12 @@ namespace Dashboard.Controllers
             catch (EnableUserViewException enableUserException)
             {
                 logger.Warn(String.Format("Ошибка при получении данных матрицы КПР"), enableUserException);
-                return Json(new {success = false, message = enableUserException.Message });
+                return Json(new {success = false, message = enableUserException.Message }, JsonRequestBehavior.AllowGet);
             }
             catch (Exception exception)
             {
                 logger.WebError(String.Format("Ошибка при получении данных матрицы КПР"), exception);
-                return Json(new { success = false });
+                return Json(new { success = false }, JsonRequestBehavior.AllowGet);
             }
         }
 
@@ -288,7 +288,7 @@ namespace Dashboard.Controllers
             catch (Exception ex)
             {
                 logger.WebError(String.Format("Ошибка при получении данных матрицы КПР"), ex);
-                return Json(new { success = false });
+                return Json(new { success = false }, JsonRequestBehavior.AllowGet);
             }
         }
 

@@ -48,7 +48,7 @@ namespace Dashboard.Controllers
 
                 if (lastError != null && lastError.GetType() == typeof(DynamicPermissionException))
                 {
-                    RedirectToAction("Login", "Account");
+                    return RedirectToAction("Login", "Account");
                 }
                     
                 return View();
@@ -64,8 +64,7 @@ namespace Dashboard.Controllers
         {
             try
             {
-                RedirectToAction("Login", "Account");
-                return View();
+                return RedirectToAction("Login", "Account");
             }
             catch (Exception ex)
             {

@@ -35,8 +35,7 @@ namespace Dashboard.Helpers
         public void AddUser(string userName)
         {
             var userPattern = new UserPrincipal(_context) { Name = userName };
-            // The pattern is saved only when no user has exactly this name; the existence check
-            // lists at most 20 users on a domain, so a match beyond them is missed.
+            // The pattern is saved only when no user has exactly this name.
             if (!IsUserExist(userName)) userPattern.Save();
             userPattern.Dispose();
         }
@@ -52,17 +51,17 @@ namespace Dashboard.Helpers
         }
 
         /// <summary>
-        /// Поиск пользователя по части имени
+        /// Поиск пользователя по имени
         /// </summary>
         /// <param name="userName"></param>
         /// <returns></returns>
         public UserPrincipal FindUserByName(string userName)
         {
-            // Null or empty returns null rather than a wildcard pattern that would match any user.
+            // Null or empty returns null rather than searching for an empty name.
             if (String.IsNullOrEmpty(userName)) return null;
             var userPattern = new UserPrincipal(_context)
             {
-                Name = string.Format("*{0}*", userName)
+                Name = userName
             };
             return PrincipalByPattern(userPattern) as UserPrincipal;
         }
@@ -72,15 +71,15 @@ namespace Dashboard.Helpers
             if (String.IsNullOrEmpty(userName)) return null;
 
             var userPattern = new UserPrincipal(_context);
-            // Domain accounts are matched on UserPrincipalName, machine accounts on Name, which a
-            // machine context uses instead.
+            // Domain accounts are matched on UserPrincipalName (the login before "@"), machine
+            // accounts on Name, which a machine context uses instead.
             if (_context.ContextType == ContextType.Domain)
             {
-                userPattern.UserPrincipalName = string.Format("*{0}*", userName);
+                userPattern.UserPrincipalName = string.Format("{0}@*", userName);
             }
             else
             {
-                userPattern.Name = string.Format("*{0}*", userName);
+                userPattern.Name = userName;
             }
 
             return PrincipalByPattern(userPattern) as UserPrincipal;
@@ -98,8 +97,6 @@ namespace Dashboard.Helpers
 
         public bool IsUserExist(string userName)
         {
-            // Only the first 20 users are scanned on a domain, so existence can be missed in
-            // larger directories.
             var existedUser = FindAllUsers().FirstOrDefault(e => e.Name == userName);
             return ((existedUser != null) && userName.Equals(existedUser.Name));
         }
@@ -156,9 +153,9 @@ namespace Dashboard.Helpers
             var group = FindGroup(groupName);
             if (group != null)
             {
-                // Cast fails if the group holds nested groups or computers, since members are not
-                // all UserPrincipal; enumeration is deferred until the caller iterates.
-                users = group.GetMembers().Cast<UserPrincipal>();
+                // Nested groups and computers among the members are skipped; enumeration is
+                // deferred until the caller iterates.
+                users = group.GetMembers().OfType<UserPrincipal>();
             }
             return users;
         }
@@ -318,10 +315,10 @@ namespace Dashboard.Helpers
                 QueryFilter = pattern
             })
             {
-                // On a domain, results are capped at 20 entries; machine contexts return
-                // everything.
+                // On a domain, results are read page by page so that all entries come back;
+                // machine contexts return everything.
                 if (_context.ContextType == ContextType.Domain)
-                    (searcher.GetUnderlyingSearcher() as System.DirectoryServices.DirectorySearcher).SizeLimit = 20;
+                    (searcher.GetUnderlyingSearcher() as System.DirectoryServices.DirectorySearcher).PageSize = 1000;
                 // ToList materialises results before the searcher is disposed, so callers can
                 // enumerate after the using block.
                 return searcher.FindAll().ToList();

@@ -189,6 +189,12 @@ namespace Dashboard.Tests.Web
             Assert.Equal(new[] { "Север=1200", "Юг=0", "All=1200" }, Level(rows, fact));
             Assert.Equal(new[] { "Север=700", "Юг=1800", "All=2500" }, Level(rows, before));
 
+            // По дням: прошлый период прошлого года - день перед той же датой год назад (15.10.2019).
+            parameter.DateValue = new DateTime(2020, 10, 16);
+            parameter.Period = PeriodType.Day;
+            rows = Subgroups(Act(report, c => c.GetSubGroups(parameter)));
+            Assert.Equal(new[] { "Юг=1800", "All=1800" }, Level(rows, new DateTime(2019, 10, 15).ToShortDateString()));
+
             using (var db = DashboardDB.Create())
             {
                 db.mdxFilters.Add(new MdxFilter { userName = "m" + mark, hierarchyId = 6, hierarchyValueId = sausage });

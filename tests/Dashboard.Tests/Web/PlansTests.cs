@@ -181,6 +181,16 @@ namespace Dashboard.Tests.Web
             Assert.Equal(November, page.ViewBag.month);
         }
 
+        // Ошибка матрицы КПР (месяц не разобран) на GET - JSON неудачи, а не исключение MVC.
+        [Fact]
+        public void SalesPlansKpi_FailureAnsweredToGet()
+        {
+            var controller = new SalesPlansKpiController();
+            var result = Act(controller, admin, c => c.GetSalesPlans(-1, -1, "не дата", false));
+            Assert.False((bool)Answer(result)["success"]);
+            result.ExecuteResult(controller.ControllerContext);
+        }
+
         /// <summary>
         /// Книга .xlsx со строкой заголовков captions и строками rows.
         /// </summary>
@@ -215,10 +225,10 @@ namespace Dashboard.Tests.Web
             }));
         }
 
-        // Строка известного товара и региона пишет планы показателей 2, 6, 25; неизвестный товар - проблема строки;
-        // файл без нужных колонок не импортируется.
+        // Строка известного товара и региона пишет планы показателей 2, 6, 25; неизвестный или пустой товар, месяц не
+        // датой - проблема строки; файл без нужных колонок не импортируется.
         [Fact]
-        public void KSPlansExcelImport_GoodRowWritten_UnknownGoodReported_BadHeaderRefused()
+        public void KSPlansExcelImport_GoodRowWritten_UnknownGoodOrMonthReported_BadHeaderRefused()
         {
             var region = Region();
             var good = Good();
@@ -230,16 +240,21 @@ namespace Dashboard.Tests.Web
             var captions = new[] { "Номенклатура", "Регион", "Месяц", "Вес, кг", "Сумма продаж, руб", "Валовая прибыль, руб" };
             var answer = Import(Workbook(captions,
                 new object[] { good.name, regionName, November, 10.0, 1000.0, 300.0 },
-                new object[] { "Нет такого " + mark, regionName, November, 1.0, 1.0, 1.0 }));
+                new object[] { "Нет такого " + mark, regionName, November, 1.0, 1.0, 1.0 },
+                new object[] { DBNull.Value, regionName, November, 1.0, 1.0, 1.0 }));
 
             Assert.True((bool)answer["Success"]);
-            Assert.Equal(new[] { 1, 0, 1, 2 }, answer["MessageInfo"].Select(el => (int)el));
-            Assert.Equal(new[] { "Не найден товар или регион в 2 строке" }, answer["Messages"].Select(el => (string)el));
+            Assert.Equal(new[] { 1, 0, 2, 3 }, answer["MessageInfo"].Select(el => (int)el));
+            Assert.Equal(new[] { "Не найден товар или регион в 2 строке", "Не найден товар или регион в 3 строке" }, answer["Messages"].Select(el => (string)el));
             using (var db = DashboardDB.Create())
             {
                 var plans = db.KSPlans.Where(el => el.good_id == good.id_good && el.region_id == region && el.month == November).ToDictionary(el => el.indicator_id, el => el.plan);
                 Assert.Equal(new[] { 1000m, 10m, 300m }, new[] { plans[2], plans[6], plans[25] });
             }
+
+            answer = Import(Workbook(captions, new object[] { good.name, regionName, "ноябрь", 20.0, 2000.0, 600.0 }));
+            Assert.Equal(new[] { 0, 0, 1, 1 }, answer["MessageInfo"].Select(el => (int)el));
+            Assert.Equal(new[] { "Не удалось получить значение даты в 1 строке" }, answer["Messages"].Select(el => (string)el));
 
             answer = Import(Workbook(new[] { "Товар", "Регион", "Месяц" }, new object[] { good.name, regionName, November }));
             Assert.False((bool)answer["Success"]);

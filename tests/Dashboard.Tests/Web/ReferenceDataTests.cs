@@ -44,6 +44,8 @@ namespace Dashboard.Tests.Web
             }
         }
 
+        // Должность начальника выше должности сотрудника по ключу с разделителем: ключ соседней должности, начинающийся
+        // теми же цифрами (".1.5" и ".1.50"), не делает её начальствующей.
         [Fact]
         public void Employees_ListedWithSuperior_EditRefusesSuperiorOfLowerPosition_DismissedAndRestored()
         {
@@ -51,6 +53,15 @@ namespace Dashboard.Tests.Web
             var manager = CreatePosition("Менеджер", director);
             var boss = CreateEmployee("Петров", director, -1);
             var worker = CreateEmployee("Сидоров", manager, boss);
+            var clerk = CreatePosition("Клерк", director);
+            using (var db = DashboardDB.Create())
+            {
+                db.Positions.Find(clerk).treeKey = db.Positions.Find(manager).treeKey + "0";
+                db.SaveChanges();
+            }
+            var refused = new EmployeesController();
+            Assert.IsType<ViewResult>(Act(refused, admin, c => c.Create(new Employee { surname = "Клерков" + mark, name = "Иван", position_id = clerk, parent_id = worker })));
+            Assert.True(refused.ModelState.ContainsKey("parent_id"));
 
             var rows = Rows(Act(new EmployeesController(), admin, c => c.AllEmployees(1, null)));
             Assert.Equal("Петров" + mark + " Иван", Row(rows, "id", worker)["Parent"]);
@@ -66,6 +77,7 @@ namespace Dashboard.Tests.Web
                 Assert.Null(db.Employees.Find(boss).parent_id);
                 Assert.Equal(new DateTime(2026, 12, 1), db.Employees.Find(worker).endDate);
             }
+            Assert.True(typeof(EmployeesController).GetMethod("Restore").IsDefined(typeof(ValidateAntiForgeryTokenAttribute), false));
             Act(new EmployeesController(), admin, c => c.Restore(worker));
             using (var db = DashboardDB.Create())
             {
@@ -75,11 +87,17 @@ namespace Dashboard.Tests.Web
         }
 
         [Fact]
-        public void Positions_DeleteRefusedWhileChildrenExist()
+        public void Positions_EditRefusesOwnDescendantAsParent_DeleteRefusedWhileChildrenExist()
         {
             var director = CreatePosition("Директор", -1);
             var manager = CreatePosition("Менеджер", director);
             Assert.Equal("Директор" + mark, Row(Rows(Act(new PositionsController(), admin, c => c.AllPositions(1, null))), "id", manager)["parentName"]);
+
+            Assert.IsType<ViewResult>(Act(new PositionsController(), admin, c => c.Edit(new Position { id = director, name = "Директор" + mark, parent_id = manager })));
+            using (var db = DashboardDB.Create())
+            {
+                Assert.Null(db.Positions.Find(director).parent_id);
+            }
 
             Assert.Equal("Error", ((ViewResult)Act(new PositionsController(), admin, c => c.DeleteConfirmed(director))).ViewName);
             Assert.True((bool)Answer(Act(new PositionsController(), admin, c => c.DeleteConfirmed(manager)))["success"]);
@@ -199,6 +217,25 @@ namespace Dashboard.Tests.Web
             Assert.Equal((20 + 30 + 200 + 30) / 4m, info.AverageGood);
             Assert.Equal("Раз в месяц", info.FrequencyVisit);
             Assert.Equal(new[] { "Ч-20", "Ч-2" }, info.CashCheckInfos.Where(el => el.isHeader).Select(el => el.Number));
+
+            // Без отгрузок - нули; визиты раз в 30 дней (60 дней на 2 визита) - раз в месяц.
+            int idle, monthly;
+            using (var db = DashboardDB.Create())
+            {
+                idle = db.Contacts.Add(new Contact { name = "Без отгрузок " + mark }).id;
+                monthly = db.Contacts.Add(new Contact { name = "Раз в месяц " + mark }).id;
+                db.SaveChanges();
+                idle = db.Contacts.Single(el => el.name == "Без отгрузок " + mark).id;
+                monthly = db.Contacts.Single(el => el.name == "Раз в месяц " + mark).id;
+                db.Deliveries.Add(new Delivery { contact_id = monthly, dateOpen = new DateTime(2026, 9, 1), dateClose = new DateTime(2026, 9, 1), cashCheckNumber = "М-1" });
+                db.Deliveries.Add(new Delivery { contact_id = monthly, dateOpen = new DateTime(2026, 10, 31), dateClose = new DateTime(2026, 10, 31), cashCheckNumber = "М-2" });
+                db.SaveChanges();
+            }
+            card = new ContactController();
+            Act(card, admin, c => c.Info(idle));
+            info = card.ViewBag.ContactInfo;
+            Assert.Equal(new object[] { 0, 0m, 0m, "Не посещает" }, new object[] { info.CountCashCheck, info.AverageCashCheck, info.AverageGood, info.FrequencyVisit });
+            Assert.Equal("Раз в месяц", new ContactController().GetFrequencyVisit(monthly));
         }
     }
 }

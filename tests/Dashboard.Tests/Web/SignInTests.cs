@@ -7,6 +7,7 @@ using Dashboard.Controllers;
 using Dashboard.DB;
 using Dashboard.DB.Models;
 using Dashboard.Models;
+using DynamicPermissions.DynamicPermissions;
 using Xunit;
 
 namespace Dashboard.Tests.Web
@@ -53,6 +54,20 @@ namespace Dashboard.Tests.Web
             Assert.Equal("BasicMaterial", StartPage("fin" + mark, "Financier"));
             Assert.Equal("Section", StartPage("sec" + mark, "manager"));
             Assert.Equal("SalesSalary", StartPage("none" + mark, "manager"));
+        }
+
+        // Ошибка прав на странице ошибки и страница отказа в доступе ведут на вход.
+        [Fact]
+        public void PermissionErrorAndAccessDenyPage_RedirectToLogin()
+        {
+            var user = new GenericPrincipal(new GenericIdentity(mark), new[] { "manager" });
+            var error = WebActions.Act(new SharedController(), user, c =>
+            {
+                System.Web.HttpContext.Current.AddError(new DynamicPermissionException("Нет прав"));
+                return c.Error();
+            });
+            Assert.Equal("Login", ((RedirectToRouteResult)error).RouteValues["action"]);
+            Assert.Equal("Login", ((RedirectToRouteResult)WebActions.Act(new SharedController(), user, c => c.AccessDenyPage())).RouteValues["action"]);
         }
 
         private static object StartPage(string userName, string role)

@@ -99,7 +99,7 @@ namespace Dashboard.Controllers.Reports
             catch (Exception e)
             {
                 logger.Error("При получении данных по показателям продаж произошла ошибка: " + e);
-                return null;
+                return Content(new JavaScriptSerializer().Serialize(new { success = false }), "text/json");
             }
         }
 

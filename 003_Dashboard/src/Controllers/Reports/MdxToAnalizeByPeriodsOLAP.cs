@@ -78,9 +78,7 @@ namespace Dashboard.Controllers.Reports
                     _dateValue = _parameters.DateValue;
                     _prevPeriodDate = _parameters.DateValue.AddDays(-1);
                     _prevYearDate = _parameters.DateValue.AddYears(-1);
-                    // For Day the "previous period of last year" goes back a month, not a day.
-                    // This matches the Month case rather than the day before _prevYearDate.
-                    _prevPeriodYearDate = _prevYearDate.AddMonths(-1);
+                    _prevPeriodYearDate = _prevYearDate.AddDays(-1);
                     break;
                 case PeriodType.Month:
                     _dateValue = _parameters.DateValue;
