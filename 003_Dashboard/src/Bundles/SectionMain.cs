@@ -14,7 +14,7 @@ namespace Dashboard.Bundles
         /// </summary>
         public static readonly BundleNode Css = new BundleNode
         {
-            Key = "~/Content/SectionStyles/sectionMain/css",
+            Key = "~/Content/SectionStyles/css",
             fileUrls = new string[]
             {
                 "~/Content/SectionStyles/sectionMain.css"
