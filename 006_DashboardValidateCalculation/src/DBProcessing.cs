@@ -184,7 +184,7 @@ namespace Dashboard.ValidateCalculation
                         // Built by hand, unlike the other parameters, because AddWithValue on a
                         // null Nullable<decimal> would leave the value null; DBNull.Value is what
                         // makes ADO.NET send SQL NULL.
-                        var parameter = new MySqlParameter("@difference", System.Data.DbType.Decimal);
+                        var parameter = new MySqlParameter("@difference", MySqlDbType.Decimal);
                         if (el.difference.HasValue)
                         {
                             // Assigning the nullable that HasValue has just confirmed boxes the

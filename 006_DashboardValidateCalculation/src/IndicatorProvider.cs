@@ -26,7 +26,7 @@ namespace Dashboard.ValidateCalculation
     {
         /// <summary>
         /// Every setter adds to these sums, so loading the same data twice into one instance
-        /// doubles the totals while the per-key cells are overwritten.
+        /// doubles the totals.
         /// </summary>
         private decimal[] _summaryRow; //храним суммы в строке Итого
         public Dictionary<int, decimal[]> Values = new Dictionary<int,decimal[]>();
@@ -85,7 +85,8 @@ namespace Dashboard.ValidateCalculation
                      // decimal.Parse uses the current culture, so the decimal separator in the
                      // text must match it; DBNull throws here.
                      decimal currentValue = decimal.Parse(reader[field.Key].ToString());
-                     target[index] = currentValue;
+                     // Several rows of one key (e.g. return documents of a contact) add up.
+                     target[index] += currentValue;
                      _summaryRow[index] += currentValue;
                  }
              }
@@ -111,9 +112,8 @@ namespace Dashboard.ValidateCalculation
             int ind = _indicatorIndexes[indicator];
             foreach (var row in set)
             {
-                // If contact_id repeats, the cell keeps the last numerator while the total adds
-                // all of them, so the two can disagree.
-                ValuesByKey(row.contact_id)[ind] = row.numerator;
+                // A repeated contact_id adds up, as in the total.
+                ValuesByKey(row.contact_id)[ind] += row.numerator;
                 _summaryRow[ind] += row.numerator;
             }
         }

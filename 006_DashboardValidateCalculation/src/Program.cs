@@ -364,10 +364,10 @@ namespace Dashboard.ValidateCalculation
                 {
                     var differenceValues = DifferentValues(config.Sources, indicator, reportDate);
 
-                    // DifferentValues always returns at least the source values, so this is true
-                    // for every indicator: every indicator gets a table row and contact rows, not
-                    // only those that differ.
-                    if (differenceValues.Count != 0)
+                    // DifferentValues returns the source values together with the deviations, so
+                    // only a non-zero deviation marks the indicator as differing: it alone gets a
+                    // table row and contact rows.
+                    if (differenceValues.Any(el => !config.Sources.Contains(el.Key) && el.Value != 0))
                     {
                         AppendIndicatorValuesToMessage(ref indicatorTable, differenceValues, indicator);
 

@@ -187,15 +187,17 @@ namespace Dashboard.ValidateCalculation.Sources
 
 	                                        left join 
 		                                        ent_PriceGoods as pg
-			                                        on pg.date = priceDates.priceDate
+			                                        on pg.date = priceDates.priceDate and pg.priceType_id = 1
+			                                        and pg.id in (select priceGoods_id from ent_PriceGoodsDetails where good_id = priceDates.good_id)
 
 	                                        left join 
 		                                        ent_PriceGoods as planPg
-			                                        on planPg.date = priceDates.planPriceDate
+			                                        on planPg.date = priceDates.planPriceDate and planPg.priceType_id = 2
+			                                        and planPg.id in (select priceGoods_id from ent_PriceGoodsDetails where good_id = priceDates.good_id)
 
 		                                    where pg.isDeleted = 0
-		                                    and planPg.isDeleted = 0
-		                                    or planPg.date IS NULL ) priceIds
+		                                    and (planPg.isDeleted = 0
+		                                    or planPg.date IS NULL) ) priceIds
 
 	                                        left join 
 		                                        ent_PriceGoodsDetails  pgd

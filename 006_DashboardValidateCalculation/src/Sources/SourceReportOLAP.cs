@@ -147,9 +147,8 @@ namespace Dashboard.ValidateCalculation.Sources
 
             var mdxBuilder = InjectionHelper.Resolve<IMdxBuilderFactory>().Create();
 
-            // Rows are employee ids, not contact ids, so debt values are keyed differently from
-            // the other indicators here.
-            var characteristics = "[Ent Contacts].[Ent Employe - Id]";
+            // Rows are contact ids, like the other indicators here.
+            var characteristics = "[Ent Contacts].[Contact - Id]";
 
             var endDate = string.Format("{0}T00:00:00", date.ToString("yyyy-MM-dd"));
             var typeDeb = new MdxHierarchy("[Ent Change Balance].[Deb Type]").Value("Дебиторская");

@@ -106,6 +106,30 @@ namespace Dashboard.Tests.Console
             Assert.Contains(string.Format("<td align='right' style='padding: 4px'>{0}</td></tr>", 600.50m), body);
         }
 
+        // Отгрузки в источниках сходятся - строк контрагентов по ним нет; расходятся долг (в 1С его нет) и возвраты (OLAP
+        // берёт и контрагента не для отчёта): по ним строки контрагентов - долг OLAP по контрагенту, возвраты 1С - сумма документов.
+        [Fact]
+        public void Main_ForDate_WritesContactRowsOnlyForDifferingIndicators()
+        {
+            var contact = AddContact();
+            var other = Convert.ToInt32(Query("INSERT INTO ent_Contacts (name, isReport) VALUES ('Проверка', 0); SELECT LAST_INSERT_ID()")[0][0]);
+            var period = new MySqlParameter("@period", date);
+            Query("INSERT INTO rep_SumWeightByDay (contact_id, period, sum, weight, delCount, count) VALUES (@contact, @period, 900, 100, 1, 1); " +
+                  "INSERT INTO ent_Delivery (dateOpen, dateClose, contact_id, date) VALUES (@period, @period, @contact, @period); " +
+                  "INSERT INTO ent_DeliveryDetails (good_id, delivery_id, sumBeforeDiscount, sumAfterDiscount, sumPrice, weight) VALUES (1, LAST_INSERT_ID(), 0, 0, 900, 100); " +
+                  "INSERT INTO ent_ReturnGoods (contact_id, date, sumAll) VALUES (@contact, @period, 50), (@contact, @period, 70), (@other, @period, 10); " +
+                  "INSERT INTO ent_Debitore (`key`, contact_id, date, sumDebt) VALUES ('Проверка', @contact, @period, 300)",
+                  period, new MySqlParameter("@contact", contact), new MySqlParameter("@other", other));
+
+            Run(date.ToString("yyyy-MM-dd"));
+
+            var byContacts = Query("SELECT indicator_id, source_id, contact_id, value FROM tst_CalculateDataByContacts WHERE period = @period", period)
+                .ToDictionary(r => string.Join("|", r.Take(3)), r => (decimal)r[3]);
+            Assert.DoesNotContain(byContacts.Keys, key => key.StartsWith("2|"));
+            Assert.Equal(300m, byContacts["37|6|" + contact]);
+            Assert.Equal(120m, byContacts["21|1|" + contact]);
+        }
+
         // Дата, которую не разобрать: ошибка в журнале, проверки нет.
         [Fact]
         public void Main_WithBadDate_LogsErrorAndStops()
