@@ -87,7 +87,8 @@ namespace Dashboard.Tests.Olap
             Assert.Equal(1m, value("Количество сработавших точек, шт", first));
             Assert.Equal(7m, value("Отгрузка факт, руб", second));
             Assert.Equal(12.5m, value("Возвраты, руб", first));
-            Assert.Equal(360m, value("Задолженность, руб", employee));
+            Assert.Equal(300m, value("Задолженность, руб", first));
+            Assert.Equal(60m, value("Задолженность, руб", second));
         }
 
         // Главная страница (004 FaceData): по дням - сумма, средняя отгрузка (вычисляемая мера delKg) и число отгрузок контрагента.
