@@ -55,7 +55,7 @@ namespace Dashboard.Tests.Olap
             }
         }
 
-        // Сверка источника OLAP (006): отгрузки, возвраты и долг на день - суммы строк фактов по контрагентам и ТП.
+        // Сверка источника OLAP (006): отгрузки, возвраты и долг на день - суммы строк фактов по контрагентам.
         [Fact]
         public void OlapSource_SumsTheFactRowsOfEachContactOnTheDay()
         {
