@@ -266,8 +266,13 @@ namespace Dashboard.Controllers
         {
             try
             {
-                var initalData_id = CreateInitialData(bcgReport);
-                CreateInitialDataDetails(bcgReport.initialDataDetails, initalData_id);
+                // One transaction, so a report whose details fail is not left without them.
+                using (var transaction = db.Database.BeginTransaction())
+                {
+                    var initalData_id = CreateInitialData(bcgReport);
+                    CreateInitialDataDetails(bcgReport.initialDataDetails, initalData_id);
+                    transaction.Commit();
+                }
                 return Json(new OperationResultModel<bool>(true));
             }
             catch (Exception e)

@@ -25,7 +25,7 @@ namespace Dashboard.Controllers
             try
             {
                 // ToDictionary throws on duplicate dimension names. That error lands in the catch
-                // below, and the catch's JSON response lacks AllowGet.
+                // below, whose JSON reply is allowed for GET too.
                 var res =
                     db.Dimensions.ToDictionary(
                         e => e.name,
@@ -35,7 +35,7 @@ namespace Dashboard.Controllers
             catch (Exception e)
             {
                 logger.Error(String.Format("При получении названия группы ошибка {0}", e));
-                return Json(new {success = false});
+                return Json(new {success = false}, JsonRequestBehavior.AllowGet);
             }
            
         }

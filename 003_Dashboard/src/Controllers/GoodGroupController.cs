@@ -61,12 +61,12 @@ namespace Dashboard.Controllers
                              Name = gg.Name,
                              goodName = gig.g.name
                          })
-                         .GroupBy(el => el.Name)
+                         .GroupBy(el => new { el.id, el.Name })
                         .ToArray()
                         .Select(el => new GoodGroupList
                         {
-                            id = el.FirstOrDefault().id,
-                            Name = el.Key,
+                            id = el.Key.id,
+                            Name = el.Key.Name,
                             Goods = String.Join(",", el.Select(x => x.goodName))
                         });
 

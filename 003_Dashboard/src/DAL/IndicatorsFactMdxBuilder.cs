@@ -30,13 +30,12 @@ namespace Dashboard.DAL
             IMdxBuilder builder, DateTime month, IndicatorsByPeriodRpt[] indicatorsByPeriodRpts)
         {
             // Column names are the lower-cased measure name plus "field", matching the names given
-            // to the calculated members.
-            IEnumerable<MdxMeasureElement> measures = indicatorsByPeriodRpts.Select(el => new MdxMeasureElement(
+            // to the calculated members; only indicators with both a measure name and a goods type
+            // get a calculated member and so a column.
+            IEnumerable<MdxMeasureElement> measures = indicatorsByPeriodRpts.Where(i => i.measureName != null && i.goodsType_id != null).Select(el => new MdxMeasureElement(
                 el.measureName.ToLower() + "field")
             );
 
-            // Only indicators with both a measure name and a goods type get a calculated member,
-            // but every indicator gets a column.
             MdxMember[] membrs = indicatorsByPeriodRpts.Where(i => i.measureName != null && i.goodsType_id != null).Select(
                 el => GetIndicatorMeasureElement(el.measureName, el.goodsType_id.Value)
             ).ToArray();

@@ -176,7 +176,8 @@ namespace Dashboard.DAL
 
         /// <summary>
         /// Turns stored filters into MDX member values: each filter is matched to its value on both
-        /// hierarchy and value id, and then the hierarchy's MDX name is attached. The filters are read
+        /// hierarchy and value id, and then the hierarchy's MDX name is attached; a value repeated in one
+        /// hierarchy (filters of several users) is kept once per hierarchy. The filters are read
         /// first: the join's own query can't run on the connection while their reader is open.
         /// </summary>
         public IEnumerable<MdxValueElement> AdditionalWhere(DashboardDB db, IEnumerable<MdxFilter> mdxFilters)
@@ -188,8 +189,8 @@ namespace Dashboard.DAL
                         el => new { hierarchyValueId = el.hierarchyValueId, hierarchyId = el.hierarchyId },
                         el => new { hierarchyValueId = el.id, hierarchyId = el.hierarchyId },
                         (filter, value) => new { mdxHierarchyValues = value.name, hierarchyId = value.hierarchyId })
-                        .GroupBy(g => g.mdxHierarchyValues)
-                        .Select(g => new { mdxHierarchyValues = g.Key, hierarchyId = g.FirstOrDefault().hierarchyId })
+                        .GroupBy(g => new { g.mdxHierarchyValues, g.hierarchyId })
+                        .Select(g => new { mdxHierarchyValues = g.Key.mdxHierarchyValues, hierarchyId = g.Key.hierarchyId })
                         .Join(
                             db.MdxHierarchy,
                             el => el.hierarchyId,

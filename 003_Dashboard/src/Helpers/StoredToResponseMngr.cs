@@ -20,7 +20,7 @@ namespace Dashboard.Helpers
 
             // client for json
             response.ContentType = contentType;
-            response.Charset = System.Text.Encoding.UTF8.EncodingName;
+            response.Charset = System.Text.Encoding.UTF8.WebName;
             response.ContentEncoding = System.Text.Encoding.UTF8;
 
             var stream = response.OutputStream;

@@ -61,10 +61,12 @@ namespace Dashboard.PermissionsConfiguration
             // Null or empty names skip the database, leaving just the anonymous role.
             if (!string.IsNullOrEmpty(username))
             {
-                var ctx = ApplicationDbContext.Create();
-                var users = ctx.Users.Where(el => el.UserName == username).SelectMany(el => el.Roles);
-                var roles = from ur in users join r in ctx.Roles on ur.RoleId equals r.Id select r.Name;
-                roleNames.AddRange(roles);
+                using (var ctx = ApplicationDbContext.Create())
+                {
+                    var users = ctx.Users.Where(el => el.UserName == username).SelectMany(el => el.Roles);
+                    var roles = from ur in users join r in ctx.Roles on ur.RoleId equals r.Id select r.Name;
+                    roleNames.AddRange(roles);
+                }
                 // The user name is added as a role so rows keyed to a single user also match.
                 roleNames.Add(username);
             }

@@ -156,6 +156,13 @@ namespace Dashboard.Tests.Web
             {
                 AddAccessRight(user, region, 10);
             }
+            // Торговый представитель с именем, как у региона: фильтр его иерархии остаётся.
+            using (var db = DashboardDB.Create())
+            {
+                var tp = db.Ent_Employees.Add(new Ent_Employee { name = "Север " + mark });
+                db.SaveChanges();
+                AddAccessRight(user, tp.id, 9);
+            }
             Func<string, string> mdx = name =>
             {
                 string text = null;
@@ -171,6 +178,7 @@ namespace Dashboard.Tests.Web
             Assert.Contains("WHERE ({[Ent Contacts].[Ent Regions - Name].&[", sliced);
             Assert.Contains("[Ent Contacts].[Ent Regions - Name].&[Север " + mark + "]", sliced);
             Assert.Contains("[Ent Contacts].[Ent Regions - Name].&[Юг " + mark + "]", sliced);
+            Assert.Contains("{[Ent Contacts].[Ent Employe - Name].&[Север " + mark + "]}", sliced);
 
             Assert.Throws<EnableUserViewException>(() => mdx("none" + mark));
         }

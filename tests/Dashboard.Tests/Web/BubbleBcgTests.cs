@@ -106,6 +106,19 @@ namespace Dashboard.Tests.Web
             Assert.Equal(new[] { "0|01.03.2031|31.03.2031", "1|01.03.2031|31.03.2031" }, periods.Select(p => p["value"] + "|" + p["begin"] + "|" + p["end"]));
         }
 
+        // По дням окно прошлого периода той же длины: 20.03-08.04 против 28.02-19.03, у Юга 200 против 250 (-20 %).
+        [Fact]
+        public void GetBubbleRegions_ComparesDaysWithAsManyDaysBefore()
+        {
+            var parameters = new MdxToBubbleReports.BubbleParameter
+            {
+                PeriodTypeType = PeriodType.Days, StartTime = "2031-03-20", EndTime = "2031-04-08", WithCompare = true,
+                X = "SumPrice", Y = "SumPrice", Z = "Weight", Label = "Contact"
+            };
+            var answer = (ContentResult)Act(new BubbleController(), admin, c => c.GetBubbleRegions(parameters));
+            Assert.Equal(-20m, (decimal)JArray.Parse(answer.Content).Single(p => (string)p["label"] == "Магазин Юг" + mark)["yValue"]);
+        }
+
         [Fact]
         public void GetBrandsWithIndicatorValue_GivesEachBrandsSumAndGrowthOnThePreviousYearOrMonth()
         {

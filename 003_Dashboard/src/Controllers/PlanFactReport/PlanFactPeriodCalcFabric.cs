@@ -200,6 +200,8 @@ namespace Dashboard.Controllers.PlanFactReport
 
                 var startPeriod = mP.Date;
                 var endPeriod = startPeriod.AddDays(mP.CountDayInThisPeriod);
+                if (currentStartDate >= endPeriod)
+                    break; //дата за концом последнего периода плана
 
                 #region Высчитывание среднего значения
 
@@ -230,13 +232,15 @@ namespace Dashboard.Controllers.PlanFactReport
 
                 #endregion
             }
-            currentPeriodListValue.Add(new PlanFactDataInfo
-            {
-                id = dataId,
-                date = firstPeriodDate,
-                value = mean,
-                dateIndex = dateIndex.ToString()
-            });
+            //последний период уже добавлен в цикле, если диапазон кончился на его границе
+            if (firstPeriodDate <= dateRange.EndValue)
+                currentPeriodListValue.Add(new PlanFactDataInfo
+                {
+                    id = dataId,
+                    date = firstPeriodDate,
+                    value = mean,
+                    dateIndex = dateIndex.ToString()
+                });
 
             return currentPeriodListValue;
         }

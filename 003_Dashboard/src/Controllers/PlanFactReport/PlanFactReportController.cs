@@ -298,7 +298,8 @@ namespace Dashboard.Controllers.PlanFactReport
                         BuildHierarchyEmployee(employee);
                     }
 
-                    var result = _hierarchyEmployee[root.id];
+                    // With no match under the root the answer carries no employee.
+                    var result = _hierarchyEmployee.ContainsKey(root.id) ? _hierarchyEmployee[root.id] : null;
                     return Json(new
                     {
                         success = true,

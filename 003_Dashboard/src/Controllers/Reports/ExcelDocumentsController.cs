@@ -59,9 +59,7 @@ namespace Dashboard.Controllers.Reports
             string result = "";
             if(jsonFilters != null)
             {
-                // Filters are resolved with a new database context rather than the controller's
-                // own one.
-                var dict = FiltersGetter.GetFilters(DashboardDB.Create(), JsonConvert.DeserializeObject<Dictionary<string, IEnumerable<Filter>>>(jsonFilters));
+                var dict = FiltersGetter.GetFilters(db, JsonConvert.DeserializeObject<Dictionary<string, IEnumerable<Filter>>>(jsonFilters));
                 Dictionary<string, string> filtersDescription=Dashboard.Helpers.ExcelExportHelper.GetGroups(db, dict.Keys.ToArray());
                 foreach(var key in dict.Keys)
                 {

@@ -385,18 +385,19 @@ namespace Dashboard.Controllers.Reports
 
         /// <summary>
         /// Empty or whitespace jsonFilters yield an empty dictionary; otherwise the JSON is turned
-        /// into filter values through a fresh database context.
+        /// into filter values through a fresh database context, released once they are read.
         /// </summary>
         public IDictionary<string, IEnumerable<string>> GetFilters()
         {
             if (jsonFilters.IsNullOrWhiteSpace())
                 return new Dictionary<string, IEnumerable<string>>();
 
-            DashboardDB databaseContext = DashboardDB.Create();
+            using (DashboardDB databaseContext = DashboardDB.Create())
+            {
+                Dictionary<string, IEnumerable<Filter>> filters = Newtonsoft.Json.JsonConvert.DeserializeObject<Dictionary<string, IEnumerable<Filter>>>(jsonFilters);
 
-            Dictionary<string, IEnumerable<Filter>> filters = Newtonsoft.Json.JsonConvert.DeserializeObject<Dictionary<string, IEnumerable<Filter>>>(jsonFilters);
-
-            return FiltersGetter.GetFilters(databaseContext, filters);
+                return FiltersGetter.GetFilters(databaseContext, filters);
+            }
         }
 
         /// <summary>

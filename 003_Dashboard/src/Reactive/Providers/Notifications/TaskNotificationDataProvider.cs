@@ -21,22 +21,24 @@ namespace Reactive.Providers.Notifications
 	{
 		public IEnumerable<NotificationGroup> GetData(IEnumerable<string> userNames)
 		{
-			DashboardDB db = DashboardDB.Create();
-			// Ordering by planned date here carries into each user's group, so notifications are
-			// listed earliest first.
-			var taskPosts = FilterTaskPosts(db.TaskPosts).OrderBy(el => el.PlannedDate);
+			using (DashboardDB db = DashboardDB.Create())
+			{
+				// Ordering by planned date here carries into each user's group, so notifications are
+				// listed earliest first.
+				var taskPosts = FilterTaskPosts(db.TaskPosts).OrderBy(el => el.PlannedDate);
 
-			// ToArray ends the database query; grouping by user then runs in memory. Users with no
-			// matching posts produce no group at all.
-			return db.Tasks.ByUserName(userNames).Join(taskPosts, t => t.id, p => p.task_id, (t, p) => new NotifyDB {
-                UserName = t.To.userName,
-                id = t.id,
-                Theme = t.Theme,
-                date = p.PlannedDate
-            }).ToArray().GroupBy(el => el.UserName).Select(x => new NotificationGroup {
-				UserName = x.Key,
-				Notifications = GetNotifications(x)
-			});
+				// ToArray ends the database query, before the context is released; grouping by user
+				// then runs in memory. Users with no matching posts produce no group at all.
+				return db.Tasks.ByUserName(userNames).Join(taskPosts, t => t.id, p => p.task_id, (t, p) => new NotifyDB {
+                    UserName = t.To.userName,
+                    id = t.id,
+                    Theme = t.Theme,
+                    date = p.PlannedDate
+                }).ToArray().GroupBy(el => el.UserName).Select(x => new NotificationGroup {
+					UserName = x.Key,
+					Notifications = GetNotifications(x)
+				});
+			}
 	   }
 
 		protected virtual IQueryable<TaskPost> FilterTaskPosts(IQueryable<TaskPost> taskPosts)
