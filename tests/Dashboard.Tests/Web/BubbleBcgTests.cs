@@ -106,17 +106,24 @@ namespace Dashboard.Tests.Web
             Assert.Equal(new[] { "0|01.03.2031|31.03.2031", "1|01.03.2031|31.03.2031" }, periods.Select(p => p["value"] + "|" + p["begin"] + "|" + p["end"]));
         }
 
-        // По дням окно прошлого периода той же длины: 20.03-08.04 против 28.02-19.03, у Юга 200 против 250 (-20 %).
+        // Прошлый период - столько же целых периодов перед началом: март против февраля (Север: 400 против 80, +400 %,
+        // январская отгрузка не в счет), 20.03-08.04 по дням против 28.02-19.03 (Юг: 200 против 250, -20 %).
         [Fact]
-        public void GetBubbleRegions_ComparesDaysWithAsManyDaysBefore()
+        public void GetBubbleRegions_ComparesWithAsManyPeriodsBefore()
         {
-            var parameters = new MdxToBubbleReports.BubbleParameter
+            Delivery(north, new DateTime(2031, 1, 15), alpha, 1000, 100);
+            Func<PeriodType, string, string, string, decimal> growth = (periodType, start, end, contact) =>
             {
-                PeriodTypeType = PeriodType.Days, StartTime = "2031-03-20", EndTime = "2031-04-08", WithCompare = true,
-                X = "SumPrice", Y = "SumPrice", Z = "Weight", Label = "Contact"
+                var parameters = new MdxToBubbleReports.BubbleParameter
+                {
+                    PeriodTypeType = periodType, StartTime = start, EndTime = end, WithCompare = true,
+                    X = "SumPrice", Y = "SumPrice", Z = "Weight", Label = "Contact"
+                };
+                var answer = (ContentResult)Act(new BubbleController(), admin, c => c.GetBubbleRegions(parameters));
+                return (decimal)JArray.Parse(answer.Content).Single(p => (string)p["label"] == contact + mark)["yValue"];
             };
-            var answer = (ContentResult)Act(new BubbleController(), admin, c => c.GetBubbleRegions(parameters));
-            Assert.Equal(-20m, (decimal)JArray.Parse(answer.Content).Single(p => (string)p["label"] == "Магазин Юг" + mark)["yValue"]);
+            Assert.Equal(400m, growth(PeriodType.Month, "2031-03-01", "2031-03-31", "Магазин Север"));
+            Assert.Equal(-20m, growth(PeriodType.Days, "2031-03-20", "2031-04-08", "Магазин Юг"));
         }
 
         [Fact]

@@ -307,11 +307,15 @@ namespace Dashboard.Controllers.Reports
             // under one year gives year 1, so years = 1. A span of about two years gives years =
             // 2, so the "last year" comparison shifts back far enough not to overlap.
             var years = (new DateTime(1, 1, 1) + (end - start)).Year;
-            // Previous-period mode starts the comparison window one span earlier and ends it the
-            // day before start. Example: 01.04–30.04 → span 29 days → start 03.03, then snapped to
-            // 01.03 for Month. Days are not snapped, so their window starts one day more earlier
-            // and has as many days as the range: 05.03–09.03 is compared with 28.02–04.03.
-            var startCompare = _parameters.IsLastYear ? start.AddYears(-years) : start.AddHours(-(end - start).TotalHours).AddDays(_parameters.PeriodTypeType == PeriodType.Days ? -1 : 0);
+            // Previous-period mode compares as many whole periods (days for Days) as the range has,
+            // ending the day before start: March is compared with February, 05.03–09.03 with
+            // 28.02–04.03.
+            var startCompare = start;
+            if (_parameters.IsLastYear)
+                startCompare = start.AddYears(-years);
+            else
+                for (var period = start; period <= end; period = Period.GetStartOrEndTime(period, _parameters.PeriodTypeType, false).AddDays(1))
+                    startCompare = Period.GetStartOrEndTime(startCompare.AddDays(-1), _parameters.PeriodTypeType);
             // endCompare is not re-snapped. With IsLastYear it is end shifted back by years, which
             // keeps a month end except where a leap day is lost.
             var endCompare = _parameters.IsLastYear ? end.AddYears(-years) : start.AddDays(-1);
