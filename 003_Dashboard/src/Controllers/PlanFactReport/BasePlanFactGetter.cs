@@ -72,11 +72,11 @@ namespace Dashboard.Controllers.PlanFactReport
                     emloyeePlans[emplId].Add(date, 0);
                 else
                 {
-                    var ex =
+                    var message =
                         string.Format("В планах для {2} employee_id ={0} уже есть запись для месяца = {1}",
                                       emplId, date, plan.Employee.name);
-                    logger.Info(ex);
-                    throw new Exception(ex);
+                    logger.Info(message);
+                    throw new Exception(message);
                 }
                 emloyeePlans[emplId][date] = plan.plan;
             }
@@ -422,9 +422,9 @@ namespace Dashboard.Controllers.PlanFactReport
             {
                 // Without periods the date range goes into WHERE, so there is a single measure
                 // column.
-                var determiner = MdxHelper.GetWhereDateRange(dateRange);
+                var whereDateRange = MdxHelper.GetWhereDateRange(dateRange);
                 mdx.Columns(new TypedMdxElement(measure))
-                    .Where(new[] { determiner });
+                    .Where(new[] { whereDateRange });
             }
 
             return mdx.Build();

@@ -98,9 +98,9 @@ namespace Dashboard.Controllers.PlanFactReport
     //Класс работы с производственными месяцами
     public class Production : CurrentAccountingType
     {
-        public override DateTime GetCurrentMonthBegin(DateTime dateRange)
+        public override DateTime GetCurrentMonthBegin(DateTime date)
         {
-            return dateRange.BeginProductionMonth();
+            return date.BeginProductionMonth();
         }
 
         protected override Dictionary<DateTime, Tuple<DateTime, int>> _GetDatesMonths(Range<DateTime> dateRange)
@@ -158,15 +158,15 @@ namespace Dashboard.Controllers.PlanFactReport
                 case 1:
                 case 7:
                     var createPeriods = new System.Collections.Generic.List<ElementaryPlan>();
-                    foreach (var period1 in listPeriod)
+                    foreach (var elementaryPlan in listPeriod)
                     {
-                        var tempDate = period1.Date;
-                        for (var i = 0; i < period1.CountDayInThisPeriod/period; i++)
+                        var tempDate = elementaryPlan.Date;
+                        for (var i = 0; i < elementaryPlan.CountDayInThisPeriod/period; i++)
                         {
                             createPeriods.Add(new ElementaryPlan
                             {
                                 CountDayInThisPeriod = period,
-                                PlanByDay = period1.PlanByDay,
+                                PlanByDay = elementaryPlan.PlanByDay,
                                 Date = tempDate
                             });
                             tempDate = tempDate.AddDays(period);
@@ -194,12 +194,12 @@ namespace Dashboard.Controllers.PlanFactReport
 
                 var nextPeriodStartDate = currentEndDate.AddDays(1);
                 memoryPeriod = memoryPeriod.OrderBy(m => m.Date); //важно чтобы сохранение периодов было по упорядоченное
-                var mP = memoryPeriod.LastOrDefault(m => m.Date <= currentStartDate);
-                if (mP == null)
+                var elementaryPlan = memoryPeriod.LastOrDefault(m => m.Date <= currentStartDate);
+                if (elementaryPlan == null)
                     break;
 
-                var startPeriod = mP.Date;
-                var endPeriod = startPeriod.AddDays(mP.CountDayInThisPeriod);
+                var startPeriod = elementaryPlan.Date;
+                var endPeriod = startPeriod.AddDays(elementaryPlan.CountDayInThisPeriod);
                 if (currentStartDate >= endPeriod)
                     break; //дата за концом последнего периода плана
 
@@ -208,13 +208,13 @@ namespace Dashboard.Controllers.PlanFactReport
                 if (nextPeriodStartDate > endPeriod)
                 {
                     var days = (endPeriod - currentStartDate).Days;
-                    mean += mP.PlanByDay*days;
+                    mean += elementaryPlan.PlanByDay*days;
                     currentStartDate = endPeriod;
                 }
                 else
                 {
                     var days = (nextPeriodStartDate - currentStartDate).Days;
-                    mean += mP.PlanByDay*days;
+                    mean += elementaryPlan.PlanByDay*days;
                     var value = new PlanFactDataInfo
                     {
                         id = dataId,

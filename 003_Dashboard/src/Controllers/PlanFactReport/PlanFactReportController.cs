@@ -263,7 +263,7 @@ namespace Dashboard.Controllers.PlanFactReport
             var empId = emp.id;
             if (!_hierarchyEmployee.ContainsKey(empId))
             {
-                var parentEmployee = new HierarchyEmployeeItem()
+                var hierarchyItem = new HierarchyEmployeeItem()
                 {
                     id = empId,
                     parentId = emp.parent_id,
@@ -271,11 +271,11 @@ namespace Dashboard.Controllers.PlanFactReport
                 };
                 _hierarchyEmployee.Add(
                     key: empId,
-                    value: parentEmployee
+                    value: hierarchyItem
                     );
                 var hirarchyEmp = BuildHierarchyEmployee(emp.Parent);
                 if (hirarchyEmp != null)
-                    hirarchyEmp.children.Add(parentEmployee);
+                    hirarchyEmp.children.Add(hierarchyItem);
             }
             return _hierarchyEmployee[empId];
         }
