@@ -68,11 +68,11 @@ namespace Dashboard.Controllers.Reports
             {
                 return Json(new { success = false, msg = "Не указан тип периода или год" }, JsonRequestBehavior.AllowGet);
             }
-            var dt = (PeriodType)periodType.Value;
+            var period = (PeriodType)periodType.Value;
 
             ProductionDateHelper productionDateHelper = new ProductionDateHelper("ConnectionString", logger);
             List<ProductionDateName> result = null;
-            switch (dt)
+            switch (period)
             {
                 case PeriodType.Weeks:
                     result = productionDateHelper.GetProductionWeeksByYear(year.Value);

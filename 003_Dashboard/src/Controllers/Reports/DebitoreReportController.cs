@@ -99,11 +99,11 @@ namespace Dashboard.Controllers.Reports
                             select i;
 
 
-                DeliveryWithContact[] icrow = query.ToArray();
+                DeliveryWithContact[] deliveries = query.ToArray();
 
                 // Concatenating an array logs its type name, not the chosen categories.
                 logger.Info("delayTypes=" + delayTypes);
-                return Json(icrow, JsonRequestBehavior.AllowGet);
+                return Json(deliveries, JsonRequestBehavior.AllowGet);
             }
             catch (Exception ex)
             {

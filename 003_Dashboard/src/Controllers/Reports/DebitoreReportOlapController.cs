@@ -35,9 +35,9 @@ namespace Dashboard.Controllers.Reports
             try
             {
                 var dt = beginDate.ParseJS();
-                var mdxMngr = new SqlQueryMngr();
-                mdxMngr.PrepeareBuild();
-                var result = mdxMngr.Build(dt);
+                var queryMngr = new SqlQueryMngr();
+                queryMngr.PrepeareBuild();
+                var result = queryMngr.Build(dt);
 
                 return Content(result, "text/json");
             }
@@ -52,12 +52,12 @@ namespace Dashboard.Controllers.Reports
             try
             {
                 var dt = beginDate.ParseJS();
-                var mdxExpiredPeriodsMngr = HierarhyParamsManager.GetFilter(expiredPeriods);
+                var expiredPeriodsFilter = HierarhyParamsManager.GetFilter(expiredPeriods);
                 var agreementId = HierarhyParamsManager.GetAgreementId(groupIds, db);
 
-                var mdxMngr = new SqlQueryMngr();
-                mdxMngr.PrepeareBuild(agreementId, mdxExpiredPeriodsMngr);
-                var result = mdxMngr.Build(dt);
+                var queryMngr = new SqlQueryMngr();
+                queryMngr.PrepeareBuild(agreementId, expiredPeriodsFilter);
+                var result = queryMngr.Build(dt);
 
                 return Content(result, "text/json");
             }

@@ -140,7 +140,7 @@ namespace Dashboard.Controllers.Reports
         {
             TupleCollection firstAxis = cs.Axes[0].Set.Tuples;
             TupleCollection secondAxis = cs.Axes[1].Set.Tuples;
-            var callSetLength = cs.Axes[1].Set.Tuples;
+            var rowTuples = cs.Axes[1].Set.Tuples;
             var result = new List<PlanFactDataInfo>();
 
             for (int j = 0; j < secondAxis.Count; j++)
@@ -151,7 +151,7 @@ namespace Dashboard.Controllers.Reports
                     {
                         dateIndex = i.ToString(),
                         value = cs.ToDecimal(i, j),
-                        Name = callSetLength[j].Members[0].Caption
+                        Name = rowTuples[j].Members[0].Caption
                     };
                     result.Add(item);
                 }
@@ -168,14 +168,14 @@ namespace Dashboard.Controllers.Reports
             var result = new List<PlanFactDataInfo>();
             var cellCount = cs.Cells.Count;
             // Assumes exactly one column. More columns would index past the row tuples.
-            var callSetLength = cs.Axes[1].Set.Tuples;
+            var rowTuples = cs.Axes[1].Set.Tuples;
             for (int i = 0; i < cellCount; i++)
             {
                 var item = new PlanFactDataInfo
                 {
                     value = cs.ToDecimal(i),
                     dateIndex = "",
-                    Name = callSetLength[i].Members[0].Caption
+                    Name = rowTuples[i].Members[0].Caption
                 };
                 result.Add(item);
             }

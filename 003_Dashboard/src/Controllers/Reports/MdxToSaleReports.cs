@@ -67,9 +67,9 @@ namespace Dashboard.Controllers.Reports
                     var dimensionName = GetDimensionName(SelectGroup);
 
                     var hierarhy = new TypedMdxElement(new MdxHierarchy(dimensionName).Children());
-                    var empty = new MdxNonEmpty(hierarhy);
+                    var nonEmptyChildren = new MdxNonEmpty(hierarhy);
 
-                    yield return empty;
+                    yield return nonEmptyChildren;
 
                 }
             }

@@ -68,15 +68,15 @@ namespace Dashboard.Controllers.Reports
                 var periodIndicators = new List<PeriodIndicatorsData>();
                 // One entry per day that has stored data. Days with no rows are left out, so the
                 // chart gets gaps rather than zeros.
-                foreach (var v in values)
+                foreach (var dayValues in values)
                 {
                     var periodIndicatorData = new PeriodIndicatorsData
                     {
-                        Period = v.Key,
+                        Period = dayValues.Key,
                         IndicatorValues = new Dictionary<string, decimal>()
                     };
                     // Only test-report indicators are charted; rows of other indicators are skipped.
-                    foreach (var iValues in v.Value.Where(el => indicatorNames.ContainsKey(el.Key)))
+                    foreach (var iValues in dayValues.Value.Where(el => indicatorNames.ContainsKey(el.Key)))
                     {
       
                         decimal value = 0;

@@ -169,14 +169,14 @@ namespace Dashboard.Controllers.Reports
       try
       {
         var names = new List<string>();
-        var maxId = db.CalculateData
+        var sourceNames = db.CalculateData
                       .Where(el => el.period == period)
                       .Join(db.Source, data => data.source_id, source => source.id, (data, source) => new { Data = data, Source = source })
                       .Select(el => el.Source.Name)
                       .Distinct()
                       .OrderBy(el => el);
-        names.AddRange(maxId);
-        names.AddRange(maxId.Where(el => el.Replace(" ", "") != Source1CName).Select(el => "Отклонение " + el));
+        names.AddRange(sourceNames);
+        names.AddRange(sourceNames.Where(el => el.Replace(" ", "") != Source1CName).Select(el => "Отклонение " + el));
 
         return Json(names, JsonRequestBehavior.AllowGet);
       }
