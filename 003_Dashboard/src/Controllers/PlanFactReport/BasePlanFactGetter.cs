@@ -102,8 +102,7 @@ namespace Dashboard.Controllers.PlanFactReport
             // Rounding happens only after summing, so daily splits do not pile up rounding error.
             foreach (var el in res)
             {
-                var value = Math.Round(el.value, 2);
-                el.value = value;
+                el.value = Math.Round(el.value, 2);
             }
             return res.ToArray();
         }

@@ -228,10 +228,9 @@ namespace Dashboard.Controllers.PlanFactReport
 
                 var employee = GetCurrentEmployee();
 
-                var result = db.Employees
+                employees = db.Employees
                     .Where(isRootUser ? (Expression<Func<Employee, bool>>)(el => el.parent_id == null && el.isVisible && (el.endDate == null || el.endDate > beginDate)) : (el => el.id == employee.id && el.isVisible))
                                                     .ToArray();
-                employees = result;
             }
             else
             {

@@ -108,8 +108,7 @@ namespace Dashboard.Controllers.Reports
             var indicator = db.IndicatorsByPeriodRpt.ById(data.Indicator);
 
             bool isFirst = data.groupIds == null || data.groupIds.Length == 0;
-            var result = GetOlapDataInJsonFormat(data, indicator, isFirst);
-            return result;
+            return GetOlapDataInJsonFormat(data, indicator, isFirst);
         }
 
         public string GetOlapJsons(SubGroupParameter data, string measure,

@@ -55,8 +55,7 @@ namespace Dashboard.Controllers.Reports
         {
             var userSettingsBuilder = CreateUserSettingsJsonBuilder(userSettingGroup);
             userSettingsBuilder.Add(userSettingsEnum);
-            var userSettingValue = userSettingsBuilder.GetUserSettingValue(userSettingsEnum);
-            return userSettingValue;
+            return userSettingsBuilder.GetUserSettingValue(userSettingsEnum);
         }
 
 #endregion

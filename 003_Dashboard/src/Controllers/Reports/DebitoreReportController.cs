@@ -163,9 +163,7 @@ namespace Dashboard.Controllers.Reports
 
             logger.Info("sortStr=" + sortStr);
 
-            contactRowsDB = GridOperationMngr.ApplySorts(filterRowsDB, sortStr);
-
-            return contactRowsDB;
+            return GridOperationMngr.ApplySorts(filterRowsDB, sortStr);
         }
 
         /// <summary>
@@ -175,12 +173,11 @@ namespace Dashboard.Controllers.Reports
         public static IQueryable<DeliveryWithContact> DeliveryWithContacts(DashboardDB dc, DateTime byDate, int contactID, string categories)
         {
 
-            var query = from i in dc.Database.SqlQuery<DeliveryWithContact>("CALL dsh_DeliveryDebitReports(@byDate, @categories, @contact_id)",
+            return from i in dc.Database.SqlQuery<DeliveryWithContact>("CALL dsh_DeliveryDebitReports(@byDate, @categories, @contact_id)",
                      DataContextExt.GetSqlDateParametr("@byDate", byDate),
                      new MySqlParameter("@categories", categories),
                      new MySqlParameter("@contact_id", contactID)).AsQueryable()
                         select i;
-            return query;
         }
 
         #region Настройки

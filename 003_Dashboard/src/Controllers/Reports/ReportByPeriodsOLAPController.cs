@@ -259,9 +259,7 @@ namespace Dashboard.Controllers.Reports
             var dateRange = PeriodsManager.InitDateRangeByPeriod(periodType, beginDate, endDate);
             var jsonDateRange = new { beginDate = dateRange.BeginDate.ToShortDateString(), endDate = dateRange.EndDate.ToShortDateString() };
             var serializer = new JavaScriptSerializer();
-            var jjson = json + "{\"dateRange\":" + serializer.Serialize(jsonDateRange) + "}]";
-
-            return jjson;
+            return json + "{\"dateRange\":" + serializer.Serialize(jsonDateRange) + "}]";
         }
 
         public string GetOlapJsons(SubGroupParameter data, bool isFirst)

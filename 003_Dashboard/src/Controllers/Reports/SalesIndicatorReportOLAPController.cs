@@ -187,11 +187,10 @@ namespace Dashboard.Controllers.Reports
                 return MdxExecutor.ToJsonElementary(cs, "Delivery_name", true);
             }
 
-            var json = MdxExecutor.ToJsonWithFooterRow(
+            return MdxExecutor.ToJsonWithFooterRow(
                 cs,
                 data.selectGroup.field,
                 csSum);
-            return json;
 
         }
 

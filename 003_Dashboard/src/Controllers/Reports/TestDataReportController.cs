@@ -42,13 +42,11 @@ namespace Dashboard.Controllers.Reports
 
     private Dictionary<int, Dictionary<string, decimal>> ToValuesDict(IQueryable<CalculateData> calculateData)
     {
-      var resultDict = calculateData
+      return calculateData
         .Join(db.Source, data => data.source_id, source => source.id, (data, source) => new { Data = data, Source = source })
         .GroupBy(el => el.Data.indicator_id)
         .OrderBy(el => el.Key)
         .ToDictionary(el => el.Key, gr => gr.ToDictionary(el => el.Source.Name.Replace(" ", ""), el => el.Data.value));
-
-      return resultDict;
     }
 
     [HttpPost]
