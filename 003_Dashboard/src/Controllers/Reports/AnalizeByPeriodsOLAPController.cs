@@ -51,7 +51,7 @@ namespace Dashboard.Controllers.Reports
         {
             try
             {
-                var result = ReportSettingsMngr.ReportSettings(9, db);
+                var result = ReportSettingsMngr.ReportSettings((int)UserSettingGroup.AnalizeByPeriod, db);
                 return Json(result, JsonRequestBehavior.AllowGet);
             }
             catch (Exception e)
