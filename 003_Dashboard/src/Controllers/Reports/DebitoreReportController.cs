@@ -127,7 +127,7 @@ namespace Dashboard.Controllers.Reports
 
                 // The stored procedure runs once; sorting and filtering afterwards act on its
                 // materialised rows in memory, not in SQL.
-                var contactRowsDB = ((DbContext) db).Database.SqlQuery<ContactGridRow>("CALL dsh_ContactsDebitReports(@byDate, @categories)",
+                var contactRowsDB = db.Database.SqlQuery<ContactGridRow>("CALL dsh_ContactsDebitReports(@byDate, @categories)",
                         new object[] { DataContextExt.GetSqlDateParametr("@byDate", now), new MySqlParameter("@categories", categories) })
                         .AsQueryable();
                 contactRowsDB = ApplySortAndFilter(sort, filter, contactRowsDB);

@@ -44,7 +44,7 @@ namespace Dashboard.Controllers.Reports
 		/// Filters from the parameters are added after the base query is built, on top of WHERE,
 		/// rows and columns.
 		/// </summary>
-		public override global::OLAP.Mdx.IMdxBuilder Build(global::OLAP.Mdx.IMdxBuilder builder)
+		public override IMdxBuilder Build(IMdxBuilder builder)
 		{
             base.Build(builder);
 
