@@ -20,21 +20,21 @@ namespace Dashboard.BusinessLogic
         /// </summary>
         public IEnumerable<Validator<string>> Validators()
         {
-            var validator1 = new Validator<string>
+            var plannedDateValidator = new Validator<string>
                                  (
                                      "PlannedDate",
                                      new[] { new ValidationPair(() => _task.PlannedDate < DateTime.Now,
                                                         "Нельзя запланировать задачу на прошедшую дату") }
                                  );
 
-            var validator2 = new Validator<string>
+            var themeValidator = new Validator<string>
                                  (
                                      "Theme",
                                      new[] { new ValidationPair(() => string.IsNullOrEmpty(_task.Theme),
                                                         "Заполните тему") }
                                  );
 
-            return new[] { validator1, validator2 };
+            return new[] { plannedDateValidator, themeValidator };
         }
     }
 }
