@@ -79,9 +79,9 @@ namespace Dashboard.BusinessLogic.Managers
         /// </summary>
         public string GetColorExistFilters(int emploeeId)
         {
-            var role = _db.Employees.FirstOrDefault(el => el.id == emploeeId);
+            var employee = _db.Employees.FirstOrDefault(el => el.id == emploeeId);
 
-            return role.position_id == 1 ? "#fff" : "#d9534f";
+            return employee.position_id == 1 ? "#fff" : "#d9534f";
         }
 
         /// <summary>

@@ -152,7 +152,7 @@ namespace Dashboard.BusinessLogic.Managers
                 }
             }
         }
-        private Dashboard.DB.Models.SalesPlans Func(Dashboard.DB.Models.SalesPlans prevPlanMonth)
+        private Dashboard.DB.Models.SalesPlans CopyPlanToMonth(Dashboard.DB.Models.SalesPlans prevPlanMonth)
         {
             return new Dashboard.DB.Models.SalesPlans
             {
