@@ -103,7 +103,7 @@ namespace Dashboard.BusinessLogic.Reports
                     // Relies on the dictionary keeping insertion order from 5 to 100 so that First
                     // finds the smallest bucket at or above the percent. Values at 0 to 5 percent
                     // get the first colour.
-                    string colorValue = colorDict.First(el1 => (decimal) el1.Key >= prozent).Value;
+                    string colorValue = colorDict.First(color => color.Key >= prozent).Value;
 
                     el.colors.Add(day.Key, colorValue);
                 }
