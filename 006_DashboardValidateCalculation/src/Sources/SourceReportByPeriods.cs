@@ -1,3 +1,4 @@
+using Dashboard.OLAP.DAL;
 using LinqExtIn;
 using NLog;
 using System;
@@ -18,11 +19,11 @@ namespace Dashboard.ValidateCalculation.Sources
             // The integer keys are the procedure's indicator codes. Five codes produce five
             // procedure calls for each date.
             var indicatorNamesByWebServiceName = new Dictionary<int, string>();
-                indicatorNamesByWebServiceName.Add(2, "Отгрузка факт, руб");
-                indicatorNamesByWebServiceName.Add(6, "Отгрузка факт, кг");
-                indicatorNamesByWebServiceName.Add(11, "Количество отгрузок, шт");
-                indicatorNamesByWebServiceName.Add(9, "Количество сработавших точек, шт");
-                indicatorNamesByWebServiceName.Add(24, "Себестоимость, руб");
+                indicatorNamesByWebServiceName.Add((int)ByPeriodIndicators.sumPrice, "Отгрузка факт, руб");
+                indicatorNamesByWebServiceName.Add((int)ByPeriodIndicators.weight, "Отгрузка факт, кг");
+                indicatorNamesByWebServiceName.Add((int)ByPeriodIndicators.DeliveryCount, "Количество отгрузок, шт");
+                indicatorNamesByWebServiceName.Add((int)ByPeriodIndicators.DeliveryTT, "Количество сработавших точек, шт");
+                indicatorNamesByWebServiceName.Add((int)ByPeriodIndicators.Cost, "Себестоимость, руб");
             foreach (var indicatorNamePair in indicatorNamesByWebServiceName)
             {
                 var command = new MySqlCommand
