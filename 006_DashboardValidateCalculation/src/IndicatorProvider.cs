@@ -36,18 +36,18 @@ namespace Dashboard.ValidateCalculation
         /// Duplicate names throw ArgumentException from Dictionary.Add; the array order sets the
         /// column order.
         /// </summary>
-        public IndicatorProvider(string[] indicatorIndexes)
+        public IndicatorProvider(string[] indicatorNames)
         {
-            InitIndicatorOrder(indicatorIndexes);
+            InitIndicatorOrder(indicatorNames);
         }
 
-        private void InitIndicatorOrder(string[] indicatorIndexes)
+        private void InitIndicatorOrder(string[] indicatorNames)
         {
-            for (int i = 0; i < indicatorIndexes.Length; i++)
+            for (int i = 0; i < indicatorNames.Length; i++)
             {
-                _indicatorIndexes.Add(indicatorIndexes[i], i);
+                _indicatorIndexes.Add(indicatorNames[i], i);
             }
-            _summaryRow = new decimal[indicatorIndexes.Length];
+            _summaryRow = new decimal[indicatorNames.Length];
         }
 
         public Dictionary<int, decimal> GetIndicatorValues(string indicator)
@@ -109,12 +109,12 @@ namespace Dashboard.ValidateCalculation
             {
                 throw new Exception("Храника вернула null вместо json");
             }
-            int ind = _indicatorIndexes[indicator];
+            int indicatorIndex = _indicatorIndexes[indicator];
             foreach (var row in set)
             {
                 // A repeated contact_id adds up, as in the total.
-                ValuesByKey(row.contact_id)[ind] += row.numerator;
-                _summaryRow[ind] += row.numerator;
+                ValuesByKey(row.contact_id)[indicatorIndex] += row.numerator;
+                _summaryRow[indicatorIndex] += row.numerator;
             }
         }
 
