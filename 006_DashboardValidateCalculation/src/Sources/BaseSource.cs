@@ -62,7 +62,7 @@ namespace Dashboard.ValidateCalculation.Sources
         public void FillValues(DateTime date, string keyField, Dictionary<string, string> fieldsNameMapping,
             MySqlCommand command)
         {
-            var cps = ValuesByContacts[date];
+            var indicatorProvider = ValuesByContacts[date];
 
             using (var connection = new MySqlConnection(ConnectionString))
             {
@@ -74,7 +74,7 @@ namespace Dashboard.ValidateCalculation.Sources
                 {
                     var reader = command.ExecuteReader();
 
-                    cps.SetIndicatorValuesFromReader(reader, keyField, fieldsNameMapping);
+                    indicatorProvider.SetIndicatorValuesFromReader(reader, keyField, fieldsNameMapping);
                 }
                 catch (Exception exception)
                 {
@@ -89,7 +89,7 @@ namespace Dashboard.ValidateCalculation.Sources
         /// </summary>
         public void FillValuesJson(DateTime date, string indicator, MySqlCommand command)
         {
-            var cps = ValuesByContacts[date];
+            var indicatorProvider = ValuesByContacts[date];
 
             using (var connection = new MySqlConnection(ConnectionString))
             {
@@ -100,7 +100,7 @@ namespace Dashboard.ValidateCalculation.Sources
                 try
                 {
                     var reader = command.ExecuteReader();
-                    cps.SetIndicatorValuesFromReaderWithJson(reader, indicator);
+                    indicatorProvider.SetIndicatorValuesFromReaderWithJson(reader, indicator);
                 }
                 catch (Exception exception)
                 {
@@ -115,13 +115,13 @@ namespace Dashboard.ValidateCalculation.Sources
         /// </summary>
         public void FillValuesMdx(DateTime date, string[] indicators, string mdxQuery)
         {
-            var cps = ValuesByContacts[date];
+            var indicatorProvider = ValuesByContacts[date];
             
             try
             {
                 var cellSet = MdxExecutor.RunMdx(mdxQuery, ConnectionString);
 
-                cps.SetIndicatorValuesFromMdx(cellSet, indicators);
+                indicatorProvider.SetIndicatorValuesFromMdx(cellSet, indicators);
 
             }
             catch (Exception exception)
