@@ -77,7 +77,7 @@ namespace Dashboard.ValidateCalculation
              {
                  // Parsing through ToString accepts any column type whose text is an integer;
                  // DBNull becomes an empty string and throws FormatException.
-                 int key = int.Parse(reader[keyField].ToString()); ;
+                 int key = int.Parse(reader[keyField].ToString());
                  var target = ValuesByKey(key);
                  foreach (var field in fields)
                  {
