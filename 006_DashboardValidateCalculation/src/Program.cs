@@ -73,7 +73,7 @@ namespace Dashboard.ValidateCalculation
 
             // With no arguments, start and end are both today, so exactly one day is checked.
             DateTime startDate = DateTime.Now.Date;
-            DateTime date = DateTime.Today;
+            DateTime endDate = DateTime.Today;
 
             Logger.Info("Начало работы проверки");
 
@@ -82,13 +82,13 @@ namespace Dashboard.ValidateCalculation
 
             // Initialize loads indicators and sources from the database before the arguments are
             // parsed, so a bad date still needs a working database.
-            if (!Initialize(args, ref startDate, ref date, out db, out indicatorsValuesCalculator))
+            if (!Initialize(args, ref startDate, ref endDate, out db, out indicatorsValuesCalculator))
             {
                 return;
             }
             
             //бежим по всем датам
-            for (; startDate <= date; startDate = startDate.AddDays(1))
+            for (; startDate <= endDate; startDate = startDate.AddDays(1))
             {
                 // Copied so the calls below get a date that the loop step does not change.
                 var rDate = startDate;
@@ -114,10 +114,10 @@ namespace Dashboard.ValidateCalculation
         /// </summary>
         /// <param name="args">Входящие аргументы</param>
         /// <param name="startDate">Дата начала проверки</param>
-        /// <param name="date">Дата окончания проверки</param>
+        /// <param name="endDate">Дата окончания проверки</param>
         /// <param name="db">Класс взаимодействия с БД</param>
         /// <param name="indicatorsValuesCalculator">Класс получения значений по показателям и источникам</param>
-        private static bool Initialize(string[] args, ref DateTime startDate, ref DateTime date, out DBProcessing db, out IndicatorsValuesCalculator indicatorsValuesCalculator)
+        private static bool Initialize(string[] args, ref DateTime startDate, ref DateTime endDate, out DBProcessing db, out IndicatorsValuesCalculator indicatorsValuesCalculator)
         {
             //получаем нужны для приложения данные из БД
             db = new DBProcessing();
@@ -125,7 +125,7 @@ namespace Dashboard.ValidateCalculation
             indicatorsValuesCalculator = new IndicatorsValuesCalculator(db.GetIndicatorsFromDb(), db.GetSourcesFromDb());
 
             //если есть аргументы считываем дату начала просчетов
-            if (!SetDatesFromArgs(args, ref startDate, ref date))
+            if (!SetDatesFromArgs(args, ref startDate, ref endDate))
             {
                 // Only an unparseable date gets here; a "month" argument or no argument always
                 // passes.
@@ -308,8 +308,8 @@ namespace Dashboard.ValidateCalculation
         /// например 2014-09-17, которая будет использована в качестве даты проверочных расчетов. 
         /// Если какой-либо аргумент указан неверно, то в консоль выводится сообщение с ошибкой (например: "Не удалось распарсить дату weqeqwewq")</param>
         /// <param name="startDate">Дата начала проверки</param>
-        /// <param name="date">Дата окончания проверки</param>
-        private static bool SetDatesFromArgs(string[] args, ref DateTime startDate, ref DateTime date)
+        /// <param name="endDate">Дата окончания проверки</param>
+        private static bool SetDatesFromArgs(string[] args, ref DateTime startDate, ref DateTime endDate)
         {
             //На входе приложения можно дать дату начала проверки.
             if (args.Any())
@@ -328,7 +328,7 @@ namespace Dashboard.ValidateCalculation
                         // Parsed with the current culture; an explicit date checks that single day
                         // only. Arguments after the first are ignored.
                         startDate = DateTime.Parse(args[0]);
-                        date = startDate;
+                        endDate = startDate;
                     }
                     catch
                     {
