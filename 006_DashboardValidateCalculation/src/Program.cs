@@ -37,7 +37,7 @@ namespace Dashboard.ValidateCalculation
 
         private static string[] GetUsedIndicators()
         {
-            string[] allUsedIndicators = new string[] {
+            return new string[] {
                 IndicatorStrings.DelRub, //Отгрузка факт, руб
                 IndicatorStrings.DelKg, //Отгрузка факт, кг
                 IndicatorStrings.DelPlanRub, //Себестоимость руб
@@ -48,7 +48,6 @@ namespace Dashboard.ValidateCalculation
                 IndicatorStrings.ReturnsCount, //Количество возвратов
                 IndicatorStrings.ReturnsSumRub //Возвраты, руб
             };
-            return allUsedIndicators;
         }
 
         /// <summary>
@@ -58,11 +57,10 @@ namespace Dashboard.ValidateCalculation
         {
             // "Отчет 1С" is the reference source: DifferentValues reads it by this exact key, so
             // it must stay in the list.
-            string[] allUsedSources = new string[] { 
+            return new string[] { 
                 "Отчет 1С",
                 "OLAP"
             };
-            return allUsedSources;
         }
 
         // обработка аргументов и запись вывода в consol
