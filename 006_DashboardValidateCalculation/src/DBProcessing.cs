@@ -240,7 +240,7 @@ namespace Dashboard.ValidateCalculation
         /// <summary>
         /// Вставка данных в таблицу CalculateDataByContacts
         /// </summary>
-        public void InsertCalculateDataByContacts(IEnumerable<CalculateDataByContacts> сalculateDataByContacts)
+        public void InsertCalculateDataByContacts(IEnumerable<CalculateDataByContacts> calculateDataByContacts)
         {
             using (var conn = new MySqlConnection(ConnectionString))
             {
@@ -249,7 +249,7 @@ namespace Dashboard.ValidateCalculation
 
                 // As in InsertCalculateData, the rows are inserted one by one with no transaction,
                 // so a failure leaves a partial set for the period.
-                foreach (var el in сalculateDataByContacts)
+                foreach (var el in calculateDataByContacts)
                 {
                     try
                     {

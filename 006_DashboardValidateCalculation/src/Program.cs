@@ -375,10 +375,10 @@ namespace Dashboard.ValidateCalculation
                             reportDate.ToString(@"yyyy-MM-dd")
                         ); 
                         //высчитываем и вставляем различающиеся значения по контрагентам
-                        IEnumerable<CalculateDataByContacts> сalculateDataByContacts = indicatorsValuesCalculator.CalculateByContacts(indicator, config.Sources, reportDate);
+                        IEnumerable<CalculateDataByContacts> calculateDataByContacts = indicatorsValuesCalculator.CalculateByContacts(indicator, config.Sources, reportDate);
                         // No try here: an insert failure stops the whole date loop in Main, unlike
                         // the per-source catch in CalculateDataForDate.
-                        db.InsertCalculateDataByContacts(сalculateDataByContacts);
+                        db.InsertCalculateDataByContacts(calculateDataByContacts);
                     }
                 }
 
