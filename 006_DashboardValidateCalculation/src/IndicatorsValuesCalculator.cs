@@ -32,10 +32,10 @@ namespace Dashboard.ValidateCalculation
             }
         }
 
-        public IndicatorsValuesCalculator(IEnumerable<IndicatorData> tstIndicatorses, IEnumerable<SourceData> tstSource)
+        public IndicatorsValuesCalculator(IEnumerable<IndicatorData> indicators, IEnumerable<SourceData> sources)
         {
-            _dictIndicator = tstIndicatorses.ToDictionary(el => el.name, el => el);
-            _dictSource = tstSource.ToDictionary(el => el.name, el => el);
+            _dictIndicator = indicators.ToDictionary(el => el.name, el => el);
+            _dictSource = sources.ToDictionary(el => el.name, el => el);
         }
 
         /// <summary>
