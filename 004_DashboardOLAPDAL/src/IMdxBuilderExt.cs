@@ -35,11 +35,11 @@ namespace Dashboard.OLAP.DAL
             if (builder.WithGet != null)
                 cloneBuilder.With(builder.WithGet);
 
-            var obn = builder.OrderBy_MeasureOrDimension;
-            var obd = builder.OrderBy_Dir;
+            var orderByMeasureOrDimension = builder.OrderBy_MeasureOrDimension;
+            var orderByDir = builder.OrderBy_Dir;
 
-            if (!String.IsNullOrWhiteSpace(obn) && !String.IsNullOrWhiteSpace(obd))
-                cloneBuilder.OrderBy(obn, obd);
+            if (!String.IsNullOrWhiteSpace(orderByMeasureOrDimension) && !String.IsNullOrWhiteSpace(orderByDir))
+                cloneBuilder.OrderBy(orderByMeasureOrDimension, orderByDir);
 
             return cloneBuilder;
         }

@@ -25,15 +25,15 @@ namespace Dashboard.OLAP.DAL
         /// </summary>
         public static CellSet RunMdx(string mdxQuery, string connectionString)
         {
-            CellSet csChanals;
+            CellSet cellSet;
             using (var conn = new AdomdConnection(connectionString))
             {
                 conn.Open();
                 var cmd = conn.CreateCommand();
                 cmd.CommandText = mdxQuery;
-                csChanals = cmd.ExecuteCellSet();
+                cellSet = cmd.ExecuteCellSet();
             }
-            return csChanals;
+            return cellSet;
         }
 
 

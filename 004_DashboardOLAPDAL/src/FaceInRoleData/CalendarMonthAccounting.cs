@@ -53,9 +53,9 @@ namespace Dashboard.OLAP.DAL.FaceInRoleData
             try
             {
                 MdxToSectionKSPlans mdx = new MdxToSectionKSPlans();
-                string sqlCommand = mdx.GetMdxQuery(_firstDayOfMonthRange, _lastDayOfMonthRange, mdxFilters);
-                string olapCommand = ConfigurationManager.ConnectionStrings["olap"].ConnectionString;
-                CellSet cs = MdxExecutor.RunMdx(sqlCommand, olapCommand);
+                string mdxQuery = mdx.GetMdxQuery(_firstDayOfMonthRange, _lastDayOfMonthRange, mdxFilters);
+                string olapConnection = ConfigurationManager.ConnectionStrings["olap"].ConnectionString;
+                CellSet cs = MdxExecutor.RunMdx(mdxQuery, olapConnection);
                 result = ParseFromOlap(cs);
             }
             catch (Exception e)

@@ -113,8 +113,8 @@ namespace Dashboard.OLAP.DAL.QueryHierarchy
                 totals[periodValue] = execTotals.ToStringNumber(0, row);
             }
             var execCs = MdxExecutor.RunMdx(QueryBody, olapConnection);
-            TupleCollection tuplesOnRows2 = execCs.Axes[1].Set.Tuples;
-            FillRows(tuplesOnRows2, execCs, totals, stringBuilder);
+            TupleCollection detailTuplesOnRows = execCs.Axes[1].Set.Tuples;
+            FillRows(detailTuplesOnRows, execCs, totals, stringBuilder);
             stringBuilder.Append("]");
             return stringBuilder.ToString();
         }
