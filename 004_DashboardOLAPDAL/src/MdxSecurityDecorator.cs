@@ -88,8 +88,7 @@ namespace Dashboard.OLAP.DAL
         {
             IEnumerable<TypedMdxElement> additionalWhere = GetAdditionalWhere();
             Builder.Where(additionalWhere);
-            var result = Builder.Build();
-            return result;
+            return Builder.Build();
         }
 
         private IEnumerable<TypedMdxElement> GetAdditionalWhere()
