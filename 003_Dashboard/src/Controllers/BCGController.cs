@@ -242,15 +242,15 @@ namespace Dashboard.Controllers
         {
             switch (value)
             {
-                case 1:
+                case (int)ClassificationType.Brand:
                     return db.Brands.Select(b=> new classificationName{ id = b.id, name = b.name});
-                case 2:
+                case (int)ClassificationType.Region:
                     return db.Regions.Select(r => new classificationName { id = r.id, name = r.name });
-                case 3:
+                case (int)ClassificationType.GoodsCategory:
                     return db.GoodsType.Select(gt => new classificationName { id = gt.id, name = gt.name });
-                case 4:
+                case (int)ClassificationType.KindPacking:
                     return db.KindPackings.Select(gt => new classificationName { id = gt.id, name = gt.name });
-                case 5:
+                case (int)ClassificationType.GoodName:
                     return db.Goods.Select(g => new classificationName { id = g.id_good, name = g.name });
                 default:
                     throw new Exception("Не найдена классификация");

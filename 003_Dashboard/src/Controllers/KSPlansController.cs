@@ -1,6 +1,7 @@
 using Core.Web;
 using Dashboard.DB.Models;
 using Dashboard.Helpers;
+using Dashboard.OLAP.DAL;
 using LinqExtIn;
 using Microsoft.AspNet.Identity;
 using System;
@@ -35,7 +36,7 @@ namespace Dashboard.Controllers
                 var regions = regionMngr.GetUserRegions();
                 ViewBag.Regions = new SelectList(regions, "id", "Name");
 
-                var indicatorIds = new [] { 2, 6, 25 };
+                var indicatorIds = new [] { (int)ByPeriodIndicators.sumPrice, (int)ByPeriodIndicators.weight, (int)ByPeriodIndicators.grossProfit };
                 var indicators = db.IndicatorsByPeriodRpt.Where(i => indicatorIds.Contains(i.id));
                 int ind;
                 if (int.TryParse(indicator, out ind) && indicators.Any(nd => nd.id == ind))

@@ -13,6 +13,7 @@ using System.Data;
 using Dashboard.DB.Models;
 using Dashboard.Helpers;
 using System.Data.Entity;
+using Dashboard.OLAP.DAL;
 
 
 namespace Dashboard.Controllers
@@ -169,9 +170,9 @@ namespace Dashboard.Controllers
             bool isInsert = ksPlans.Where(el => el.good_id == goodId && el.region_id == regionId && el.month == valueToRow.dateMonth).Count() == 0;
             // Each amount is written with its own indicator code, 2, 6 and 25, through
             // UpdateKSPlansInDb.
-            kpiDataProvider.UpdateKSPlansInDb(regionId, goodId, 2, valueToRow.profit, valueToRow.dateMonth, userName);
-            kpiDataProvider.UpdateKSPlansInDb(regionId, goodId, 6, valueToRow.weight, valueToRow.dateMonth, userName);
-            kpiDataProvider.UpdateKSPlansInDb(regionId, goodId, 25, valueToRow.grossProfit, valueToRow.dateMonth, userName);
+            kpiDataProvider.UpdateKSPlansInDb(regionId, goodId, (int)ByPeriodIndicators.sumPrice, valueToRow.profit, valueToRow.dateMonth, userName);
+            kpiDataProvider.UpdateKSPlansInDb(regionId, goodId, (int)ByPeriodIndicators.weight, valueToRow.weight, valueToRow.dateMonth, userName);
+            kpiDataProvider.UpdateKSPlansInDb(regionId, goodId, (int)ByPeriodIndicators.grossProfit, valueToRow.grossProfit, valueToRow.dateMonth, userName);
 
             return isInsert;
         }
