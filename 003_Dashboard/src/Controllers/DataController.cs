@@ -57,7 +57,7 @@ namespace Dashboard.Controllers
                 //Кубом текущий месяц рассчитывается на сегодняшнюю дату
                 var curDate = date == null ? DateTime.Now.Date : date.ParseJS();
                 
-                MonthAccounting monthAccounting = ((IMonthAccountingFactory)new MonthAccountingFactoryWeb())
+                MonthAccounting monthAccounting = new MonthAccountingFactoryWeb()
                                                             .GetFaceInRoleData(curDate);
 
                 var facePrepareData = new Dashboard.OLAP.DAL.FaceData(

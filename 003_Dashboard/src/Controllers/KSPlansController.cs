@@ -90,7 +90,7 @@ namespace Dashboard.Controllers
             }
             catch (Exception e)
             {
-                (logger).WebError(string.Format("Ошибка при получении данных по планам КС"), e);
+                logger.WebError(string.Format("Ошибка при получении данных по планам КС"), e);
                 return Json(new
                 {
                     success = false

@@ -39,8 +39,7 @@ namespace Dashboard.Controllers
 
         public KpiEmployeeVariantsByMonth GetEmployeeVariantByMonth(int variantId)
         {
-            var employeeVariant = db.KpiEmployeeVariantsByMonth.FirstOrDefault(v=>v.variant_id == variantId && v.month == month && v.employee_id == employee_id);
-            return employeeVariant;
+            return db.KpiEmployeeVariantsByMonth.FirstOrDefault(v=>v.variant_id == variantId && v.month == month && v.employee_id == employee_id);
         }
 
         public int GetEmployeeVariantByMonthId(int variantId)
@@ -123,7 +122,7 @@ namespace Dashboard.Controllers
 
         private static KpiApproveHistory CreateApproveHistory(int requestEmployeeId, KpiEmployeeVariantsByMonth variantByMonth, ApprovalStatusEnum approvalStatus, string comment, bool approved)
         {
-            var approve = new KpiApproveHistory()
+            return new KpiApproveHistory()
              {
                  approvalStatus_id = (int)approvalStatus,
                  approve = approved,
@@ -133,7 +132,6 @@ namespace Dashboard.Controllers
                  hst_datetime = DateTime.Now,
                  requestEmployee_id = requestEmployeeId
              };
-            return approve;
         }
 
         public void ApproveVariant(Employee requestEmployee, KpiEmployeeVariantsByMonth variantByMonth, string comment, bool approved)

@@ -12,15 +12,13 @@ public class RoleManager : IRoleManager
 public string GetRoleName()
 {
 var roleId = GetRoleId();
-var roleName = RoleName(roleId);
-return roleName;
+return RoleName(roleId);
 }
 
 public string GetRoleName(string userName)
 {
 var roleId = GetRoleId(userName);
-var roleName = RoleName(roleId);
-return roleName;
+return RoleName(roleId);
 }
 
 private static string RoleName(string roleId)

@@ -89,14 +89,13 @@ namespace Dashboard.Controllers
         {
             try
             {
-                decimal? v;
                 if (!staticPart.HasValue)
                 {
-                    v = default(decimal); staticPart = v;
+                    staticPart = default(decimal);
                 }
                 if (!bonusPart.HasValue)
                 {
-                    v = default(decimal); bonusPart = v;
+                    bonusPart = default(decimal);
                 }
 
                 var salary = new SalaryDataManager(db).GetSalaryByID(salary_id);
