@@ -110,15 +110,15 @@ namespace Dashboard.Controllers
                     var brands = GetBcgInitialDataDetailsByReportId(reportId, classification);
                     return Json(brands, JsonRequestBehavior.AllowGet);
                 }
-                var startDate = beginDate.ParseJS();
-                var endDate2 = endDate.ParseJS();
-                var curRange = new Range<DateTime>(startDate, endDate2);
-                var brands2 = GetDataFromOlap(curRange, difPeriodType, periodType, indicatorId, classification);
+                var parsedBeginDate = beginDate.ParseJS();
+                var parsedEndDate = endDate.ParseJS();
+                var curRange = new Range<DateTime>(parsedBeginDate, parsedEndDate);
+                var olapBrands = GetDataFromOlap(curRange, difPeriodType, periodType, indicatorId, classification);
                 if (fromReportId != null)
                 {
-                    AddConfigValuesFromReport(fromReportId, brands2);
+                    AddConfigValuesFromReport(fromReportId, olapBrands);
                 }
-                return Json(brands2, JsonRequestBehavior.AllowGet);
+                return Json(olapBrands, JsonRequestBehavior.AllowGet);
             }
             catch (Exception e)
             {

@@ -97,15 +97,15 @@ namespace Dashboard.Controllers
                 return View("Error");
             }
 
-            var managerCompanyProperty = db.HackGoodGroups.FirstOrDefault(el => el.id == id);
+            var goodGroup = db.HackGoodGroups.FirstOrDefault(el => el.id == id);
 
-            if (managerCompanyProperty == null)
+            if (goodGroup == null)
             {
                 NLogExt.WebError(logger, String.Format("Не удалось найти запись {0} с id = {1}", "HackGoodGroups", id));
                 return View("Error");
             }
 
-            return View(managerCompanyProperty);
+            return View(goodGroup);
         }
 
         public ActionResult Create()
@@ -149,18 +149,18 @@ namespace Dashboard.Controllers
                 return View("Error");
             }
 
-            var managerCompanyProperty = db.HackGoodGroups.FirstOrDefault(el => el.id == id);
+            var goodGroup = db.HackGoodGroups.FirstOrDefault(el => el.id == id);
 
 
-            if (managerCompanyProperty == null)
+            if (goodGroup == null)
             {
                 NLogExt.WebError(logger, String.Format("Не удалось найти запись {0} с id = {1}", "HackGoodGroups", id));
                 return View("Error");
             }
 
-            InitLists(managerCompanyProperty);
+            InitLists(goodGroup);
 
-            return View(managerCompanyProperty);
+            return View(goodGroup);
         }
 
         [HttpPost]
@@ -214,14 +214,14 @@ namespace Dashboard.Controllers
                 return View("Error");
             }
 
-            var managerCompanyProperty = db.HackGoodGroups.FirstOrDefault(el => el.id == id);
+            var goodGroup = db.HackGoodGroups.FirstOrDefault(el => el.id == id);
 
-            if (managerCompanyProperty == null)
+            if (goodGroup == null)
             {
                 NLogExt.WebError(logger, String.Format("Не удалось найти запись {0} с id = {1}", "HackGoodGroups", id));
                 return View("Error");
             }
-            return View(managerCompanyProperty);
+            return View(goodGroup);
         }
 
         /// <summary>
@@ -234,9 +234,9 @@ namespace Dashboard.Controllers
         {
             try
             {
-                var managerCompanyProperty = db.HackGoodGroups.FirstOrDefault(el => el.id == id);
+                var goodGroup = db.HackGoodGroups.FirstOrDefault(el => el.id == id);
 
-                if (managerCompanyProperty == null)
+                if (goodGroup == null)
                 {
                     NLogExt.WebError(logger, String.Format("Не удалось найти запись {0} с id = {1}", "HackGoodGroups", id));
                     // A missing record returns the Error view, while a failed save returns JSON,
@@ -244,7 +244,7 @@ namespace Dashboard.Controllers
                     return View("Error");
                 }
 
-                db.HackGoodGroups.Remove(managerCompanyProperty);
+                db.HackGoodGroups.Remove(goodGroup);
                 db.SaveChanges();
                 // Answers with JSON rather than a redirect, because the grid calls this action
                 // through script.

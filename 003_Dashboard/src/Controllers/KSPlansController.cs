@@ -38,10 +38,10 @@ namespace Dashboard.Controllers
 
                 var indicatorIds = new [] { (int)ByPeriodIndicators.sumPrice, (int)ByPeriodIndicators.weight, (int)ByPeriodIndicators.grossProfit };
                 var indicators = db.IndicatorsByPeriodRpt.Where(i => indicatorIds.Contains(i.id));
-                int ind;
-                if (int.TryParse(indicator, out ind) && indicators.Any(nd => nd.id == ind))
+                int indicatorId;
+                if (int.TryParse(indicator, out indicatorId) && indicators.Any(nd => nd.id == indicatorId))
                 {
-                    ViewBag.Indicators = new SelectList(indicators, "id", "name", ind);                
+                    ViewBag.Indicators = new SelectList(indicators, "id", "name", indicatorId);                
                 }
                 else
                 {
@@ -63,7 +63,7 @@ namespace Dashboard.Controllers
             {
                 var plans = db.KSPlans.Where(el => el.month == date && el.region_id == region_id && el.indicator_id == indicator_id);
                 var goodGroup = db.GroupNMK;
-                var q = db.Goods.Where(g => !g.isGroup && g.groupNMK_id != null).LeftJoin(plans, g => g.id_good,
+                var goods = db.Goods.Where(g => !g.isGroup && g.groupNMK_id != null).LeftJoin(plans, g => g.id_good,
                     ksp => ksp.good_id,
                     (g, ksp) => new
                     {
@@ -76,7 +76,7 @@ namespace Dashboard.Controllers
                 return Json(new
                 {
                     success = true,
-                    goods = q
+                    goods = goods
                 });
             }
             catch (SystemExt.EnableUserViewException e)
@@ -104,9 +104,9 @@ namespace Dashboard.Controllers
         {
             try
             {
-                var UserId = User.Identity.GetUserName();
-                var db_dp = new KpiDataProvider(db, -1, date);
-                db_dp.UpdateKSPlansInDb(region_id, good_id, indicator_id, plan, date, UserId);
+                var userName = User.Identity.GetUserName();
+                var kpiDataProvider = new KpiDataProvider(db, -1, date);
+                kpiDataProvider.UpdateKSPlansInDb(region_id, good_id, indicator_id, plan, date, userName);
                 return Json(new
                 {
                     success = true

@@ -190,9 +190,9 @@ namespace Dashboard.Controllers
             // Keys are the lowercase measure name followed by "field", so "Sales" maps to
             // "salesfield". ToDictionary throws if two indicators share a measure name, ignoring
             // case.
-            var ind_mes_dic = indicatorsByPeriodRpts.ToDictionary(el => el.measureName.ToLower() + "field", el => el.id);
+            var indicatorIdByField = indicatorsByPeriodRpts.ToDictionary(el => el.measureName.ToLower() + "field", el => el.id);
 
-            return OlapResultConvertor.ToSalesFacts(cellSet, ind_mes_dic);
+            return OlapResultConvertor.ToSalesFacts(cellSet, indicatorIdByField);
         }
 
         private string GetFactsMdxQuery(DateTime month, IndicatorsByPeriodRpt[] indicatorsByPeriodRpts)

@@ -81,9 +81,9 @@ namespace Dashboard.Controllers
                    if (employee != null)
                    {
                        var parentPositionId = employee.position_id;
-                       var parentPositionTreeKey  = db.Positions.FirstOrDefault(p => p.id == parentPositionId);
-                       if (parentPositionTreeKey != null)
-                           positionsMenuItems = positions.Where(p => p.treeKey.Contains(parentPositionTreeKey.treeKey)).ToArray();
+                       var parentPosition  = db.Positions.FirstOrDefault(p => p.id == parentPositionId);
+                       if (parentPosition != null)
+                           positionsMenuItems = positions.Where(p => p.treeKey.Contains(parentPosition.treeKey)).ToArray();
                    }
                }
                else
@@ -194,10 +194,10 @@ namespace Dashboard.Controllers
 
        private void UpdateValues(IEnumerable<MatrixValue> matrixValues, Dictionary<int, Dictionary<int, KpiMatrix>> matrixValuesFromDb, DateTime month)
        {
-           var unnecessaryEntityFramework = matrixValues.Where(el => el.value == decimal.Zero).Select(el => GetMatrixValueFromDb(matrixValuesFromDb, el))
+           var unnecessaryEntities = matrixValues.Where(el => el.value == decimal.Zero).Select(el => GetMatrixValueFromDb(matrixValuesFromDb, el))
                .Where(rv => rv != null);
 
-           db.KpiMatrix.RemoveRange(unnecessaryEntityFramework);
+           db.KpiMatrix.RemoveRange(unnecessaryEntities);
 
            foreach (var updatedValue in matrixValues)
            {

@@ -35,9 +35,9 @@ public string GetRoleId()
 {
 var context = ApplicationDbContext.Create();
 // Uses the identity of the current HTTP request, so this overload needs a live HttpContext.
-var userName = HttpContext.Current.User.Identity;
-var currentUserName = userName.Name;
-var currentUserId = userName.GetUserId();
+var identity = HttpContext.Current.User.Identity;
+var currentUserName = identity.Name;
+var currentUserId = identity.GetUserId();
 var user = context.Users.FirstOrDefault(u => u.UserName == currentUserName);
 if (user != null)
 {

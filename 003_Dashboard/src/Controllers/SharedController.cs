@@ -78,16 +78,16 @@ namespace Dashboard.Controllers
         {
             try
             {
-               var descr = db.IndicatorsByPeriodRpt.FirstOrDefault(ind => ind.measureName == indicator_id);
+               var indicator = db.IndicatorsByPeriodRpt.FirstOrDefault(ind => ind.measureName == indicator_id);
 
-               if (descr == null)
+               if (indicator == null)
                {
                    string message = string.Format("Не найдено описание показателя '{0}'", indicator_id);
                    logger.Warn(message);
                    return Json(new{success=false, message=message}, JsonRequestBehavior.AllowGet);
                }
 
-                return Json(new { success = true, description = descr.description }, JsonRequestBehavior.AllowGet);
+                return Json(new { success = true, description = indicator.description }, JsonRequestBehavior.AllowGet);
 
             }
             catch (Exception exception)
