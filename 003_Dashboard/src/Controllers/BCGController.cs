@@ -87,7 +87,7 @@ namespace Dashboard.Controllers
                                                    .WithoutGrowthIndicators()
                                                    .Where(el => el.bkgName !=null)
                                                    .OrderBy(i => i.name);
-                ViewBag.classifications = Classification.GetAllСlassification();
+                ViewBag.classifications = Classification.GetAllClassification();
                 ViewBag.previousPeriods = GetPreviousPeriods();
                 return View("BCGInitailDataView");
             }

@@ -21,7 +21,7 @@ namespace Dashboard.Controllers
         /// Values 1 to 4 are the classification choices offered in reports; GoodName has names in
         /// the maps below but no entry here.
         /// </summary>
-        public static Classification[] GetAllСlassification()
+        public static Classification[] GetAllClassification()
         {
             return new[]
             {
