@@ -42,8 +42,8 @@ namespace Dashboard.Controllers
                         .Select(s => new
                         {
                             name = s.name,
-                            aggregateType = @s.aggregateType,
-                            measureName = @s.measureName,
+                            aggregateType = s.aggregateType,
+                            measureName = s.measureName,
                             bkgName = s.bkgName,
                             id = s.id
                         })

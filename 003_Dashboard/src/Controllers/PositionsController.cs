@@ -42,7 +42,7 @@ namespace Dashboard.Controllers
                         .Select(s => new
                         {
                             name = s.name,
-                            shortName = @s.shortName,
+                            shortName = s.shortName,
                             parentName = s.Parent.name,
                             id = s.id
                         })
