@@ -87,7 +87,7 @@ namespace Dashboard.Controllers
                                                    .WithoutGrowthIndicators()
                                                    .Where(el => el.bkgName !=null)
                                                    .OrderBy(i => i.name);
-                ViewBag.classifications = Classification.GetAllСlassification();
+                ViewBag.classifications = Classification.GetAllClassification();
                 ViewBag.previousPeriods = GetPreviousPeriods();
                 return View("BCGInitailDataView");
             }
@@ -110,15 +110,15 @@ namespace Dashboard.Controllers
                     var brands = GetBcgInitialDataDetailsByReportId(reportId, classification);
                     return Json(brands, JsonRequestBehavior.AllowGet);
                 }
-                var startDate = beginDate.ParseJS();
-                var endDate2 = endDate.ParseJS();
-                var curRange = new Range<DateTime>(startDate, endDate2);
-                var brands2 = GetDataFromOlap(curRange, difPeriodType, periodType, indicatorId, classification);
+                var parsedBeginDate = beginDate.ParseJS();
+                var parsedEndDate = endDate.ParseJS();
+                var curRange = new Range<DateTime>(parsedBeginDate, parsedEndDate);
+                var olapBrands = GetDataFromOlap(curRange, difPeriodType, periodType, indicatorId, classification);
                 if (fromReportId != null)
                 {
-                    AddConfigValuesFromReport(fromReportId, brands2);
+                    AddConfigValuesFromReport(fromReportId, olapBrands);
                 }
-                return Json(brands2, JsonRequestBehavior.AllowGet);
+                return Json(olapBrands, JsonRequestBehavior.AllowGet);
             }
             catch (Exception e)
             {
@@ -242,15 +242,15 @@ namespace Dashboard.Controllers
         {
             switch (value)
             {
-                case 1:
+                case (int)ClassificationType.Brand:
                     return db.Brands.Select(b=> new classificationName{ id = b.id, name = b.name});
-                case 2:
+                case (int)ClassificationType.Region:
                     return db.Regions.Select(r => new classificationName { id = r.id, name = r.name });
-                case 3:
+                case (int)ClassificationType.GoodsCategory:
                     return db.GoodsType.Select(gt => new classificationName { id = gt.id, name = gt.name });
-                case 4:
+                case (int)ClassificationType.KindPacking:
                     return db.KindPackings.Select(gt => new classificationName { id = gt.id, name = gt.name });
-                case 5:
+                case (int)ClassificationType.GoodName:
                     return db.Goods.Select(g => new classificationName { id = g.id_good, name = g.name });
                 default:
                     throw new Exception("Не найдена классификация");
