@@ -64,9 +64,9 @@ namespace Dashboard.DAL
         public IEnumerable<MdxHierarchyValueView> GetMdxSecuriryValue(DashboardDB db)
         {                       
             // The same first-level rows are offered under hierarchies 7, 14 and 15.
-            var hierarchys7 = GetHierarchyLevels(db, 7);
-            var hierarchys14 = GetHierarchyLevels(db, 14);
-            var hierarchys15 = GetHierarchyLevels(db, 15);
+            var hierarchys7 = GetHierarchyLevels(db, (int)MdxHierarchies.Contact_FirstLevel);
+            var hierarchys14 = GetHierarchyLevels(db, (int)MdxHierarchies.Contact_SecondLevel);
+            var hierarchys15 = GetHierarchyLevels(db, (int)MdxHierarchies.Contact_ThirdLevel);
             var hierarchys8 = GetUsers(db);            
             var hierarchys25 = GetEmployees(db);
             var hierarchys5 = GetRegions(db);            
@@ -107,7 +107,7 @@ namespace Dashboard.DAL
         {
             return db.MainManagers.Select(el => new MdxHierarchyValueView
                                                 {
-                                                    hierarchyId = 8,
+                                                    hierarchyId = (int)MdxHierarchies.Contact_MainManager,
                                                     id = el.id,
                                                     name = el.name
                                                 });
@@ -117,7 +117,7 @@ namespace Dashboard.DAL
         {
             return db.Ent_Employees.Select(el => new MdxHierarchyValueView
                                                 {
-                                                    hierarchyId = 9,
+                                                    hierarchyId = (int)MdxHierarchies.Contact_Manager,
                                                     id = el.id,
                                                     name = el.name
                                                 });
@@ -127,7 +127,7 @@ namespace Dashboard.DAL
         {
             return db.Regions.Select(el => new MdxHierarchyValueView
                                                 {
-                                                    hierarchyId = 10,
+                                                    hierarchyId = (int)MdxHierarchies.Contact_Region,
                                                     id = el.id,
                                                     name = el.name
                                                 });
@@ -137,7 +137,7 @@ namespace Dashboard.DAL
         {
             return db.GroupNMK.Select(el => new MdxHierarchyValueView
                                                 {
-                                                    hierarchyId = 3,
+                                                    hierarchyId = (int)MdxHierarchies.Good_GroupNMK,
                                                     id = el.id,
                                                     name = el.name
                                                 });
@@ -149,7 +149,7 @@ namespace Dashboard.DAL
             // name" strings.
             return db.Contact_Groups.OrderBy(g => g.treeKey).Select(el => new MdxHierarchyValueView
                                                 {
-                                                    hierarchyId = 13,
+                                                    hierarchyId = (int)MdxHierarchies.Contact_Group,
                                                     id = el.id,
                                                     name = el.key + " " + el.name
                                                 });
@@ -159,7 +159,7 @@ namespace Dashboard.DAL
         {
             return db.Goods.OrderBy(g => g.name).Select(el => new MdxHierarchyValueView
                                                 {
-                                                    hierarchyId = 6,
+                                                    hierarchyId = (int)MdxHierarchies.Good_name,
                                                     id = el.id_good,
                                                     name = el.name
                                                 });

@@ -73,7 +73,7 @@ namespace Dashboard.DAL
                 DashboardDB.Create()
                     .mdxFilters
                     .ByUserName(userName)
-                    .ByHierarchy(10)
+                    .ByHierarchy((int)MdxHierarchies.Contact_Region)
                     .Select(f => f.hierarchyValueId)
                     .ToArray();            
             return regions;

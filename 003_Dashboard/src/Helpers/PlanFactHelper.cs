@@ -1,4 +1,5 @@
 using System.Linq;
+using Dashboard.DAL;
 using Dashboard.DB;
 using Dashboard.DB.Models;
 
@@ -33,7 +34,7 @@ namespace Dashboard.Helpers
             var usersNames = _db.Employees.Where(empPredicate).Select(emp => emp.userName);
 
             //..запрашиваем данные из плановой БД, соотнося данные с ранее полученными
-            return _db.mdxFilters.Where(mdx => usersNames.Contains(mdx.userName) && mdx.hierarchyId == 10)
+            return _db.mdxFilters.Where(mdx => usersNames.Contains(mdx.userName) && mdx.hierarchyId == (int)MdxHierarchies.Contact_Region)
                                 .GroupBy(mdx => mdx.userName).Select(mdx => mdx.Key).Join<string, Employee, string, Employee>(_db.Employees, mdx => mdx, e => e.userName, (mdx, e) => e).ToArray();
         }
     }

@@ -1,4 +1,5 @@
 using System.Linq;
+using Dashboard.DAL;
 using Dashboard.DB;
 using Dashboard.DB.Models;
 using Core.Web.Security.Principal;
@@ -29,10 +30,10 @@ namespace Dashboard.Helpers
             }
             else
             {
-                var regionId = 10;
+                var regionHierarchyId = (int)MdxHierarchies.Contact_Region;
                 // The query is deferred and runs as a subquery when regions are enumerated; a user
                 // with no filters gets an empty list.
-                var regionIds = _db.mdxFilters.Where(f => f.userName == user.Identity.Name && f.hierarchyId == regionId).Select(f => f.hierarchyValueId);
+                var regionIds = _db.mdxFilters.Where(f => f.userName == user.Identity.Name && f.hierarchyId == regionHierarchyId).Select(f => f.hierarchyValueId);
 
                 regions = _db.Regions.Where(r => regionIds.Contains(r.id));
             }
