@@ -68,17 +68,17 @@ namespace Dashboard.DAL
             var hierarchys14 = GetHierarchyLevels(db, (int)MdxHierarchies.Contact_SecondLevel);
             var hierarchys15 = GetHierarchyLevels(db, (int)MdxHierarchies.Contact_ThirdLevel);
             var hierarchys8 = GetUsers(db);            
-            var hierarchys25 = GetEmployees(db);
-            var hierarchys5 = GetRegions(db);            
-            var hierarchys12 = GetContactGroups(db);            
-            var hierarchys14Goods = GetGoods(db);
-            var hierarchys10 = GetGroupNMK(db);
+            var hierarchys9 = GetEmployees(db);
+            var hierarchys10 = GetRegions(db);            
+            var hierarchys13 = GetContactGroups(db);            
+            var hierarchys6 = GetGoods(db);
+            var hierarchys3 = GetGroupNMK(db);
 
 
             // Union drops rows equal in all three fields, and the final sort is by name only, so
             // any OrderBy inside a source is not kept.
-            var orderedView = hierarchys7.Union(hierarchys14).Union(hierarchys15).Union(hierarchys8).Union(hierarchys25).Union(hierarchys5)
-                .Union(hierarchys12).Union(hierarchys14Goods).Union(hierarchys10).OrderBy(el => el.name);                       
+            var orderedView = hierarchys7.Union(hierarchys14).Union(hierarchys15).Union(hierarchys8).Union(hierarchys9).Union(hierarchys10)
+                .Union(hierarchys13).Union(hierarchys6).Union(hierarchys3).OrderBy(el => el.name);                       
 
             return orderedView;
         }
