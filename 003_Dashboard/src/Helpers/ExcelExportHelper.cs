@@ -43,8 +43,8 @@ namespace Dashboard.Helpers
         public static void ExportExcelAsync(Logger loger, DashboardDB db, global::OLAP.Mdx.IMdxBuilder builder, SubGroupParameter data, string serverMapPath, string reportTitle, string userName, string ReportName)
         {
 
-            List<string> dc = DateCaptions(db, data);
-            ExportExcelData eed = new ExportExcelData()
+            List<string> dateCaptions = DateCaptions(db, data);
+            ExportExcelData exportData = new ExportExcelData()
             {
                 logger = loger,
                 db = db,
@@ -54,13 +54,13 @@ namespace Dashboard.Helpers
                 reportTitle = reportTitle,
                 userName = userName,
                 ReportName = ReportName,
-                dateCaptions = dc,
+                dateCaptions = dateCaptions,
             };
 
             var thread = new Thread(ThreadProc);
             // Foreground thread, so the process does not exit while an export is still running.
             thread.IsBackground = false;
-            thread.Start(eed);
+            thread.Start(exportData);
         }
 
         private class ExportExcelData
@@ -78,7 +78,7 @@ namespace Dashboard.Helpers
 
         private static void ThreadProc(object obj)
         {
-            ExportExcelData res = obj as ExportExcelData;
+            ExportExcelData exportData = obj as ExportExcelData;
             if (obj == null)
             {
                 return;
@@ -88,50 +88,50 @@ namespace Dashboard.Helpers
             {
                 // Blocks until any other export using the same connection string has finished.
                 mut.WaitOne();
-                res.logger.Info("ExportExcel: Поток стартовал (" + Thread.CurrentThread.ManagedThreadId + ")");
+                exportData.logger.Info("ExportExcel: Поток стартовал (" + Thread.CurrentThread.ManagedThreadId + ")");
 
-                DashboardDB db = res.db;
-                List<string> dateCaptions = res.dateCaptions;
+                DashboardDB db = exportData.db;
+                List<string> dateCaptions = exportData.dateCaptions;
                 // The last argument is the number of value columns: one per date caption, plus one
                 // for the total when columns are periods rather than measures. For example, 3
                 // periods give 4 columns.
                 string sqlCommand = MdxToSqlBuilder.GetSqlCommand(
                     GetAdomdDatabaseName(),
-                    res.builder,
-                    res.data.groups,
-                    res.data.ColumnsByMeasures ? dateCaptions.Count : dateCaptions.Count + 1);
+                    exportData.builder,
+                    exportData.data.groups,
+                    exportData.data.ColumnsByMeasures ? dateCaptions.Count : dateCaptions.Count + 1);
 
-                res.logger.Info("Скрипт по выгрузке в Excel : " + sqlCommand);
+                exportData.logger.Info("Скрипт по выгрузке в Excel : " + sqlCommand);
                 // Captions are ordered as group columns, then the optional total, then the dates
                 // or measures. This must match the columns of the SQL result.
-                List<string> allCaptions = AllCaptions(db, res.data, dateCaptions);
+                List<string> allCaptions = AllCaptions(db, exportData.data, dateCaptions);
 
                 // The GUID keeps file names unique when several exports run on the same day.
                 string validFileName =
                     string.Format("ReportExcel_{0}_{1}.xlsx", DateTime.Now.ToShortDateString(), Guid.NewGuid());
-                string fileFullPath = Path.Combine(res.serverMapPath, validFileName);
+                string fileFullPath = Path.Combine(exportData.serverMapPath, validFileName);
 
-                string reportTitleInFile = GenerateReportTitle(db, res.data, res.reportTitle);
+                string reportTitleInFile = GenerateReportTitle(db, exportData.data, exportData.reportTitle);
 
-                ExcelWorkBookFromSQL(res.data, reportTitleInFile, sqlCommand, allCaptions, fileFullPath);
+                ExcelWorkBookFromSQL(exportData.data, reportTitleInFile, sqlCommand, allCaptions, fileFullPath);
 
                 // History is saved only after the file has been written, so every history entry
                 // points to an existing file.
-                SaveExcelGenerateHistory(db, res.data, res.userName, res.ReportName, validFileName);
+                SaveExcelGenerateHistory(db, exportData.data, exportData.userName, exportData.ReportName, validFileName);
 
-                SendSignalRNotification(SignalRNotificationType.info, res.userName,
-                    $"Формирование файла Excel \"{res.reportTitle}\" закончено.", 
+                SendSignalRNotification(SignalRNotificationType.info, exportData.userName,
+                    $"Формирование файла Excel \"{exportData.reportTitle}\" закончено.", 
                     new List<NotifyLinc> { new NotifyLinc { addPath = $"Temp/Excel/Reports/{validFileName}", title = "Загрузить Excel-файл" },
                                            new NotifyLinc { addPath = "ExcelDocuments/Index", title = "Перейти к списку сохраненных отчетов" } });
 
-                res.logger.Info(string.Format("ExportExcel: Сформирован документ с именем \"{0}\"", validFileName));
-                res.logger.Info("ExportExcel: Поток завершился (" + Thread.CurrentThread.ManagedThreadId + ")");
+                exportData.logger.Info(string.Format("ExportExcel: Сформирован документ с именем \"{0}\"", validFileName));
+                exportData.logger.Info("ExportExcel: Поток завершился (" + Thread.CurrentThread.ManagedThreadId + ")");
             }
             catch (Exception ex)
             {
-                res.logger.Error(string.Format("ExportExcel: {0}", ex));
+                exportData.logger.Error(string.Format("ExportExcel: {0}", ex));
                 // Any failure is logged, and the user gets an error notification with no links.
-                SendSignalRNotification(SignalRNotificationType.error, res.userName, "Задание на выгрузку в Excel не выполнено. Попробуйте еще раз.", null);
+                SendSignalRNotification(SignalRNotificationType.error, exportData.userName, "Задание на выгрузку в Excel не выполнено. Попробуйте еще раз.", null);
             }
             finally
             {
@@ -233,8 +233,8 @@ namespace Dashboard.Helpers
                 var file = ResourceManager.CopyResourceToFile(
                       "Exports.Excel.BaseExcelWorkbook.xlsx", fileFullPath);
 
-                var garmevelCaptions = allCaptions.ToArray();
-                var excelDataRowInfos = new SqlProviderExcelDataRowInfos(dataReader, garmevelCaptions, data.groups.Length);
+                var captions = allCaptions.ToArray();
+                var excelDataRowInfos = new SqlProviderExcelDataRowInfos(dataReader, captions, data.groups.Length);
                 ExcelWorkbookCreator.AddSheet1ToArchive(file, excelDataRowInfos, reportTitle);
             }
         }
@@ -308,16 +308,16 @@ namespace Dashboard.Helpers
         /// </summary>
         public static Dictionary<string, string> GetGroups(DashboardDB db, ICollection<string> groups)
         {
-            var measureCaptions = db.Dimensions
+            var groupCaptions = db.Dimensions
                 .Where(mH =>  groups.Contains(mH.value))
                 .ToDictionary(m => m.value, m => m.name);
 
             if (groups.Contains("Delivery_name"))
             {
-                measureCaptions["Delivery_name"] = "Отгрузка";
+                groupCaptions["Delivery_name"] = "Отгрузка";
             }
 
-            return measureCaptions;
+            return groupCaptions;
         }
 
         #endregion
@@ -330,10 +330,10 @@ namespace Dashboard.Helpers
         {
             // The connection is only built to parse the database name from the connection string
             // and is never opened.
-            AdomdConnection ac = new AdomdConnection(
+            AdomdConnection connection = new AdomdConnection(
                     ConfigurationManager.ConnectionStrings["olap"].ConnectionString);
 
-            return ac.Database.ToUpper();
+            return connection.Database.ToUpper();
         }
     }
 }
