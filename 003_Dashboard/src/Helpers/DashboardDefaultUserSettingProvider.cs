@@ -28,7 +28,7 @@ namespace Dashboard.Helpers
         /// </summary>
         public override string GetUserSettingsGroupEnumAlias(UserSettingGroup userSettingGroup)
         {
-            var dict2 = new Dictionary<UserSettingGroup, string>
+            var groupAliases = new Dictionary<UserSettingGroup, string>
             {
                 {UserSettingGroup.slice,"Срез" },
                 { UserSettingGroup.sales,"Показатели продаж" },
@@ -41,7 +41,7 @@ namespace Dashboard.Helpers
             };
 
             string enumAlias;
-            if (!dict2.TryGetValue(userSettingGroup, out enumAlias))
+            if (!groupAliases.TryGetValue(userSettingGroup, out enumAlias))
             {
                 throw new System.Exception($"Для группы настроек {userSettingGroup} не найден псевдоним");
             }
