@@ -55,13 +55,13 @@ namespace Dashboard.Hub
                 // name, and all to the client method "showNotification".
                 foreach (var notif in notificationOption.notifDict)
                 {
-                    var notGroup = new List<NotificationGroup>{
+                    var notificationGroups = new List<NotificationGroup>{
                            new NotificationGroup
                            {
                                Notifications = notif.Value,
                                UserName = notificationOption.UserName
                            }};
-                    notificationManager.ConnectionManager.Send(hubContext, "showNotification", notGroup);
+                    notificationManager.ConnectionManager.Send(hubContext, "showNotification", notificationGroups);
                 }
             }
         }
