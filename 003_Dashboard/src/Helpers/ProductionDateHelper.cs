@@ -73,12 +73,12 @@ namespace Dashboard.Helpers
                 // Rows are grouped by week number; Min and Max compare tuples by Item1 first, so
                 // within a week they pick the lowest and highest week number and only then the
                 // date.
-                var grMonth = dataTemp.GroupBy(m => m.Item1);
+                var grWeek = dataTemp.GroupBy(m => m.Item1);
 
-                data.AddRange(grMonth.Where(monthGroup => monthGroup.Any()).Select(monthGroup => new ProductionDateName
+                data.AddRange(grWeek.Where(weekGroup => weekGroup.Any()).Select(weekGroup => new ProductionDateName
                 {
-                    Date = monthGroup.Min().Item2.ToString("dd.MM.yyyy"),
-                    Name = monthGroup.Key + " (" + monthGroup.Min().Item2.ToString("dd.MM") + " - " + monthGroup.Max().Item2.ToString("dd.MM") + ")"
+                    Date = weekGroup.Min().Item2.ToString("dd.MM.yyyy"),
+                    Name = weekGroup.Key + " (" + weekGroup.Min().Item2.ToString("dd.MM") + " - " + weekGroup.Max().Item2.ToString("dd.MM") + ")"
                 }));
             }
             catch (Exception ex)
