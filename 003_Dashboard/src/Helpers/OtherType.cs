@@ -52,11 +52,11 @@ namespace Dashboard.Helpers
         {
             return _dictionaryNameKeyDatas.Join(_mdxFilters, el => el.Value.id,
                 el => el.hierarchyValueId,
-                (data, filters) => new NameFilter
+                (data, filter) => new NameFilter
                 {
                     name = data.Key,
-                    hierarchyValueId = filters.hierarchyValueId,
-                    hierarchyId = filters.hierarchyId
+                    hierarchyValueId = filter.hierarchyValueId,
+                    hierarchyId = filter.hierarchyId
                 }
             );
         }

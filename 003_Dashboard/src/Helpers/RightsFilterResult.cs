@@ -56,11 +56,11 @@ namespace Dashboard.Helpers
         {
             // Inner join: users without filters and filters without data are dropped; one
             // NameFilter per matching filter, so a user may appear several times.
-            return _dictionaryUserKeyDatas.Join(_mdxFilters, el => el.Key, el => el.userName, (data, filters) => new NameFilter
+            return _dictionaryUserKeyDatas.Join(_mdxFilters, el => el.Key, el => el.userName, (data, filter) => new NameFilter
                                                         {
                                                             name = data.Key,
-                                                            hierarchyValueId = filters.hierarchyValueId,
-                                                            hierarchyId = filters.hierarchyId
+                                                            hierarchyValueId = filter.hierarchyValueId,
+                                                            hierarchyId = filter.hierarchyId
                                                         });
         }
     }
