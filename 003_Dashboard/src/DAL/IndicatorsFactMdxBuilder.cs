@@ -93,11 +93,10 @@ namespace Dashboard.DAL
         /// <param name="type">id-шник нам типа товара</param>
         private static MdxMember GetIndicatorMeasureElement(string name, int type)
         {
-            MdxMember member = new MdxMember(
+            return new MdxMember(
                 name.ToLower() + "field",
                 GetIndicatorSumFunction(name, type)
             );
-            return member;
         }
 
         /// <summary>

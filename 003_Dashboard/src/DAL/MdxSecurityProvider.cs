@@ -77,10 +77,8 @@ namespace Dashboard.DAL
 
             // Union drops rows equal in all three fields, and the final sort is by name only, so
             // any OrderBy inside a source is not kept.
-            var orderedView = hierarchys7.Union(hierarchys14).Union(hierarchys15).Union(hierarchys8).Union(hierarchys9).Union(hierarchys10)
+            return hierarchys7.Union(hierarchys14).Union(hierarchys15).Union(hierarchys8).Union(hierarchys9).Union(hierarchys10)
                 .Union(hierarchys13).Union(hierarchys6).Union(hierarchys3).OrderBy(el => el.name);                       
-
-            return orderedView;
         }
 
         public IQueryable<MdxHierarchyValueView> GetMdxSecuriryValueByHierarchyId(DashboardDB db, int hierarchyId)

@@ -91,8 +91,7 @@ namespace Dashboard.Helpers
         /// <returns></returns>
         public IEnumerable<UserPrincipal> GetUsers()
         {
-            var users = PrincipalsByPattern(new UserPrincipal(_context)).Cast<UserPrincipal>();
-            return users;
+            return PrincipalsByPattern(new UserPrincipal(_context)).Cast<UserPrincipal>();
         }
 
         public bool IsUserExist(string userName)

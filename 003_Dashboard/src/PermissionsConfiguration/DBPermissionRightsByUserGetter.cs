@@ -50,9 +50,7 @@ namespace Dashboard.PermissionsConfiguration
         public static DbConcretePermission[] GetRights(IPrincipal user)
         {
             // An unauthenticated user passes null, so only the anonymous role is looked up.
-            var dictRights = GetConcretePermissions(GetPermissionRolesForUser(user.Identity.IsAuthenticated ? user.Identity.Name : null));
-
-            return dictRights;
+            return GetConcretePermissions(GetPermissionRolesForUser(user.Identity.IsAuthenticated ? user.Identity.Name : null));
         }
 
         public static string[] GetPermissionRolesForUser(string username)

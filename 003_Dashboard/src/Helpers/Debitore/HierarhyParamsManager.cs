@@ -52,11 +52,10 @@ namespace Dashboard.Helpers.Debitore
         /// </summary>
         public static Filter GetFilter(ActionStringFilter httpFilter)
         {
-            var filter = new Filter
+            return new Filter
             {
                  ExpiriedCategories = GetDelayCategories(httpFilter)
             };
-            return filter;
         }
 
         private static DelayCategory[] GetDelayCategories(ActionStringFilter filter)
