@@ -21,18 +21,18 @@ namespace Dashboard.DB.UserSettingRepository
         /// <returns>The user</returns>
         public static User GetUserByUserName(string userName, MySqlConnector.MySqlConnection connection)
         {
-            global::MySqlConnector.MySqlCommand sqlCommand2 = new global::MySqlConnector.MySqlCommand(Resources.UserByUserName, connection);
-            sqlCommand2.Parameters.Add(new global::MySqlConnector.MySqlParameter("UserName", userName));
+            global::MySqlConnector.MySqlCommand command = new global::MySqlConnector.MySqlCommand(Resources.UserByUserName, connection);
+            command.Parameters.Add(new global::MySqlConnector.MySqlParameter("UserName", userName));
             User user;
             
-            using (global::MySqlConnector.MySqlDataReader reader2 = sqlCommand2.ExecuteReader())
+            using (global::MySqlConnector.MySqlDataReader reader = command.ExecuteReader())
             {
-                if (reader2.Read())
+                if (reader.Read())
                 {
                     user = new User
                     {
-                        id = (int)reader2["id"],
-                        UserName = (string)reader2["UserName"]
+                        id = (int)reader["id"],
+                        UserName = (string)reader["UserName"]
                     };
                 }
                 else
@@ -54,19 +54,19 @@ namespace Dashboard.DB.UserSettingRepository
             User user = new User();
             user.UserName = userName;
             
-            global::MySqlConnector.MySqlCommand sqlCommand3 = new global::MySqlConnector.MySqlCommand();
-            sqlCommand3.CommandText = Resources.InsertUser;
-            sqlCommand3.Connection = connection;
-            global::MySqlConnector.MySqlCommand sqlCommand4 = new global::MySqlConnector.MySqlCommand();
-            sqlCommand4.CommandText = "SELECT @@IDENTITY";
-            sqlCommand4.Connection = connection;
-            sqlCommand3.Parameters.Add(new global::MySqlConnector.MySqlParameter("UserName", user.UserName));
-            sqlCommand3.ExecuteNonQuery();
-            object sqlCommand4Result = sqlCommand4.ExecuteScalar();
+            global::MySqlConnector.MySqlCommand insertCommand = new global::MySqlConnector.MySqlCommand();
+            insertCommand.CommandText = Resources.InsertUser;
+            insertCommand.Connection = connection;
+            global::MySqlConnector.MySqlCommand identityCommand = new global::MySqlConnector.MySqlCommand();
+            identityCommand.CommandText = "SELECT @@IDENTITY";
+            identityCommand.Connection = connection;
+            insertCommand.Parameters.Add(new global::MySqlConnector.MySqlParameter("UserName", user.UserName));
+            insertCommand.ExecuteNonQuery();
+            object newId = identityCommand.ExecuteScalar();
             
-            if (sqlCommand4Result != null && sqlCommand4Result != DBNull.Value)
+            if (newId != null && newId != DBNull.Value)
             {
-                user.id = Convert.ToInt32(sqlCommand4Result);
+                user.id = Convert.ToInt32(newId);
             }
             
             return user;
@@ -107,16 +107,16 @@ namespace Dashboard.DB.UserSettingRepository
             {
                 while (reader.Read())
                 {
-                    object obj = reader["guid"];
+                    object guidValue = reader["guid"];
 
                     Guid? parsedGuid;
-                    if (obj == System.DBNull.Value)
+                    if (guidValue == System.DBNull.Value)
                     {
                         parsedGuid = null;
                     }
                     else
                     {
-                        parsedGuid = (Guid)obj;
+                        parsedGuid = (Guid)guidValue;
                     }
 
                     userSettingValues.Add(new UserSettingValue
