@@ -11,11 +11,11 @@ namespace Dashboard.DB.Models.ModelExt
         /// </summary>
         public static IQueryable<T> IncludeExt<T, TProperty>(this IQueryable<T> source, Expression<Func<T, TProperty>> path)
         {
-            string pp = ((MemberExpression)path.Body).ToString();
-            int indx = pp.IndexOf('.');
+            string memberText = ((MemberExpression)path.Body).ToString();
+            int dotIndex = memberText.IndexOf('.');
             // Drops the parameter prefix, so "x.Orders" becomes "Orders".
-            string p = pp.Substring(indx + 1);
-            return System.Data.Entity.QueryableExtensions.Include(source, p) ?? source;
+            string includePath = memberText.Substring(dotIndex + 1);
+            return System.Data.Entity.QueryableExtensions.Include(source, includePath) ?? source;
         }
     }
 }
