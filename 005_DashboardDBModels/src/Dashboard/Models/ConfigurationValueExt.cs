@@ -27,9 +27,9 @@ namespace Dashboard.Models
             {
                 return configurationValues.Single(el => el.field == parametr);
             }
-            catch (Exception s)
+            catch (Exception e)
             {
-                throw new ArgumentException(string.Format("Параметр {0} не был найден. Ошибка {1}", parametr, s));
+                throw new ArgumentException(string.Format("Параметр {0} не был найден. Ошибка {1}", parametr, e));
             }
         }
 
@@ -41,14 +41,14 @@ namespace Dashboard.Models
 
         public static string WorkTimeForCalendar(this DashboardDB reactiveDb, ConfigurationFields WorkTime)
         {
-            var t = ConfigurationValue(reactiveDb, WorkTime);
+            var hour = ConfigurationValue(reactiveDb, WorkTime);
             // An end-of-day "24" is shown as "00", because a calendar hour runs 0 to 23.
-            if (t == "24")
+            if (hour == "24")
             {
-                t = "00";
+                hour = "00";
             }
             // Single digits are padded, so "9" becomes "09:00"; "18" becomes "18:00".
-            return string.Format("{0}:00", t.Length == 1 ? "0" + t : t);
+            return string.Format("{0}:00", hour.Length == 1 ? "0" + hour : hour);
         }
 
         public static int ToInt32(this ConfigurationValue configurationValue)
