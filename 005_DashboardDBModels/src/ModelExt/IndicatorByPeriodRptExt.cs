@@ -55,10 +55,10 @@ namespace Dashboard.DB.Models.ModelExt
             this IQueryable<IndicatorsByPeriodRpt> indicators, int id)
         {
             var aggregateType = indicators.ById(id).aggregateType;
-            var type = new[] {"average", "percent", "growth" };
+            var averageTypes = new[] {"average", "percent", "growth" };
             // Average, percent and growth indicators get true. This throws when the id does not
             // exist.
-            if ((aggregateType != null) && type.Contains(aggregateType))
+            if ((aggregateType != null) && averageTypes.Contains(aggregateType))
                 return true;
             return false;
         }
