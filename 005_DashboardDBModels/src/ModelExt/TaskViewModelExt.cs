@@ -18,12 +18,12 @@ namespace Dashboard.DB.Models.ModelExt
             return taskViewModels.Where(el => el.employeeTo_id == employeeTo_id);
         }
 
-        public static bool IsDelayed(this TaskViewModel action)
+        public static bool IsDelayed(this TaskViewModel task)
         {
             // A task is delayed when its planned date is earlier than the done date, or earlier
             // than now if it is not done. A task finished after its plan counts as delayed
             // forever.
-            return action.PlannedDate < (!action.DoneDate.HasValue ? DateTime.Now : action.DoneDate.Value);
+            return task.PlannedDate < (!task.DoneDate.HasValue ? DateTime.Now : task.DoneDate.Value);
         }
 
         public static IQueryable<TaskViewModel> FilterByConfiguration(this IQueryable<TaskViewModel> taskViewModels, TaskFilters filter)
