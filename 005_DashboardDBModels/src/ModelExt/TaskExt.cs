@@ -118,9 +118,9 @@ namespace Dashboard.DB.Models.ModelExt
             var lastTaskPosts = taskPosts.Where(el => el.IsLastPost);
             // The group join keeps tasks whose target_id has no contact, pairing them with a null
             // contact.
-            var taskJoinTaskPostsGrouping = tasks.GroupJoin(contacts, task => task.target_id, contact => contact.id,
+            var tasksWithContact = tasks.GroupJoin(contacts, task => task.target_id, contact => contact.id,
                                                  (task, contact) => new { task, contact = contact.FirstOrDefault() });
-            var jointasks = lastTaskPosts.Join(taskJoinTaskPostsGrouping, taskPost => taskPost.task_id, task => task.task.id,
+            var jointasks = lastTaskPosts.Join(tasksWithContact, taskPost => taskPost.task_id, task => task.task.id,
                                                (taskPost, task) => new TaskViewModel()
                                                {
                                                    id = task.task.id,

@@ -104,8 +104,8 @@ namespace Dashboard.DB.Models.ModelExt
         private static TaskPost ConvertSqlMultilineToHtmlMultiline(TaskPost taskPost)
         {
             // A line break stored as "\n" becomes "<br>"; a null Body throws here.
-            var words = taskPost.Body.Split('\n');
-            taskPost.Body = string.Join("<br>", words);
+            var lines = taskPost.Body.Split('\n');
+            taskPost.Body = string.Join("<br>", lines);
             return taskPost;
         }
 
