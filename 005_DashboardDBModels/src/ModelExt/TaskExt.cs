@@ -74,7 +74,7 @@ namespace Dashboard.DB.Models.ModelExt
             var taskPost = new TaskPost()
             {
                 Task = task,
-                taskState_id = 1,
+                taskState_id = (int)TaskStates.Open,
                 CreationDate = task.CreationDate,
                 PlannedDate = plannedDate,
                 Body = task.Theme,
@@ -94,7 +94,7 @@ namespace Dashboard.DB.Models.ModelExt
             var taskPost = new TaskPost()
             {
                 Task = task,
-                taskState_id = 1,
+                taskState_id = (int)TaskStates.Open,
                 CreationDate = task.CreationDate,
                 PlannedDate = plannedDate,
                 Body = task.Theme,

@@ -126,7 +126,7 @@ namespace Dashboard.DB.Models.ModelExt
                     Name = "Открытые задачи",
                     Begin = DateTime.MinValue,
                     End = DateTime.MaxValue,
-                    TaskStates = new[] {1}
+                    TaskStates = new[] {(int)TaskStates.Open}
                 },
                 new TaskStateFilter
                 {
@@ -134,7 +134,7 @@ namespace Dashboard.DB.Models.ModelExt
                     Name = "Просроченные задачи",
                     Begin = DateTime.MinValue,
                     End = DateTime.Now,
-                    TaskStates = new[] {1, 2}
+                    TaskStates = new[] {(int)TaskStates.Open, (int)TaskStates.Delay}
                 },
                 new TaskStateFilter
                 {
@@ -183,7 +183,7 @@ namespace Dashboard.DB.Models.ModelExt
                     Name = "На удаление",
                     Begin = DateTime.MinValue,
                     End = DateTime.MaxValue,
-                    TaskStates = new[] {6}
+                    TaskStates = new[] {(int)TaskStates.OnRemoval}
                 },
                 new TaskStateFilter
                 {
@@ -191,7 +191,7 @@ namespace Dashboard.DB.Models.ModelExt
                     Name = "На закрытие",
                     Begin = DateTime.Today.Date.AddYears(-200),
                     End = DateTime.Today.Date.AddYears(200),
-                    TaskStates = new[] {5}
+                    TaskStates = new[] {(int)TaskStates.OnClosing}
                 },
                 new TaskStateFilter
                 {
@@ -199,7 +199,7 @@ namespace Dashboard.DB.Models.ModelExt
                     Name = "Закрытые",
                     Begin = DateTime.MinValue,
                     End = DateTime.MaxValue,
-                    TaskStates = new[] {3}
+                    TaskStates = new[] {(int)TaskStates.Closed}
                 },
                 new TaskStateFilter
                 {
@@ -207,7 +207,7 @@ namespace Dashboard.DB.Models.ModelExt
                     Name = "Отложенные",
                     Begin = DateTime.MinValue,
                     End = DateTime.MaxValue,
-                    TaskStates = new[] {2}
+                    TaskStates = new[] {(int)TaskStates.Delay}
                 },
             };
         }
@@ -221,13 +221,13 @@ namespace Dashboard.DB.Models.ModelExt
             var color = Color.Yellow;
             switch (task.taskState_id)
             {
-                case 1:
-                case 2:
+                case (int)TaskStates.Open:
+                case (int)TaskStates.Delay:
                     // Open and postponed tasks turn red once the planned date is past, otherwise
                     // they are white.
                     color = task.IsDelayed() ? Color.Red : Color.White;
                     break;
-                case 3:
+                case (int)TaskStates.Closed:
                     if (task.DoneDate.HasValue)
                     {
                         // Closed tasks are brown if they were finished after the planned date, and
