@@ -82,8 +82,7 @@ namespace Dashboard.DB.Models.ModelExt
         {
             // Example: a comment "ok" from 5 March 2024 at 14:07:09 becomes "2024.03.05 14:07:09
             // ok".
-            comment = commentDate.ToString("yyyy.MM.dd HH:mm:ss") + " " + comment;
-            return comment;
+            return commentDate.ToString("yyyy.MM.dd HH:mm:ss") + " " + comment;
         }
 
 

@@ -237,8 +237,7 @@ namespace Dashboard.DB.Models.ModelExt
                     break;
             }
             // The colour comes out as an HTML colour string for the grid.
-            var htmlColor = ColorTranslator.ToHtml(color);
-            return htmlColor;
+            return ColorTranslator.ToHtml(color);
         }
     }
 }

@@ -43,8 +43,7 @@ namespace Dashboard.DB
         {
             using (var connection = GetOpenedConnection())
             {
-                var user = UserSettingRepository.AdoNetManager.GetUserByUserName(userName, connection);
-                return user;
+                return UserSettingRepository.AdoNetManager.GetUserByUserName(userName, connection);
             }
         }
 
@@ -52,8 +51,7 @@ namespace Dashboard.DB
         {
             using (var connection = GetOpenedConnection())
             {
-                var user = UserSettingRepository.AdoNetManager.CreateNewUser(userName, connection);
-                return user;
+                return UserSettingRepository.AdoNetManager.CreateNewUser(userName, connection);
             }
         }
 
@@ -61,8 +59,7 @@ namespace Dashboard.DB
         {
             using (var connection = GetOpenedConnection())
             {
-                var userSettings = UserSettingRepository.AdoNetManager.GetUserSettingsByUserIdOrGuid(userId, userSettingGroup_id, userSettingIds, connection, settingsGuid);
-                return userSettings;
+                return UserSettingRepository.AdoNetManager.GetUserSettingsByUserIdOrGuid(userId, userSettingGroup_id, userSettingIds, connection, settingsGuid);
             }
         }
 
