@@ -20,7 +20,7 @@ namespace Dashboard.OLAP.Mdx
         /// <summary>
         /// Дата изменения баланса
         /// </summary>
-        public const string СhangeBalanceDate = "[Ent Change Balance].[Date]";
+        public const string ChangeBalanceDate = "[Ent Change Balance].[Date]";
 
         /// <summary>
         /// Имя причины возвратной

@@ -257,7 +257,7 @@ namespace Dashboard.Controllers.Reports
         /// <summary>
         /// Property describes is dateValue depends in period and year
         /// </summary>
-        public bool IsDateВependsByYear { get; set; }
+        public bool IsDateDependsByYear { get; set; }
     }
     #endregion
 }
